@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ru.galnenex.logic;
 using ru.galnenex.narde;
 
 /// <summary>

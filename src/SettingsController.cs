@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ru.galnenex.logic;
 
 /// <summary>
 /// Settings toggles stored in PlayerPrefs as 0/1 ints under "audio", "help", "move" and "side".

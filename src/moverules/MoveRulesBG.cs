@@ -575,21 +575,24 @@ namespace moverules
             }
 
             bool throwF = true;
+            // Player 1 runs from 23 down to 0, so its points are counted from its own side.
+            int p = pl == 0 ? pos : 23 - pos;
             for (int i = 1; i <= 5; i++)
             {
-                if ((pos - i) > 0 && game.Board.units[pos - i].Player == pl)
+                int back = pl == 0 ? p - i : 23 - (p - i);
+                if ((p - i) > 0 && game.Board.units[back].Player == pl)
                 {
                     // The moving chip's own point counts as blocking only when other chips share
                     // it.
-                    if (pos - i != chip.Pos || game.Board.units[chip.Pos].Count > 1)
+                    if (back != chip.Pos || game.Board.units[chip.Pos].Count > 1)
                     {
                         throwF = false;
                         break;
                     }
                 }
             }
-            // Player 1 is shifted by 12 + 1, so both sides aim at their own slot 24 + pl.
-            throwMove = (pos + pl * 12 + move + pl);
+            // Both sides aim at their own slot 24 + pl.
+            throwMove = (p + move + pl);
             if (throwF && throwMove > (24 + pl))
                 throwMove = (24 + pl);
             if (throwMove == (24 + pl))

@@ -208,6 +208,10 @@ namespace ru.galnenex.narde
 		}
 		
 		#endregion
+
+		protected override void EventEnd(params object[] args)
+		{
+		}
 		
 	}
 }

@@ -663,7 +663,7 @@ namespace ru.galnenex.narde
             ActivateMoves(new int[0]);
         }
 
-        protected virtual void ActivateMoves(int[] moves)
+        protected virtual void ActivateMoves(params int[] moves)
         {
             ParentAdvanced.DoGlobalEvent(this, "on_active_moves", moves);
         }

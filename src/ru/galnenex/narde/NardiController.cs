@@ -1,6 +1,7 @@
 namespace ru.galnenex.narde
 {
 	using ru.galnenex.logic;
+	using Logics = ru.galnenex.narde;
 	using System;
 	using System.Collections.Generic;
     using UnityEngine;
@@ -67,8 +68,8 @@ namespace ru.galnenex.narde
             this.Add("mp_start", new Logics.MPSearch4Opp());
             this.Add("mp_start_game", new Logics.MPStartGame());
             this.Add("mp_start_turn", new Logics.MPStartTurn());
-            this.Add("mp_double_req", new Logics.MPDoubleRequest());
-            this.Add("mp_double_resp", new Logics.MPDoubleResponse());
+            this.Add("mp_double_req", new MPDoubleRequest());
+            this.Add("mp_double_resp", new MPDoubleResponse());
             this.Add("custom_game", new Logics.CustomStartGame());
             this.Add("tournament", new Logics.TournamentLogic());
             this.Add("tournamentreg", new Logics.TournamentSignInLogic());

@@ -1,0 +1,9 @@
+namespace ru.galnenex.narde
+{
+    /// <summary>
+    /// Marks again the items bought earlier for coins ("appshoprestorelocalbuy").
+    /// </summary>
+    public class AppShopRestoreLocalBuy : MenuLogicBase
+    {
+    }
+}

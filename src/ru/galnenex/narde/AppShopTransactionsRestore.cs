@@ -1,0 +1,9 @@
+namespace ru.galnenex.narde
+{
+    /// <summary>
+    /// Asks the store to restore the earlier purchases ("appshoptransactionrestore").
+    /// </summary>
+    public class AppShopTransactionsRestore : MenuLogicBase
+    {
+    }
+}
