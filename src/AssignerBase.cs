@@ -36,11 +36,11 @@ public class AssignerBase : MonoBehaviour
     }
 
     /// <summary>
-    /// A result goes to the active logic as its name and its arguments.
+    /// A result goes to the active logic under the name the logics handle, with its arguments.
     /// </summary>
     protected virtual void HandleOnResult(object sender, LogicEventArgs args)
     {
-        SendActiveLogic(args.EventName, args.Args);
+        SendActiveLogic(GameMainLogic.ResultName(args.EventName), args.Args);
     }
 
     protected void SendActiveLogic(params object[] args)

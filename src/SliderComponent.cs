@@ -1,11 +1,13 @@
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 /// <summary>
 /// On/off slider of the settings. OnValueChanged is wired in the inspector to the settings
 /// switch; it fires when the value changes, and also on the first SetOn, which the switch takes
-/// as the end of its setup (Inited). Toggle is the user's click.
+/// as the end of its setup (Inited). Toggle is the user's click on its button.
 /// </summary>
+[RequireComponent(typeof(Button))]
 public class SliderComponent : MonoBehaviour
 {
     public UnityEvent OnValueChanged = new UnityEvent();

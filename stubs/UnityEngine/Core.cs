@@ -114,6 +114,11 @@ namespace UnityEngine
         public static void DeleteKey(string key) { lock (typeof(PlayerPrefs)) Values.Remove(key); }
         public static void DeleteAll() { lock (typeof(PlayerPrefs)) Values.Clear(); }
 
+        /// <summary>
+        /// Drops what is held in memory, as a restart of the program does: the file is read again.
+        /// </summary>
+        internal static void Forget() { lock (typeof(PlayerPrefs)) values = null; }
+
         public static void Save()
         {
             lock (typeof(PlayerPrefs))

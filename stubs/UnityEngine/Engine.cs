@@ -98,7 +98,7 @@ namespace UnityEngine
             coroutines.RemoveAll(co => co.done);
         }
 
-        /// <summary>Drops the whole scene, the prefabs and all pending work (a fresh start in one process).</summary>
+        /// <summary>Drops the whole scene, the prefabs, all pending work and what PlayerPrefs holds in memory (a fresh start in one process).</summary>
         public static void Reset()
         {
             foreach (Transform t in rootTransforms.Concat(templateRoots).ToArray()) MarkDestroyed(t.go);
@@ -115,6 +115,7 @@ namespace UnityEngine
             frameCount = 0;
             loading = 0;
             QuitRequested = false;
+            PlayerPrefs.Forget();
         }
 
         /// <summary>Sends OnApplicationPause(paused) to the active behaviours.</summary>
@@ -236,14 +237,14 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- scene and messages
 
-        /// <summary>Components (or GameObjects) of active scene objects, depth-first.</summary>
-        internal static IEnumerable<T> SceneObjects<T>() where T : Object
+        /// <summary>Components (or GameObjects) of active (or all) scene objects, depth-first.</summary>
+        internal static IEnumerable<T> SceneObjects<T>(bool includeInactive = false) where T : Object
         {
             var stack = new Stack<Transform>(rootTransforms.AsEnumerable().Reverse());
             while (stack.Count > 0)
             {
                 GameObject g = stack.Pop().go;
-                if (!g.activeSelf || g.destroyed) continue;
+                if ((!g.activeSelf && !includeInactive) || g.destroyed) continue;
                 if (g is T) yield return (T)(object)g;
                 foreach (Component c in g.components.ToArray()) if (c is T && !c.destroyed) yield return (T)(object)c;
                 for (int i = g.transform.children.Count - 1; i >= 0; i--) stack.Push(g.transform.children[i]);
@@ -384,7 +385,7 @@ namespace UnityEngine
             destroys.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
         }
 
-        static void DestroyNow(Object obj)
+        internal static void DestroyNow(Object obj)
         {
             if (obj.destroyed) return;
             GameObject g = obj as GameObject;
@@ -478,17 +479,31 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (Engine.NonSerialized(f) || f.IsLiteral) continue;
-                    bool engine = f.DeclaringType.Assembly == typeof(Object).Assembly;
+                    if (f.IsLiteral) continue;
                     object v = f.GetValue(from);
+                    if (v is Events.UnityEventBase) { CopyCalls((Events.UnityEventBase)v, f, to, map); continue; }
+                    if (Engine.NonSerialized(f)) continue;
+                    bool engine = f.DeclaringType.Assembly == typeof(Object).Assembly;
                     if (engine)
                     {
-                        if (v is Delegate || v is Events.UnityEventBase) continue;
+                        if (v is Delegate) continue;
                         f.SetValue(to, CopyValue(v, map, depth, true));
                     }
                     else if (Serialized(f))
                         f.SetValue(to, CopyValue(v, map, depth, false));
                 }
+        }
+
+        /// <summary>
+        /// An event of the copy keeps its own (runtime) listeners and gets the original's persistent
+        /// calls, their targets remapped into the copy, as Unity does.
+        /// </summary>
+        static void CopyCalls(Events.UnityEventBase from, FieldInfo f, object to, Dictionary<Object, Object> map)
+        {
+            var ev = f.GetValue(to) as Events.UnityEventBase;
+            if (ev == null) f.SetValue(to, ev = (Events.UnityEventBase)Activator.CreateInstance(from.GetType(), true));
+            foreach (Events.PersistentCall p in from.persistent)
+                ev.persistent.Add(new Events.PersistentCall { target = (Object)CopyValue(p.target, map, 0, true), method = p.method, args = p.args });
         }
 
         /// <summary>[NonSerialized] (the NotSerialized field flag, 0x80).</summary>

@@ -53,6 +53,8 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object { return Engine.SceneObjects<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.SceneObjects<T>().ToArray(); }
+        /// <summary>includeInactive: also those on inactive scene objects (never prefabs or destroyed ones).</summary>
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return Engine.SceneObjects<T>(includeInactive).ToArray(); }
     }
 
     public sealed class GameObject : Object

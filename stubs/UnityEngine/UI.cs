@@ -1,14 +1,41 @@
 // Stand-in for Unity's UnityEngine.UI and UnityEngine.Events (not the engine): the uGUI components
-// hold their state and raise their events; nothing is drawn (Screen.Print lists them instead).
+// hold their state and raise their events (persistent calls first); nothing is drawn (Screen.Print
+// lists them instead).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public abstract class UnityEventBase { }
+    /// <summary>
+    /// The persistent calls are the ones set in the inspector (here: by the scene list). They run
+    /// first, survive RemoveAllListeners and are copied by Instantiate; the listeners are not.
+    /// </summary>
+    public abstract class UnityEventBase
+    {
+        [NonSerialized] internal readonly List<PersistentCall> persistent = new List<PersistentCall>();
+
+        internal void InvokePersistent() { foreach (PersistentCall p in persistent.ToArray()) p.Invoke(); }
+    }
+
+    /// <summary>A method (any access level) of a target object, with fixed arguments; skipped once the target is destroyed.</summary>
+    internal sealed class PersistentCall
+    {
+        internal Object target;
+        internal MethodInfo method;
+        internal object[] args;
+
+        internal void Invoke()
+        {
+            if (!target) return;
+            try { method.Invoke(target, args); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); }
+        }
+    }
 
     public class UnityEvent : UnityEventBase
     {
@@ -17,7 +44,13 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
+
+        public void Invoke()
+        {
+            UnityAction[] now = calls.ToArray();
+            InvokePersistent();
+            foreach (UnityAction a in now) a();
+        }
     }
 
     public class UnityEvent<T0> : UnityEventBase
@@ -27,7 +60,13 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
+
+        public void Invoke(T0 arg0)
+        {
+            UnityAction<T0>[] now = calls.ToArray();
+            InvokePersistent();
+            foreach (UnityAction<T0> a in now) a(arg0);
+        }
     }
 }
 

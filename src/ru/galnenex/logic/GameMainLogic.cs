@@ -1,30 +1,43 @@
 namespace ru.galnenex.logic
 {
+    using System;
     using System.Collections;
+    using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
+    using System.Reflection;
     using ru.galnenex.narde;
     using UnityEngine;
 
     /// <summary>
     /// The scene's entry: it makes the game's controller, joins the scene's views and components to
     /// it, starts it and runs it every frame. It also keeps the logics' timers (on_wait_pause).
+    /// What the inspector joined in the scene (the names of the components' results, and the
+    /// components' methods that answer global events) is read from EventMap.txt.
     /// </summary>
     public class GameMainLogic : MonoBehaviour
     {
+        private static Dictionary<string, string> results;
+        private static Dictionary<string, List<string>> calls;
+        private readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
+
         public NardiController Controller { get; private set; }
 
         void Start()
         {
             Controller = new NardiController(this, name);
             Controller.OnGlobalEvent += HandleOnGlobalEvent;
-            foreach (UIComponent view in FindObjectsOfType<UIComponent>())
+            foreach (UIComponent view in FindObjectsOfType<UIComponent>(true))
                 view.Join(Controller);
-            foreach (AssignerBase assigner in FindObjectsOfType<AssignerBase>())
+            foreach (AssignerBase assigner in FindObjectsOfType<AssignerBase>(true))
                 assigner.Join(Controller);
-            foreach (IGameComponent component in FindObjectsOfType<MonoBehaviour>().OfType<IGameComponent>())
+            foreach (MonoBehaviour component in FindObjectsOfType<MonoBehaviour>(true))
             {
-                if (((MonoBehaviour)component).GetComponent<AssignerBase>() == null)
-                    component.OnResult += HandleOnResult;
+                if (component is IGameComponent && component.GetComponent<AssignerBase>() == null)
+                {
+                    ((IGameComponent)component).OnResult += HandleOnResult;
+                    components.Add(component);
+                }
             }
             Controller.Init();
         }
@@ -35,17 +48,67 @@ namespace ru.galnenex.logic
         }
 
         /// <summary>
+        /// The name under which the logics handle a component's result: the map's, or its own.
+        /// </summary>
+        public static string ResultName(string eventName)
+        {
+            Load();
+            string name;
+            return results.TryGetValue(eventName, out name) ? name : eventName;
+        }
+
+        private static void Load()
+        {
+            if (results != null)
+                return;
+            results = new Dictionary<string, string>();
+            calls = new Dictionary<string, List<string>>();
+            using (Stream s = typeof(GameMainLogic).Assembly.GetManifestResourceStream("EventMap.txt"))
+            using (StreamReader reader = new StreamReader(s))
+            {
+                string line;
+                while ((line = reader.ReadLine()) != null)
+                {
+                    string[] parts = line.Split(new[] { ' ', '=' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (parts.Length != 3 || line.TrimStart().StartsWith("#"))
+                        continue;
+                    if (parts[0] == "result")
+                        results[parts[1]] = parts[2];
+                    else if (parts[0] == "call")
+                    {
+                        if (!calls.ContainsKey(parts[1]))
+                            calls[parts[1]] = new List<string>();
+                        calls[parts[1]].Add(parts[2]);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
         /// A result of a component that has no assigner of its own goes to the active logic.
         /// </summary>
         private void HandleOnResult(object sender, LogicEventArgs args)
         {
-            Controller.Do(args.EventName, args.Args);
+            Controller.Do(ResultName(args.EventName), args.Args);
         }
 
         private void HandleOnGlobalEvent(object sender, LogicEventArgs args)
         {
             if (args.EventName == "on_wait_pause")
-                StartCoroutine(WaitPause((float)args.Args[0], (string)args.Args[1]));
+                StartCoroutine(WaitPause(Convert.ToSingle(args.Args[0]), (string)args.Args[1]));
+            Load();
+            List<string> methods;
+            if (!calls.TryGetValue(args.EventName, out methods))
+                return;
+            foreach (string typeAndMethod in methods)
+            {
+                int dot = typeAndMethod.LastIndexOf('.');
+                foreach (MonoBehaviour c in components.Where(c => c && c.GetType().Name == typeAndMethod.Substring(0, dot)))
+                {
+                    MethodInfo m = c.GetType().GetMethod(typeAndMethod.Substring(dot + 1), new[] { typeof(object[]) });
+                    m.Invoke(c, new object[] { args.Args });
+                }
+            }
         }
 
         /// <summary>

@@ -1,0 +1,105 @@
+// The start of the game here: it does what the Unity player does and no more. It builds the scene
+// from the game's scene list, runs its frames in real time, and stands in for the screen and the
+// touches: typed lines click the buttons, and the screen is printed as text.
+//
+//   dotnet run --project example [-- --data FOLDER] [--device ID]
+//
+// Commands, one a line: click NAME | screen | wait SECONDS | quit
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--data")
+                Application.persistentDataPath = Path.GetFullPath(args[i + 1]);
+            else if (args[i] == "--device")
+                Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", args[i + 1]);
+            else
+            {
+                Console.Error.WriteLine("usage: Example [--data FOLDER] [--device ID]");
+                return 2;
+            }
+        }
+
+        var game = typeof(ru.galnenex.logic.GameMainLogic).Assembly;
+        using (var scene = new StreamReader(game.GetManifestResourceStream("Scene.txt")))
+            SceneLoader.Load(scene.ReadToEnd(), game);
+
+        var lines = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                lines.Add(line);
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        Run(1f);
+        Console.WriteLine(UnityEngine.Screen.Print());
+        foreach (string line in lines.GetConsumingEnumerable())
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                continue;
+            switch (words[0])
+            {
+                case "click":
+                    if (words.Length < 2 || !Engine.Click(words[1]))
+                    {
+                        Console.WriteLine("nothing to click: " + (words.Length < 2 ? "" : words[1]));
+                        continue;
+                    }
+                    Run(1f);
+                    break;
+                case "wait":
+                    float seconds;
+                    if (words.Length < 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                    {
+                        Console.WriteLine("wait SECONDS");
+                        continue;
+                    }
+                    Run(seconds);
+                    break;
+                case "screen":
+                    Run(0f);
+                    break;
+                case "quit":
+                    return 0;
+                default:
+                    Console.WriteLine("commands: click NAME | screen | wait SECONDS | quit");
+                    continue;
+            }
+            if (Engine.QuitRequested)
+                return 0;
+            Console.WriteLine(UnityEngine.Screen.Print());
+        }
+        return 0;
+    }
+
+    /// <summary>
+    /// Runs the frames of this many seconds in real time.
+    /// </summary>
+    static void Run(float seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        double last = 0;
+        do
+        {
+            Thread.Sleep((int)(FrameTime * 1000));
+            double now = clock.Elapsed.TotalSeconds;
+            Engine.Frame((float)(now - last));
+            last = now;
+        }
+        while (last < seconds && !Engine.QuitRequested);
+    }
+}
