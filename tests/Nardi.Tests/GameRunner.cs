@@ -12,10 +12,12 @@ public static class GameRunner
         return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nardi-tests-" + Guid.NewGuid().ToString("N"))).FullName;
     }
 
-    // A fresh start of the program on the data folder (a restart when it was used before).
+    // A fresh start of the program on the data folder (a restart when it was used before). Of the
+    // game's static state, the connection's is what a new process starts without.
     public static void Start(string data)
     {
         Engine.Reset();
+        MainSettings.MPState = State.Idle;
         Application.persistentDataPath = data;
         var game = typeof(GameMainLogic).Assembly;
         using (var scene = new StreamReader(game.GetManifestResourceStream("Scene.txt")))
