@@ -132,8 +132,8 @@ public class AdMobController : AssignerBase, IAssigner
 		try
 		{
 			loadCtr = 3;
-			Debug.LogError("interstitial.IsLoaded: " + interstitial.IsLoaded());
-			if (interstitial.IsLoaded())
+			Debug.LogError("interstitial.IsLoaded: " + (interstitial != null && interstitial.IsLoaded()));
+			if (interstitial != null && interstitial.IsLoaded())
 			{
 				interstitial.Show();
 			}

@@ -13,13 +13,24 @@ public class AssignerBase : MonoBehaviour
 
     public LogicControllerAdvancedBase Controller { get; private set; }
 
+    /// <summary>
+    /// Joins the assigner to the controller, once; the scene's entry does it, and one made later
+    /// joins itself.
+    /// </summary>
     public void Join(LogicControllerAdvancedBase controller)
     {
+        if (Controller != null)
+            return;
         Controller = controller;
         controller.OnGlobalEvent += HandleOnGlobalEvent;
         component = GetComponent<IGameComponent>();
         if (component != null)
             component.OnResult += HandleOnResult;
+    }
+
+    void Awake()
+    {
+        GameMainLogic.Join(gameObject);
     }
 
     void Start()

@@ -14,25 +14,42 @@ public class UIComponent : MonoBehaviour
     protected Dictionary<string, Button> buttonsDict = new Dictionary<string, Button>();
     protected bool isShow;
     protected bool initedText;
+    private bool started;
 
     public LogicControllerAdvancedBase Controller { get; private set; }
 
     /// <summary>
-    /// Joins the view to the controller's global events; the scene's entry does it for every view.
+    /// Joins the view to the controller's global events, once; the scene's entry does it for every
+    /// view, and a view made later joins itself.
     /// </summary>
     public void Join(LogicControllerAdvancedBase controller)
     {
+        if (Controller != null)
+            return;
         Controller = controller;
         controller.OnGlobalEvent += HandleOnGlobalEvent;
     }
 
     void Awake()
     {
+        GameMainLogic.Join(gameObject);
         _Awake();
     }
 
     void Start()
     {
+        Started();
+    }
+
+    /// <summary>
+    /// A view is set up once, when it starts or when it is first shown, whichever comes first: a
+    /// view made and shown in the same frame is shown set up.
+    /// </summary>
+    private void Started()
+    {
+        if (started)
+            return;
+        started = true;
         _Start();
     }
 
@@ -63,6 +80,7 @@ public class UIComponent : MonoBehaviour
     {
         isShow = true;
         gameObject.SetActive(true);
+        Started();
     }
 
     public virtual void Hide()

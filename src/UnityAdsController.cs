@@ -3,7 +3,7 @@ using UnityEngine.Advertisements;
 using ru.galnenex.narde;
 
 /// <summary>
-/// Shows a Unity Ads video on "_on_show_unity_interstitial". It always answers with
+/// Shows a Unity Ads video on "on_show_unity_interstitial". It always answers with
 /// end_interstitial_showed or end_interstitial_not_loaded.
 /// </summary>
 public class UnityAdsController : AssignerBase, IAssigner
@@ -63,7 +63,7 @@ public class UnityAdsController : AssignerBase, IAssigner
     {
         switch (args.EventName)
         {
-            case "_on_show_unity_interstitial":
+            case "on_show_unity_interstitial":
                 ShowInterstitial();
                 break;
         }

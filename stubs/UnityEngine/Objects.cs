@@ -119,19 +119,22 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        /// <summary>includeInactive: also those on inactive objects.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
-            Collect(this, list, true);
+            Collect(this, list, true, includeInactive);
             return list.ToArray();
         }
 
-        static void Collect<T>(GameObject g, List<T> list, bool top)
+        static void Collect<T>(GameObject g, List<T> list, bool top, bool includeInactive)
         {
-            if (!top && !g.self) return;
-            if (top && !g.SelfChainActive()) return;
+            if (!includeInactive && !top && !g.self) return;
+            if (!includeInactive && top && !g.SelfChainActive()) return;
             foreach (Component c in g.components) if (c is T && !c.destroyed) list.Add((T)(object)c);
-            foreach (Transform child in g.tr.children.ToArray()) Collect(child.go, list, false);
+            foreach (Transform child in g.tr.children.ToArray()) Collect(child.go, list, false, includeInactive);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -179,6 +182,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
     }
 
     /// <summary>Position, rotation and scale. Positions only add the parents' offsets (no matrices).</summary>

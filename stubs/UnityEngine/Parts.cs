@@ -112,6 +112,9 @@ namespace UnityEngine
         public Color color = new Color(1f, 1f, 1f, 1f);
     }
 
+    public class MeshRenderer : Renderer { }
+
+    [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component
     {
         public string text = "";

@@ -40,3 +40,40 @@ public static class GameRunner
 
     public static string Screen() { return UnityEngine.Screen.Print(); }
 }
+
+// Plays the board by its printed screen: a point marked "to" is clicked first, else one marked
+// "pick"; returns when the screen shows `until` or the clicks run out.
+public static class BoardPlayer
+{
+    static readonly System.Text.RegularExpressions.Regex Mark = new System.Text.RegularExpressions.Regex("\"(\\d+):[^\"]* (pick|to)\"");
+
+    public static System.Collections.Generic.List<int> Marked(string screen, string mark)
+    {
+        var points = new System.Collections.Generic.List<int>();
+        foreach (System.Text.RegularExpressions.Match m in Mark.Matches(screen))
+            if (m.Groups[2].Value == mark)
+                points.Add(int.Parse(m.Groups[1].Value));
+        return points;
+    }
+
+    // A chip offered to pick may have no move: the next click tries the next one.
+    public static bool PlayUntil(string until, int maxClicks)
+    {
+        int tries = 0;
+        for (int i = 0; i < maxClicks; i++)
+        {
+            string screen = GameRunner.Screen();
+            if (screen.Contains(until))
+                return true;
+            var to = Marked(screen, "to");
+            var pick = Marked(screen, "pick");
+            if (to.Count > 0)
+                GameRunner.Click("Point" + to[0]);
+            else if (pick.Count > 0)
+                GameRunner.Click("Point" + pick[tries++ % pick.Count]);
+            else
+                GameRunner.Run(0.5f);
+        }
+        return GameRunner.Screen().Contains(until);
+    }
+}

@@ -17,6 +17,7 @@ namespace ru.galnenex.logic
     /// </summary>
     public class GameMainLogic : MonoBehaviour
     {
+        private static GameMainLogic current;
         private static Dictionary<string, string> results;
         private static Dictionary<string, List<string>> calls;
         private readonly List<MonoBehaviour> components = new List<MonoBehaviour>();
@@ -25,21 +26,37 @@ namespace ru.galnenex.logic
 
         void Start()
         {
+            current = this;
             Controller = new NardiController(this, name);
             Controller.OnGlobalEvent += HandleOnGlobalEvent;
-            foreach (UIComponent view in FindObjectsOfType<UIComponent>(true))
-                view.Join(Controller);
-            foreach (AssignerBase assigner in FindObjectsOfType<AssignerBase>(true))
-                assigner.Join(Controller);
-            foreach (MonoBehaviour component in FindObjectsOfType<MonoBehaviour>(true))
+            JoinAll(FindObjectsOfType<MonoBehaviour>(true));
+            Controller.Init();
+        }
+
+        /// <summary>
+        /// Joins the views and components of an object made after the start (a screen's prefab, a
+        /// list's item), its inactive ones too, to the running game.
+        /// </summary>
+        public static void Join(GameObject root)
+        {
+            if (current != null && current.Controller != null)
+                current.JoinAll(root.GetComponentsInChildren<MonoBehaviour>(true));
+        }
+
+        private void JoinAll(IEnumerable<MonoBehaviour> all)
+        {
+            foreach (MonoBehaviour c in all)
             {
-                if (component is IGameComponent && component.GetComponent<AssignerBase>() == null)
+                if (c is UIComponent)
+                    ((UIComponent)c).Join(Controller);
+                else if (c is AssignerBase)
+                    ((AssignerBase)c).Join(Controller);
+                if (c is IGameComponent && c.GetComponent<AssignerBase>() == null && !components.Contains(c))
                 {
-                    ((IGameComponent)component).OnResult += HandleOnResult;
-                    components.Add(component);
+                    ((IGameComponent)c).OnResult += HandleOnResult;
+                    components.Add(c);
                 }
             }
-            Controller.Init();
         }
 
         void Update()
@@ -70,7 +87,7 @@ namespace ru.galnenex.logic
                 while ((line = reader.ReadLine()) != null)
                 {
                     string[] parts = line.Split(new[] { ' ', '=' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (parts.Length != 3 || line.TrimStart().StartsWith("#"))
+                    if (parts.Length < 3 || line.TrimStart().StartsWith("#"))
                         continue;
                     if (parts[0] == "result")
                         results[parts[1]] = parts[2];
@@ -78,7 +95,7 @@ namespace ru.galnenex.logic
                     {
                         if (!calls.ContainsKey(parts[1]))
                             calls[parts[1]] = new List<string>();
-                        calls[parts[1]].Add(parts[2]);
+                        calls[parts[1]].Add(parts.Length > 3 ? parts[2] + " " + parts[3] : parts[2]);
                     }
                 }
             }
@@ -100,13 +117,14 @@ namespace ru.galnenex.logic
             List<string> methods;
             if (!calls.TryGetValue(args.EventName, out methods))
                 return;
-            foreach (string typeAndMethod in methods)
+            foreach (string call in methods)
             {
-                int dot = typeAndMethod.LastIndexOf('.');
-                foreach (MonoBehaviour c in components.Where(c => c && c.GetType().Name == typeAndMethod.Substring(0, dot)))
+                string[] typeAndMethod = call.Split(' ')[0].Split('.');
+                object arguments = call.EndsWith(" wrapped") ? new object[] { args.Args } : args.Args;
+                foreach (MonoBehaviour c in components.Where(c => c && c.GetType().Name == typeAndMethod[0]).ToArray())
                 {
-                    MethodInfo m = c.GetType().GetMethod(typeAndMethod.Substring(dot + 1), new[] { typeof(object[]) });
-                    m.Invoke(c, new object[] { args.Args });
+                    MethodInfo m = c.GetType().GetMethod(typeAndMethod[1], new[] { typeof(object[]) });
+                    m.Invoke(c, new object[] { arguments });
                 }
             }
         }

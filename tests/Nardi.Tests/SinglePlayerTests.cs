@@ -1,0 +1,130 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using UnityEngine;
+using Xunit;
+
+// Games against the computer and hot seat, from the lobby by clicks.
+public class SinglePlayerTests
+{
+    // The board's point labels as printed ("5: W2 pick" -> "5: W2").
+    static string Board(string screen)
+    {
+        return string.Join(" ", Regex.Matches(screen, "\"(\\d+:[^\"]*)\"").Cast<Match>()
+            .Select(m => m.Groups[1].Value.Replace(" pick", "").Replace(" selected", "").Replace(" to", "")));
+    }
+
+    // Waits for the human's turn (a chip to pick) and returns the screen.
+    static string HumanTurn()
+    {
+        for (int i = 0; i < 60 && BoardPlayer.Marked(GameRunner.Screen(), "pick").Count == 0; i++)
+            GameRunner.Run(0.5f);
+        return GameRunner.Screen();
+    }
+
+    // A saved game against the computer, White (the human) to play 6-5: White on 5 and 17, Black
+    // on 16 and 22, the rest borne off.
+    static void SaveGame()
+    {
+        INardiGame n = Nardi.Instance;
+        n.Init();
+        H.Place(n, "5,17", "16,22");
+        n.SetDices(6, 5);
+        n.FirstRoll = false;
+        PlayerPrefs.SetString("savegamevar_hs_false", "{\"Dices\":[6,5],\"DoubleState\":0,\"IsBeaver\":false}");
+        PlayerPrefs.SetString("savegameobj_hs_false", JsonConvert.SerializeObject((Nardi)n, Formatting.None, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate }));
+        PlayerPrefs.Save();
+    }
+
+    [Fact]
+    public void A_game_against_the_computer_is_played_to_its_result_and_counted()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        int games = StatisticSP.Games, wins = StatisticSP.Wins;
+        GameRunner.Click("SingleGameBtn");
+        Assert.True(BoardPlayer.PlayUntil("MATCH OVER", 3000), GameRunner.Screen());
+        Assert.Contains("\"WINNER\"", GameRunner.Screen());
+        Assert.Equal(games + 1, StatisticSP.Games);
+        Assert.Equal(wins + (Nardi.Instance.Board.units[24].Chips == 15 ? 1 : 0), StatisticSP.Wins);
+        GameRunner.Run(2f);
+        GameRunner.Click("MainMenu");
+        GameRunner.Click("ProfileBtn");
+        Assert.Contains("\"GAMES: " + StatisticSP.Games + "\"", GameRunner.Screen());
+    }
+
+    [Fact]
+    public void A_move_to_a_forbidden_point_is_refused_with_the_message()
+    {
+        string data = GameRunner.NewDataFolder();
+        GameRunner.Start(data);
+        SaveGame();
+        GameRunner.Click("SingleGameBtn");
+        string before = Board(HumanTurn());
+        GameRunner.Click("Point5");
+        Assert.Equal(new[] { 10 }, BoardPlayer.Marked(GameRunner.Screen(), "to"));
+        GameRunner.Click("Point11");
+        Assert.Contains("Higher dice must be played", GameRunner.Screen());
+        Assert.Equal(before, Board(GameRunner.Screen()));
+        GameRunner.Run(2f);
+        Assert.DoesNotContain("Higher dice must be played", GameRunner.Screen());
+    }
+
+    [Fact]
+    public void A_step_is_undone()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        GameRunner.Click("SingleGameBtn");
+        string before = Board(HumanTurn());
+        Assert.Contains("[Button Undo (disabled)]", GameRunner.Screen());
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "pick")[0]);
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
+        Assert.NotEqual(before, Board(GameRunner.Screen()));
+        GameRunner.Click("Undo");
+        Assert.Equal(before, Board(GameRunner.Screen()));
+        Assert.NotEmpty(BoardPlayer.Marked(GameRunner.Screen(), "pick"));
+    }
+
+    [Fact]
+    public void A_game_left_for_the_menu_comes_back_where_it_was()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        GameRunner.Click("SingleGameBtn");
+        HumanTurn();
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "pick")[0]);
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
+        string position = Board(HumanTurn());
+        GameRunner.Click("MenuOn");
+        GameRunner.Click("MainMenu");
+        Assert.Contains("[Button SingleGameBtn]", GameRunner.Screen());
+        Assert.DoesNotContain("[Button Point0]", GameRunner.Screen());
+        GameRunner.Click("SingleGameBtn");
+        Assert.Equal(position, Board(GameRunner.Screen()));
+        Assert.NotEmpty(BoardPlayer.Marked(GameRunner.Screen(), "pick"));
+    }
+
+    [Fact]
+    public void The_computer_drops_the_double_and_the_game_is_won()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        int wins = StatisticSP.Wins;
+        GameRunner.Click("SingleGameBtn");
+        HumanTurn();
+        GameRunner.Click("DoubleBet");
+        Assert.Contains("DO TOU REALLY WANT TO OFFER DOUBLE?", GameRunner.Screen());
+        GameRunner.Click("PositiveBtn");
+        Assert.Contains("\"MATCH OVER\"", GameRunner.Screen());
+        Assert.Contains("\"WINNER\"", GameRunner.Screen());
+        Assert.Equal(wins + 1, StatisticSP.Wins);
+    }
+
+    [Fact]
+    public void In_hot_seat_both_sides_move_by_clicks()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        GameRunner.Click("PvPBtn");
+        GameRunner.Click("HotSeatBtn");
+        Assert.True(BoardPlayer.PlayUntil("MATCH OVER", 4000), GameRunner.Screen());
+        Assert.True(Nardi.Instance.IsHotseat);
+        Assert.Contains(" won!", GameRunner.Screen());
+    }
+}
