@@ -77,7 +77,8 @@ public class SinglePlayerTests
         string before = Board(HumanTurn());
         Assert.Contains("[Button Undo (disabled)]", GameRunner.Screen());
         GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "pick")[0]);
-        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
+        // The nearest point is one die's step.
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to").Min());
         Assert.NotEqual(before, Board(GameRunner.Screen()));
         GameRunner.Click("Undo");
         Assert.Equal(before, Board(GameRunner.Screen()));
