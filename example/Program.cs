@@ -4,7 +4,7 @@
 //
 //   dotnet run --project example [-- --data FOLDER] [--device ID]
 //
-// Commands, one a line: click NAME | screen | wait SECONDS | quit
+// Commands, one a line: click NAME | type NAME TEXT | screen | wait SECONDS | quit
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -61,6 +61,15 @@ static class Program
                     }
                     Run(1f);
                     break;
+                case "type":
+                    string[] field = words.Length < 2 ? new string[0] : words[1].Split(new[] { ' ' }, 2);
+                    if (field.Length < 2 || !Engine.Type(field[0], field[1]))
+                    {
+                        Console.WriteLine("nothing to type into: " + (field.Length == 0 ? "" : field[0]));
+                        continue;
+                    }
+                    Run(0.1f);
+                    break;
                 case "wait":
                     float seconds;
                     if (words.Length < 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
@@ -76,7 +85,7 @@ static class Program
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("commands: click NAME | screen | wait SECONDS | quit");
+                    Console.WriteLine("commands: click NAME | type NAME TEXT | screen | wait SECONDS | quit");
                     continue;
             }
             if (Engine.QuitRequested)

@@ -184,16 +184,22 @@ namespace UnityEngine
                 if (c is Button && button.enabled)
                     items.Add("[Button " + g.name + (Interactable(button) ? "" : " (disabled)") + "]");
                 else if (c is Text && ((Text)c).enabled && !string.IsNullOrEmpty(((Text)c).text))
-                    items.Add(Quote(((Text)c).text));
+                    items.Add(Quote(((Text)c).text) + Tint(((Text)c).color));
                 else if (c is TextMesh && !string.IsNullOrEmpty(((TextMesh)c).text) && g.GetComponents<Renderer>().All(r => r.enabled))
                     items.Add(Quote(((TextMesh)c).text));
                 else if (c is InputField && ((InputField)c).enabled)
                     items.Add("[Input " + g.name + ": " + Quote(((InputField)c).text) + "]");
             }
             if (button == null && HasCollider(g)) items.Insert(0, "[SpriteBtn " + g.name + "]");
-            string pad = new string(' ', depth * 2);
-            foreach (string s in items) sb.Append(pad).Append(s).Append('\n');
+            if (items.Count > 0) sb.Append(' ', depth * 2).Append(string.Join(" ", items)).Append('\n');
             foreach (Transform child in g.transform.children.ToArray()) PrintObject(child.go, items.Count > 0 ? depth + 1 : depth, sb);
+        }
+
+        /// <summary>A text's colour, where it is not plain white, as " #rrggbb".</summary>
+        static string Tint(Color c)
+        {
+            if (c.r >= 1f && c.g >= 1f && c.b >= 1f) return "";
+            return string.Format(" #{0:x2}{1:x2}{2:x2}", (int)Math.Round(c.r * 255), (int)Math.Round(c.g * 255), (int)Math.Round(c.b * 255));
         }
 
         static string Quote(string s) { return "\"" + (s ?? "").Replace("\r", "").Replace("\n", " | ") + "\""; }

@@ -13,7 +13,9 @@
 //                                    or Button[]) at PATH, and its onClick calls OnBtnClick("NAME") of
 //                                    the first component at PATH having it
 //   buttons PATH (unwired): A, B     the same without the onClick call
-//   on PATH.Event = TARGETPATH.Method  the UnityEvent field/property Event calls the parameterless Method
+//   on PATH.Event = TARGETPATH.Method  the UnityEvent field/property Event calls the parameterless Method,
+//                                    or Method(VALUE) with that one fixed argument, or (an event with an
+//                                    argument, such as onValueChanged) Method(the event's argument)
 // A PATH is a root or prefab NAME, then /child/grandchild names; Field, Event and Method belong to the
 // first component on that object having them. Roots and prefabs are built and filled first (see Load),
 // then the other lines run in file order. The onClick and `on` calls are persistent calls of the
@@ -221,6 +223,10 @@ namespace UnityEngine
                 else // on
                 {
                     GameObject g = Member(rest, out name, out value);
+                    // An argument in brackets is the call's fixed argument, as the inspector sets one.
+                    int open = value.IndexOf('(');
+                    string arg = open < 0 ? null : value.Substring(open + 1).TrimEnd().TrimEnd(')');
+                    if (open >= 0) value = value.Substring(0, open);
                     int dot = value.LastIndexOf('.');
                     if (dot < 0) throw new FormatException("expected TARGETPATH.Method");
                     GameObject tg = Resolve(value.Substring(0, dot));
@@ -229,9 +235,13 @@ namespace UnityEngine
                     foreach (Component c in g.components) if (ev == null) ev = Event(c, name);
                     if (ev == null) throw new FormatException("no UnityEvent " + name + " on " + g.name);
                     MethodInfo m = null;
-                    Component target = tg.components.FirstOrDefault(c => (m = Engine.Find(c.GetType(), method, 0)) != null);
+                    Component target = tg.components.FirstOrDefault(c => (m = Engine.Find(c.GetType(), method, arg == null ? 0 : 1)) != null);
+                    // No fixed argument and no parameterless method: the event's own argument is passed.
+                    bool dynamic = target == null && arg == null && !(ev is UnityEvent);
+                    if (dynamic) target = tg.components.FirstOrDefault(c => (m = Engine.Find(c.GetType(), method, 1)) != null);
                     if (target == null) throw new FormatException("no method " + method + "() on " + tg.name);
-                    ev.persistent.Add(new PersistentCall { target = target, method = m, args = new object[0] });
+                    object[] args = dynamic ? null : arg == null ? new object[0] : new[] { Value(m.GetParameters()[0].ParameterType, arg) };
+                    ev.persistent.Add(new PersistentCall { target = target, method = m, args = args });
                 }
             }
 

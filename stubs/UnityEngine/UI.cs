@@ -19,20 +19,23 @@ namespace UnityEngine.Events
     {
         [NonSerialized] internal readonly List<PersistentCall> persistent = new List<PersistentCall>();
 
-        internal void InvokePersistent() { foreach (PersistentCall p in persistent.ToArray()) p.Invoke(); }
+        internal void InvokePersistent(params object[] dynamic) { foreach (PersistentCall p in persistent.ToArray()) p.Invoke(dynamic); }
     }
 
-    /// <summary>A method (any access level) of a target object, with fixed arguments; skipped once the target is destroyed.</summary>
+    /// <summary>
+    /// A method (any access level) of a target object, with fixed arguments, or (args null) with the
+    /// event's own ("dynamic"); skipped once the target is destroyed.
+    /// </summary>
     internal sealed class PersistentCall
     {
         internal Object target;
         internal MethodInfo method;
         internal object[] args;
 
-        internal void Invoke()
+        internal void Invoke(object[] dynamic)
         {
             if (!target) return;
-            try { method.Invoke(target, args); }
+            try { method.Invoke(target, args ?? dynamic); }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw(); }
         }
     }
@@ -64,7 +67,7 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0)
         {
             UnityAction<T0>[] now = calls.ToArray();
-            InvokePersistent();
+            InvokePersistent(arg0);
             foreach (UnityAction<T0> a in now) a(arg0);
         }
     }

@@ -12,12 +12,35 @@ public static class GameRunner
         return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nardi-tests-" + Guid.NewGuid().ToString("N"))).FullName;
     }
 
+    // A loopback port that nothing listens on now.
+    public static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    // The stand-in server on a free port, which the game is then pointed at.
+    public static StandIn.Server.GameServer Server;
+    public static IDisposable StartServer()
+    {
+        Server = new StandIn.Server.GameServer { Log = s => { } };
+        MainSettings.HTTP_PORT = FreePort();
+        return Server.Start(MainSettings.HTTP_PORT);
+    }
+
     // A fresh start of the program on the data folder (a restart when it was used before). Of the
-    // game's static state, the connection's is what a new process starts without.
-    public static void Start(string data)
+    // game's static state, the connection's and the profile held in memory are what a new process
+    // starts without. With no server started, the game's server is a port where nothing answers.
+    public static void Start(string data, bool server = false)
     {
         Engine.Reset();
         MainSettings.MPState = State.Idle;
+        StaticHelpers.User = new UserData();
+        if (!server)
+            MainSettings.HTTP_PORT = FreePort();
         Application.persistentDataPath = data;
         var game = typeof(GameMainLogic).Assembly;
         using (var scene = new StreamReader(game.GetManifestResourceStream("Scene.txt")))
@@ -29,6 +52,20 @@ public static class GameRunner
     {
         for (float t = 0; t < seconds; t += 1f / 30f)
             Engine.Frame(1f / 30f);
+    }
+
+    // Runs frames in real time until the screen shows the text (false when it does not in time).
+    public static bool WaitFor(string text, float seconds = 10f)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!Screen().Contains(text))
+        {
+            if (clock.Elapsed.TotalSeconds > seconds)
+                return false;
+            System.Threading.Thread.Sleep(10);
+            Engine.Frame(1f / 30f);
+        }
+        return true;
     }
 
     public static void Click(string name)
