@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Joins a scene component to the logics: the logics' global events come to HandleOnGlobalEvent,
-/// the results of the IGameComponent on the same object to HandleOnResult, and Do calls a method
-/// of that component.
+/// the results of the IGameComponent on the same object to HandleOnResult (of the object's first
+/// assigner), and Do calls a method of that component.
 /// </summary>
 public class AssignerBase : MonoBehaviour
 {
@@ -23,8 +23,9 @@ public class AssignerBase : MonoBehaviour
             return;
         Controller = controller;
         controller.OnGlobalEvent += HandleOnGlobalEvent;
+        // The component's results go to the first assigner on its object only.
         component = GetComponent<IGameComponent>();
-        if (component != null)
+        if (component != null && GetComponent<AssignerBase>() == this)
             component.OnResult += HandleOnResult;
     }
 

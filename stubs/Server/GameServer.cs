@@ -1,11 +1,11 @@
 // The stand-in of the game's server (not the real one). One instance holds the data; Start runs the
-// HTTP API on 127.0.0.1 (a realtime part can be started beside it the same way).
+// HTTP API on 127.0.0.1; StartRealtime (RealtimeServer.cs) the realtime part beside it.
 using System;
 using System.Collections.Generic;
 
 namespace StandIn.Server
 {
-    public class GameServer
+    public partial class GameServer
     {
         public const int StartBalance = 5000;
         public static readonly int[] BonusRewards = { 25, 50, 75, 100, 150, 200, 250 };

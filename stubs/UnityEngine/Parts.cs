@@ -1,6 +1,7 @@
 // Stand-in for part of Unity's UnityEngine (not the engine): blank art (Sprite, Texture2D), silent
 // audio, renderers, colliders, camera, canvas, WWW, the Android bridge (there is no Android here:
-// it answers default) and Social.localUser, which signs in from stubs/GameCenterProfile.json.
+// it answers default) and Social.localUser, which signs in from a local profile file (GC_PROFILE, else
+// stubs/GameCenterProfile.json; ProfileFile below) or fails.
 using System;
 using System.IO;
 using System.Text;
@@ -206,7 +207,7 @@ namespace UnityEngine
         static readonly LocalUser user = new LocalUser();
         public static ILocalUser localUser { get { return user; } }
 
-        /// <summary>Signs in from stubs/GameCenterProfile.json ({"id":..,"userName":..}) if found above the working or program folder.</summary>
+        /// <summary>Signs in from the Game Center profile file ({"id":..,"userName":..}), or fails.</summary>
         class LocalUser : ILocalUser
         {
             public string id { get; private set; }
@@ -216,32 +217,40 @@ namespace UnityEngine
 
             public void Authenticate(Action<bool> callback)
             {
-                string path = FindProfile(Directory.GetCurrentDirectory()) ?? FindProfile(AppContext.BaseDirectory);
-                if (path != null)
-                {
-                    try
-                    {
-                        using (var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(path)))
-                        {
-                            id = doc.RootElement.GetProperty("id").ToString();
-                            userName = doc.RootElement.GetProperty("userName").GetString();
-                            authenticated = true;
-                        }
-                    }
-                    catch (Exception e) { Debug.LogException(e); }
-                }
+                System.Text.Json.Nodes.JsonObject me = ProfileFile.Read("GC_PROFILE", "GameCenterProfile.json");
+                authenticated = me != null && me["id"] != null;
+                id = authenticated ? me["id"].ToString() : null;
+                userName = authenticated ? (string)me["userName"] : null;
                 if (callback != null) callback(authenticated);
             }
+        }
+    }
 
-            static string FindProfile(string dir)
+    /// <summary>
+    /// The local profile file of a sign-in stand-in (Game Center, VK, Facebook): the file that the
+    /// environment variable names, else stubs/NAME in the working folder or one above it (or above the
+    /// program's folder). Null when there is none or it is not a JSON object.
+    /// </summary>
+    internal static class ProfileFile
+    {
+        public static System.Text.Json.Nodes.JsonObject Read(string variable, string name)
+        {
+            string path = Environment.GetEnvironmentVariable(variable);
+            if (string.IsNullOrEmpty(path))
+                path = Find(Directory.GetCurrentDirectory(), name) ?? Find(AppContext.BaseDirectory, name);
+            if (path == null || !File.Exists(path)) return null;
+            try { return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(path)) as System.Text.Json.Nodes.JsonObject; }
+            catch (Exception e) { Debug.LogException(e); return null; }
+        }
+
+        static string Find(string dir, string name)
+        {
+            for (var d = new DirectoryInfo(dir); d != null; d = d.Parent)
             {
-                for (var d = new DirectoryInfo(dir); d != null; d = d.Parent)
-                {
-                    string p = Path.Combine(d.FullName, "stubs", "GameCenterProfile.json");
-                    if (File.Exists(p)) return p;
-                }
-                return null;
+                string p = Path.Combine(d.FullName, "stubs", name);
+                if (File.Exists(p)) return p;
             }
+            return null;
         }
     }
 }

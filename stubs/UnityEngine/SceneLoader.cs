@@ -7,7 +7,8 @@
 //   link PATH.Field = TARGET, ...    a public field set to objects: GameObject, Transform, a component
 //                                    type (the target's first such), or a List<X>/X[] of one per target
 //   set PATH.Field = VALUE           a public field or settable property: bool, int, float, enum name,
-//                                    or string (the rest of the line, trimmed); null for an unset reference
+//                                    or string (the rest of the line, trimmed); null for an unset
+//                                    reference; a number N for a Sprite[]: N blank sprites
 //   buttons PATH: A, B               each NAME: the first descendant of PATH so named holding a Button,
 //                                    else a new child with one; added to a `buttons` field (List<Button>
 //                                    or Button[]) at PATH, and its onClick calls OnBtnClick("NAME") of
@@ -290,6 +291,8 @@ namespace UnityEngine
             static object Value(Type t, string s)
             {
                 if (s == "null" && !t.IsValueType) return null;
+                // A number of art pieces: that many blank ones, named by their index.
+                if (t == typeof(Sprite[])) return Enumerable.Range(0, int.Parse(s)).Select(i => (Sprite)Asset(new Sprite(), i.ToString())).ToArray();
                 if (t == typeof(string)) return s;
                 if (t == typeof(bool)) return bool.Parse(s);
                 if (t == typeof(int)) return int.Parse(s, CultureInfo.InvariantCulture);

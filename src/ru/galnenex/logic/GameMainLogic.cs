@@ -51,9 +51,10 @@ namespace ru.galnenex.logic
                     ((UIComponent)c).Join(Controller);
                 else if (c is AssignerBase)
                     ((AssignerBase)c).Join(Controller);
-                if (c is IGameComponent && c.GetComponent<AssignerBase>() == null && !components.Contains(c))
+                if (c is IGameComponent && !components.Contains(c))
                 {
-                    ((IGameComponent)c).OnResult += HandleOnResult;
+                    if (c.GetComponent<AssignerBase>() == null)
+                        ((IGameComponent)c).OnResult += HandleOnResult;
                     components.Add(c);
                 }
             }
@@ -102,7 +103,8 @@ namespace ru.galnenex.logic
         }
 
         /// <summary>
-        /// A result of a component that has no assigner of its own goes to the active logic.
+        /// A result of a component that has no assigner of its own goes to the active logic; one
+        /// with an assigner goes through it.
         /// </summary>
         private void HandleOnResult(object sender, LogicEventArgs args)
         {

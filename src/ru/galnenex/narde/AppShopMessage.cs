@@ -1,9 +1,25 @@
 namespace ru.galnenex.narde
 {
     /// <summary>
-    /// Shows a shop message until the player closes it ("appshopmessage").
+    /// Shows a shop message (args[0]) until the player closes it ("appshopmessage"), then the shop
+    /// waits again.
     /// </summary>
     public class AppShopMessage : MenuLogicBase
     {
+        public override void OnEnter(params object[] args)
+        {
+            ParentAdvanced.DoGlobalEvent(this, "on_shop_message_show", (string)args[0]);
+        }
+
+        public override void End(params object[] args)
+        {
+            if ((string)args[0] == "end_click_ok")
+                ParentAdvanced.SetActiveLogic("appshopready");
+        }
+
+        public override void OnExit(params object[] args)
+        {
+            ParentAdvanced.DoGlobalEvent(this, "on_shop_message_hide");
+        }
     }
 }

@@ -1,0 +1,35 @@
+using ru.galnenex.logic;
+using UnityEngine.UI;
+
+/// <summary>
+/// The shop's message box (on_shop_message_show): the text and an OK button that closes it and
+/// sends end_click_ok.
+/// </summary>
+public class ShopMessageView : UIComponent
+{
+    public Text MessageText;
+
+    public override void OnBtnClick(string name)
+    {
+        Hide();
+        SendActiveLogic("end_click_ok");
+    }
+
+    protected override void HandleOnGlobalEvent(object sender, LogicEventArgs args)
+    {
+        switch (args.EventName)
+        {
+            case "on_shop_message_show":
+                MessageText.text = (string)args.Args[0];
+                Show();
+                break;
+            case "on_shop_message_hide":
+            case "on_close_menus":
+                Hide();
+                break;
+            default:
+                base.HandleOnGlobalEvent(sender, args);
+                break;
+        }
+    }
+}
