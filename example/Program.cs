@@ -2,7 +2,10 @@
 // from the game's scene list, runs its frames in real time, and stands in for the screen and the
 // touches: typed lines click the buttons, and the screen is printed as text.
 //
-//   dotnet run --project example [-- --data FOLDER] [--device ID]
+//   dotnet run --project example [-- --data FOLDER] [--device ID] [--http-port N] [--pvp-port N]
+//
+// --http-port and --pvp-port point the game at a stand-in server on other ports than its own
+// (MainSettings.HTTP_PORT 9010 and PVP_PORT 5055).
 //
 // Commands, one a line: click NAME | type NAME TEXT | screen | wait SECONDS | quit
 using System;
@@ -24,9 +27,13 @@ static class Program
                 Application.persistentDataPath = Path.GetFullPath(args[i + 1]);
             else if (args[i] == "--device")
                 Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", args[i + 1]);
+            else if (args[i] == "--http-port" && int.TryParse(args[i + 1], out MainSettings.HTTP_PORT))
+                continue;
+            else if (args[i] == "--pvp-port" && int.TryParse(args[i + 1], out MainSettings.PVP_PORT))
+                MainSettings.MasterServer = MainSettings.HOST + ":" + MainSettings.PVP_PORT;
             else
             {
-                Console.Error.WriteLine("usage: Example [--data FOLDER] [--device ID]");
+                Console.Error.WriteLine("usage: Example [--data FOLDER] [--device ID] [--http-port N] [--pvp-port N]");
                 return 2;
             }
         }

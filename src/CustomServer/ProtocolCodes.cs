@@ -28,9 +28,9 @@ namespace CustomServer
     }
 
     /// <summary>
-    /// Command numbers of the answers that the client makes up itself (PhotonDataStructure.Cmd).
-    /// An answer to a query has that query's number; the answers to no query lie at 250 and up,
-    /// apart from the command numbers the server uses.
+    /// Command numbers of the answers (PhotonDataStructure.Cmd), the client's own and the server's.
+    /// An answer to a query has that query's number; the answers to no query lie at 250 and up:
+    /// the client's own below 260, what the room tells of itself from 260.
     /// </summary>
     public enum TypeAnswer : short
     {
@@ -44,9 +44,23 @@ namespace CustomServer
         GET_CAPITAL = 19,
         STEP = 20,
         SKILL = 21,
+        ROOM_RECONNECT = 4,
+        TURN_DELIVERED = 13,
+        DOUBLE_REQUEST = 14,
+        DOUBLE_RESPONSE = 15,
+        GAME_STAT = 55,
+        CHAT_MSG = 111,
+        COUNT_PLAYERS = 130,
         OPPONENT_DISCONNECT = 250,
         CONNECT_DISCONNECT = 251,
-        BACK_TO_CREATE = 252
+        BACK_TO_CREATE = 252,
+        OPPONENT_NAMES = 260,
+        PLAYERS_STAT = 261,
+        PLAYERS_READY = 262,
+        GAME_INIT = 263,
+        END_TURN = 264,
+        GAME_OVER = 265,
+        REMATCH_INVITE = 266
     }
 
     /// <summary>

@@ -1,19 +1,14 @@
 // Stand-in store receipts (not a real store's format): the stand-in billing issues one for a paid
 // purchase, and the stand-in of the game's server checks it. A receipt is
 // "standin|<productId>|<transactionId>|<HMAC-SHA256 hex of the part before the last '|'>" under a
-// fixed key. Compiled into stubs/Stubs.csproj (public) and stubs/Server (internal).
+// fixed key. Part of stubs/Stubs.csproj, which the server references.
 using System;
 using System.Security.Cryptography;
 using System.Text;
 
 namespace StandIn.Billing
 {
-#if STANDIN_SERVER
-    internal
-#else
-    public
-#endif
-    static class StoreReceipt
+    public static class StoreReceipt
     {
         private const string Prefix = "standin";
         private static readonly byte[] Key = Encoding.UTF8.GetBytes("nardi stand-in store key");

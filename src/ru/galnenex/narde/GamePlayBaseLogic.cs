@@ -513,6 +513,7 @@ namespace ru.galnenex.narde
                     int moveCount = posPairs.Length / 4;
                     
                     nardi.SetDices(d1, d2);
+                    Dice.D1 = d1; Dice.D2 = d2;
 
                     moveCtr = 0; nardi.PlMoves.Clear();
                     for (int i = 0; i < moveCount; i++)

@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using StandIn.Server;
+using UnityEngine.UI;
+using Xunit;
+
+// Sign-in with VK and Facebook from the profile screen by clicks, against the stand-in server. The
+// sign-in stand-ins answer from the profile files that each test writes to its own folder (none: the
+// sign-in fails).
+public class SignInTests : IDisposable
+{
+    static string Me { get { return AfApi.UUID; } }
+    readonly string folder = GameRunner.NewDataFolder();
+    readonly IDisposable server = GameRunner.StartServer();
+    HttpListener pictures;
+
+    public SignInTests()
+    {
+        Environment.SetEnvironmentVariable("VK_PROFILE", Path.Combine(folder, "vk.json"));
+        Environment.SetEnvironmentVariable("FB_PROFILE", Path.Combine(folder, "fb.json"));
+    }
+
+    public void Dispose()
+    {
+        Environment.SetEnvironmentVariable("VK_PROFILE", null);
+        Environment.SetEnvironmentVariable("FB_PROFILE", null);
+        server.Dispose();
+        if (pictures != null) pictures.Close();
+    }
+
+    void Write(string file, object profile)
+    {
+        File.WriteAllText(Path.Combine(folder, file), System.Text.Json.JsonSerializer.Serialize(profile));
+    }
+
+    // A 3x5 PNG's header, served over HTTP on a loopback port; returns its address.
+    string Picture()
+    {
+        byte[] png = new byte[32];
+        new byte[] { 0x89, 0x50, 0x4E, 0x47, 13, 10, 26, 10, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 3, 0, 0, 0, 5 }.CopyTo(png, 0);
+        string prefix = "http://127.0.0.1:" + GameRunner.FreePort() + "/";
+        pictures = new HttpListener();
+        pictures.Prefixes.Add(prefix);
+        pictures.Start();
+        Task.Run(() =>
+        {
+            try { while (true) { HttpListenerContext c = pictures.GetContext(); c.Response.OutputStream.Write(png, 0, png.Length); c.Response.Close(); } }
+            catch (Exception) { } // closed
+        });
+        return prefix + "me.png";
+    }
+
+    // The game started as a guest against the server, on the profile screen.
+    static void StartAtProfile()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder(), true);
+        Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
+        GameRunner.Click("ProfileBtn");
+    }
+
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 200 && !done(); i++)
+            GameRunner.WaitFor("never", 0.05f);
+    }
+
+    [Fact]
+    public void Signing_in_with_VK_shows_the_name_and_avatar_and_binds_the_account()
+    {
+        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov", photo_200 = Picture() });
+        StartAtProfile();
+        GameRunner.Click("VKLoginBtn");
+        Assert.True(GameRunner.WaitFor("\"Ivan Petrov\""), GameRunner.Screen());
+        Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
+        Assert.Equal("1001", GameRunner.Server.Players[Me].AccId);
+        Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
+        Image avatar = UnityEngine.Object.FindObjectOfType<PersonalInfoController>().Avatar;
+        Until(() => avatar.sprite != null && avatar.sprite.texture != null);
+        Assert.Equal(5, avatar.sprite.texture.height);
+    }
+
+    [Fact]
+    public void Signing_in_with_Facebook_shows_the_name_and_binds_the_account()
+    {
+        Write("fb.json", new { id = "5550001", first_name = "John", last_name = "Smith", picture = new { data = new { url = Picture() } } });
+        StartAtProfile();
+        GameRunner.Click("FBLoginBtn");
+        Assert.True(GameRunner.WaitFor("\"John Smith\""), GameRunner.Screen());
+        Assert.True(GameRunner.WaitFor("[Button FBLogoutBtn]"), GameRunner.Screen());
+        Assert.Equal("5550001", GameRunner.Server.Players[Me].AccId);
+        Assert.Equal((int)AuthType.FB, GameRunner.Server.Players[Me].AccType);
+    }
+
+    [Fact]
+    public void A_failed_sign_in_brings_the_buttons_back_and_the_game_goes_on_as_a_guest()
+    {
+        StartAtProfile();
+        // The failure comes on the next frame, well within the second that a click runs.
+        GameRunner.Click("VKLoginBtn");
+        Assert.Contains("[Button VKLoginBtn]", GameRunner.Screen());
+        GameRunner.Click("FBLoginBtn");
+        Assert.Contains("[Button FBLoginBtn]", GameRunner.Screen());
+        Assert.Contains("\"Player1\"", GameRunner.Screen());
+        Assert.Equal("", GameRunner.Server.Players[Me].AccId);
+        GameRunner.Click("MainLobbyBtn");
+        GameRunner.Click("SingleGameBtn");
+        Assert.True(GameRunner.WaitFor("[Button Point0"), GameRunner.Screen());
+    }
+
+    [Fact]
+    public void Logout_unbinds_the_account_and_returns_to_a_guest_profile()
+    {
+        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
+        StartAtProfile();
+        GameRunner.Click("VKLoginBtn");
+        Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
+        GameRunner.Click("VKLogoutBtn");
+        Assert.True(GameRunner.WaitFor("[Button VKLoginBtn]"), GameRunner.Screen());
+        Assert.Contains("[Button FBLoginBtn]", GameRunner.Screen());
+        Assert.DoesNotContain("VKLogoutBtn", GameRunner.Screen());
+        Assert.Equal("", GameRunner.Server.Players[Me].AccId);
+        Assert.Equal(0, GameRunner.Server.Players[Me].AccType);
+        Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
+        Assert.DoesNotContain("Ivan Petrov", GameRunner.Screen());
+    }
+
+    [Fact]
+    public void The_VK_friends_are_imported_and_the_others_listed_for_invitation()
+    {
+        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov", friends = new object[] {
+            new { id = 2002, first_name = "Olga", last_name = "Smirnova", app = true },
+            new { id = 2003, first_name = "Boris", last_name = "Orlov" },
+            new { id = 2004, first_name = "Gone", last_name = "Away", deactivated = "deleted" } } });
+        StartAtProfile();
+        lock (GameRunner.Server.Sync)
+        {
+            Player olga = GameRunner.Server.GetOrAddPlayer("olga-device");
+            olga.AccType = (int)AuthType.VK;
+            olga.AccId = "2002";
+        }
+        GameRunner.Click("VKLoginBtn");
+        Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
+        GameRunner.Click("FriendsBtn");
+        Until(() => GameRunner.Server.Players[Me].Friends.Contains("olga-device"));
+        Assert.Contains("olga-device", GameRunner.Server.Players[Me].Friends);
+        GameRunner.Click("SelectInviteBtn");
+        Assert.True(GameRunner.WaitFor("\"Boris Orlov\""), GameRunner.Screen());
+        Assert.DoesNotContain("Gone Away", GameRunner.Screen());
+        Assert.DoesNotContain("Olga Smirnova", GameRunner.Screen());
+    }
+}
