@@ -71,7 +71,7 @@ public class NetworkAssigner : AssignerBase, IAssigner
         switch (args.EventName)
         {
             case "on_main_connect":
-                Connect((string)a[1]);
+                Connect((string)a[0], (string)a[1]);
                 break;
             case "on_game_select":
             case "on_room_connect":
@@ -121,7 +121,7 @@ public class NetworkAssigner : AssignerBase, IAssigner
     /// comes in the next frame, after the asking logic has done its part; while a room is being
     /// left, the lobby's answer is awaited.
     /// </summary>
-    private void Connect(string name)
+    private void Connect(string host, string name)
     {
         if (name == MainSettings.MASTER && PhotonNetwork.connected)
         {
@@ -129,7 +129,7 @@ public class NetworkAssigner : AssignerBase, IAssigner
                 StartCoroutine(Connected());
             return;
         }
-        client.Connect(MainSettings.MasterServer, name);
+        client.Connect(host, name);
     }
 
     private IEnumerator Connected()
@@ -162,6 +162,8 @@ public class NetworkAssigner : AssignerBase, IAssigner
     /// </summary>
     private void StatusChanged(object[] args)
     {
+        if (!this)
+            return;
         bool connected = (string)args[0] == "Connected";
         StaticHelpers.NetworkIsConnected = connected;
         Send(connected ? "end_main_connect" : "end_internet_status_changed", connected, PhotonNetwork.Server.ToString());
@@ -169,15 +171,20 @@ public class NetworkAssigner : AssignerBase, IAssigner
 
     private void BalanceChanged(object[] args)
     {
+        if (!this)
+            return;
         ((NardiController)Controller).Balance = (int)args[0];
     }
 
     /// <summary>
-    /// The delivery of a turn carries the index to resend from (the answer's id) instead of strings.
+    /// A Client of a scene that is gone (static handlers stay) is not heard. The delivery of a
+    /// turn carries the index to resend from (the answer's id) instead of strings.
     /// </summary>
     private void DataReceived(PhotonDataStructure data)
     {
         string end;
+        if (!this)
+            return;
         if (!ends.TryGetValue(data.Cmd, out end))
         {
             Debug.Log("Not for the logics: " + data);

@@ -22,13 +22,15 @@ public static class GameRunner
         return port;
     }
 
-    // The stand-in server on a free port, which the game is then pointed at.
+    // The stand-in server (HTTP and realtime) on free ports, which the game is then pointed at.
     public static StandIn.Server.GameServer Server;
     public static IDisposable StartServer()
     {
         Server = new StandIn.Server.GameServer { Log = s => { } };
         MainSettings.HTTP_PORT = FreePort();
-        return Server.Start(MainSettings.HTTP_PORT);
+        IDisposable running = Server.Start(MainSettings.HTTP_PORT, 0);
+        MainSettings.PVP_PORT = Server.PvpPort;
+        return running;
     }
 
     // A fresh start of the program on the data folder (a restart when it was used before). Of the
@@ -40,7 +42,10 @@ public static class GameRunner
         MainSettings.MPState = State.Idle;
         StaticHelpers.User = new UserData();
         if (!server)
+        {
             MainSettings.HTTP_PORT = FreePort();
+            MainSettings.PVP_PORT = FreePort();
+        }
         Application.persistentDataPath = data;
         var game = typeof(GameMainLogic).Assembly;
         using (var scene = new StreamReader(game.GetManifestResourceStream("Scene.txt")))
