@@ -81,6 +81,22 @@ public class ShopTests
     }
 
     [Fact]
+    public void Too_few_coins_for_a_table_open_the_fast_buy()
+    {
+        using (GameRunner.StartServer())
+        {
+            lock (GameRunner.Server.Sync)
+                GameRunner.Server.GetOrAddPlayer(AfApi.UUID).Balance = 10;
+            GameRunner.Start(GameRunner.NewDataFolder(), true);
+            Assert.True(GameRunner.WaitFor("[Button Moscow]"), GameRunner.Screen());
+            GameRunner.Click("Moscow");
+            Assert.True(GameRunner.WaitFor("\"10000 COINS\""), GameRunner.Screen());
+            Assert.Contains("\"Buy 2$\"", GameRunner.Screen());
+            Assert.Equal(10, UnityEngine.PlayerPrefs.GetInt("game_balance"));
+        }
+    }
+
+    [Fact]
     public void Restore_returns_to_the_shop()
     {
         using (OpenShop())
