@@ -90,7 +90,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		}
 	}
 
-	public void LogoutFB(params object[] args) {
+	public void LogoutFB() {
 		if(FB.IsLoggedIn) {
 			FB.LogOut();
 		}
@@ -194,7 +194,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		fbapi.Share();
 	}
 
-	public void GetFBAppFriendsList(params object[] args) {
+	public void GetFBAppFriendsList() {
 		fbapi.AppInvite();
 	}
 
@@ -227,7 +227,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		}
 	}
 
-	public void VKShare(params object[] args) {
+	public void VKShare() {
 		Debug.LogError("VKShare");
 		vks = vkState.wallPost;
 		string vkMsg = "Зарики кидаем - выигрыш получаем!";
@@ -254,7 +254,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		wallPost
 	}
 
-	public void LogoutVK(params object[] args) {
+	public void LogoutVK() {
 		if(vkapi.IsUserLoggedIn) {
 			vkapi.Logout();
 		}
@@ -439,7 +439,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		OnResult.Invoke(this, new LogicEventArgs("EventVKShare", true));
 	}
 
-	public void ImportVKFriends(params object[] args) {
+	public void ImportVKFriends() {
 		VKRequest request = new VKRequest {
 			url = "friends.getAppUsers?user_id=" + VkApi.CurrentToken.user_id + "&fields=photo_200",
 			CallBackFunction = this.HandleVkImportFriends
@@ -458,7 +458,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		vkapi.Call(request);
 	}
 
-	public void GetVKAppFriendsList(params object[] args) {
+	public void GetVKAppFriendsList() {
 		VKRequest request = new VKRequest {
 			url = "apps.getFriendsList?user_id=" + VkApi.CurrentToken.user_id + "&extended=1&count=5000&fields=photo_50",
 			CallBackFunction = this.HandleVkAppGetFriendsList

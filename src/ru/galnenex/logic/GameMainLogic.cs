@@ -126,7 +126,10 @@ namespace ru.galnenex.logic
                 foreach (MonoBehaviour c in components.Where(c => c && c.GetType().Name == typeAndMethod[0]).ToArray())
                 {
                     MethodInfo m = c.GetType().GetMethod(typeAndMethod[1], new[] { typeof(object[]) });
-                    m.Invoke(c, new object[] { arguments });
+                    if (m != null)
+                        m.Invoke(c, new object[] { arguments });
+                    else
+                        c.GetType().GetMethod(typeAndMethod[1], Type.EmptyTypes).Invoke(c, null);
                 }
             }
         }
