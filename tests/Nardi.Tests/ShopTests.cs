@@ -88,7 +88,8 @@ public class ShopTests
             lock (GameRunner.Server.Sync)
                 GameRunner.Server.GetOrAddPlayer(AfApi.UUID).Balance = 10;
             GameRunner.Start(GameRunner.NewDataFolder(), true);
-            Assert.True(GameRunner.WaitFor("[Button Moscow]"), GameRunner.Screen());
+            // The table's stake comes with the lobby's counts.
+            Assert.True(GameRunner.WaitFor("\"Bet 50\""), GameRunner.Screen());
             GameRunner.Click("Moscow");
             Assert.True(GameRunner.WaitFor("\"10000 COINS\""), GameRunner.Screen());
             Assert.Contains("\"Buy 2$\"", GameRunner.Screen());
