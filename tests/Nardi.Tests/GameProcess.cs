@@ -98,6 +98,9 @@ public sealed class GameProcess : IDisposable
 
     public bool ToMove { get { return Screen.Contains("[Button RollBtn]"); } }
 
+    // Its turn: to roll, or rolled with a chip to pick.
+    public bool HasTurn { get { return ToMove || BoardPlayer.Marked(Screen, "pick").Count > 0; } }
+
     // The dice shown last ("Dice: 3 5").
     public string Dice { get { return Regex.Matches(Screen, "\"Dice: \\d \\d\"").Select(m => m.Value).LastOrDefault(); } }
 

@@ -30,15 +30,18 @@ public class OnlineTests
             game.Ready();
             for (int turn = 0; turn < 2; turn++)
             {
-                GameProcess mover = game.Mover, other = game.Other(mover);
-                Assert.False(other.ToMove);
-                mover.Click("RollBtn");
+                // The player whose turn it is rolls with RollBtn, or has rolled (a chip to pick).
+                GameProcess mover = game.A.HasTurn ? game.A : game.B, other = game.Other(mover);
+                Assert.True(mover.HasTurn);
+                Assert.False(other.HasTurn);
+                if (mover.ToMove)
+                    mover.Click("RollBtn");
                 string d = Sorted(mover.Dice);
                 other.Expect("\"Dice: (" + d[0] + " " + d[1] + "|" + d[1] + " " + d[0] + ")\"");
                 mover.PlayTurn();
-                other.Expect("\\[Button RollBtn\\]");
+                other.Expect("\\[Button RollBtn\\]| pick\"");
                 Assert.DoesNotContain("\"12: B15", other.Screen);
-                Assert.False(mover.ToMove);
+                Assert.False(mover.HasTurn);
             }
         }
     }
