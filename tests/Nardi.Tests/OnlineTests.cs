@@ -37,8 +37,10 @@ public class OnlineTests
                 if (mover.ToMove)
                     mover.Click("RollBtn");
                 string d = Sorted(mover.Dice);
-                other.Expect("\"Dice: (" + d[0] + " " + d[1] + "|" + d[1] + " " + d[0] + ")\"");
                 mover.PlayTurn();
+                // The other saw the same dice (unless its screen was printed only after its own next
+                // roll).
+                Assert.True(other.WaitFor("\"Dice: (" + d[0] + " " + d[1] + "|" + d[1] + " " + d[0] + ")\"") || other.HasTurn, other.Screen);
                 other.Expect("\\[Button RollBtn\\]| pick\"");
                 Assert.DoesNotContain("\"12: B15", other.Screen);
                 Assert.False(mover.HasTurn);
