@@ -53,9 +53,15 @@ public class MessagesView : UIComponent
         SendActiveLogic("end_mail_banner_clicked", (MailModel) args[0]);
     }
 
+    /// <summary>
+    /// A message of the game (not a friend request, which is answered) is read once it is shown.
+    /// </summary>
     private void PreviewController_OnMailSelected(object[] args)
     {
-        SendActiveLogic("end_mail_selected", (MailModel) args[0]);
+        var mail = (MailModel) args[0];
+        SendActiveLogic("end_mail_selected", mail);
+        if (mail.msg_id != MsgId.Friend)
+            SendActiveLogic("end_system_msg_read", new object[] { true, new[] { mail.id } });
     }
 
     public void HideMenuComplete()

@@ -51,8 +51,16 @@ public class NetworkAssigner : AssignerBase, IAssigner
         { (short)TypeAnswer.GAME_INIT, "end_game_initialization" },
         { (short)TypeAnswer.END_TURN, "end_end_turn" },
         { (short)TypeAnswer.GAME_OVER, "end_game_over" },
-        { (short)TypeAnswer.REMATCH_INVITE, "end_rematch_invite" }
+        { (short)TypeAnswer.REMATCH_INVITE, "end_rematch_invite" },
+        { 132, "end_new_mail_response" },
+        { 136, "end_friend_action" },
+        { 140, "end_friends_response" }
     };
+
+    /// <summary>
+    /// The answers whose payload is one JSON text.
+    /// </summary>
+    static readonly short[] json = { 132, 140 };
 
     private Client client;
 
@@ -178,7 +186,8 @@ public class NetworkAssigner : AssignerBase, IAssigner
 
     /// <summary>
     /// A Client of a scene that is gone (static handlers stay) is not heard. The delivery of a
-    /// turn carries the index to resend from (the answer's id) instead of strings.
+    /// turn carries the index to resend from (the answer's id) instead of strings, a JSON answer
+    /// its text.
     /// </summary>
     private void DataReceived(PhotonDataStructure data)
     {
@@ -190,7 +199,8 @@ public class NetworkAssigner : AssignerBase, IAssigner
             Debug.Log("Not for the logics: " + data);
             return;
         }
-        Send(end, data.Result == "1", data.Cmd == (short)TypeAnswer.TURN_DELIVERED ? (object)data.CmdId : data.Payload);
+        Send(end, data.Result == "1", data.Cmd == (short)TypeAnswer.TURN_DELIVERED ? (object)data.CmdId
+            : Array.IndexOf(json, data.Cmd) >= 0 ? data.Payload[0] : data.Payload);
     }
 
     /// <summary>

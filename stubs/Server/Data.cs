@@ -2,6 +2,7 @@
 // read or change with lock (GameServer.Sync); the HTTP part handles requests on pool threads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace StandIn.Server
 {
@@ -14,7 +15,8 @@ namespace StandIn.Server
         public string Avatar = "";
         public int Balance = GameServer.StartBalance;
         public int Exp;
-        public int NewMail;
+        /// <summary>The mails not yet read.</summary>
+        public int NewMail { get { return Mails.Count(m => !m.Read); } }
         public bool AdEnable = true;
 
         /// <summary>The bound social account (AuthType as int, 0 = none) and its id; "" = none.</summary>
@@ -27,6 +29,10 @@ namespace StandIn.Server
 
         /// <summary>Uids of friends (kept both ways).</summary>
         public HashSet<string> Friends = new HashSet<string>();
+        /// <summary>Uids of the players this one blocked.</summary>
+        public HashSet<string> Ignore = new HashSet<string>();
+        /// <summary>The mailbox, oldest first.</summary>
+        public List<Mail> Mails = new List<Mail>();
 
         /// <summary>Online games, oldest first (get_history replies newest first).</summary>
         public List<HistoryEntry> History = new List<HistoryEntry>();
@@ -59,5 +65,19 @@ namespace StandIn.Server
         public string Title;
         public string Text;
         public DateTime Time;
+    }
+
+    /// <summary>A mail as MailModel: a message of the game (MsgId 0) or a friend request (MsgId 1) from
+    /// the player FromUid.</summary>
+    public class Mail
+    {
+        public int Id;
+        public int MsgId;
+        public string FromUid = "";
+        public string Username = "";
+        public string Avatar = "";
+        public string Title = "";
+        public string Text = "";
+        public bool Read;
     }
 }

@@ -2,6 +2,7 @@
 // HTTP API on 127.0.0.1; StartRealtime (RealtimeServer.cs) the realtime part beside it.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace StandIn.Server
 {
@@ -23,7 +24,7 @@ namespace StandIn.Server
         /// <summary>Where the one line per request goes.</summary>
         public Action<string> Log = Console.WriteLine;
 
-        private int lastNumber;
+        private int lastNumber, lastMail;
 
         /// <summary>Serves the HTTP API on http://127.0.0.1:httpPort/lb/nardi/ until disposed.</summary>
         public IDisposable Start(int httpPort)
@@ -42,9 +43,26 @@ namespace StandIn.Server
                     lastNumber++;
                     p = new Player { Uid = uid, Number = lastNumber, Name = "Player" + lastNumber };
                     Players.Add(uid, p);
+                    AddMail(p, new Mail { Username = "Nardi", Title = "WELCOME", Text = "Welcome to long Nardi! Good luck at the tables." });
                 }
                 return p;
             }
+        }
+
+        /// <summary>Puts a new mail into the player's mailbox.</summary>
+        public void AddMail(Player to, Mail mail)
+        {
+            lock (Sync)
+            {
+                mail.Id = ++lastMail;
+                to.Mails.Add(mail);
+            }
+        }
+
+        /// <summary>The player of this number (FriendModel.id), or null.</summary>
+        public Player FindPlayer(int number)
+        {
+            lock (Sync) return Players.Values.FirstOrDefault(p => p.Number == number);
         }
 
         /// <summary>Adds an online game to uid's history (creating the player if needed).</summary>

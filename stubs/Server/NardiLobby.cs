@@ -22,6 +22,13 @@ namespace StandIn.Server
             {
                 case CountPlayers:
                     return Lobby(server, server.GetOrAddPlayer(peer.UserId));
+                case NardiFriends.MailList:
+                case NardiFriends.MailRead:
+                case NardiFriends.FriendRequestAnswer:
+                case NardiFriends.FromGame:
+                case NardiFriends.Change:
+                case NardiFriends.FriendList:
+                    return NardiFriends.Operation(server, peer, code, data);
             }
             server.Log("realtime: op " + code + " from " + peer + " is not served");
             return null;
