@@ -43,6 +43,7 @@ public class NetworkAssigner : AssignerBase, IAssigner
         { (short)TypeAnswer.GAME_STAT, "end_stat_set_game" },
         { (short)TypeAnswer.CHAT_MSG, "end_chat_msg" },
         { (short)TypeAnswer.COUNT_PLAYERS, "end_get_count_players" },
+        { (short)TypeAnswer.TOURNAMENT_JOIN, "end_tournament_join" },
         { (short)TypeAnswer.OPPONENT_DISCONNECT, "end_opponent_left" },
         { (short)TypeAnswer.CONNECT_DISCONNECT, "end_opponent_connect_err" },
         { (short)TypeAnswer.OPPONENT_NAMES, "end_opponent_name_set" },

@@ -51,6 +51,7 @@ namespace CustomServer
         GAME_STAT = 55,
         CHAT_MSG = 111,
         COUNT_PLAYERS = 130,
+        TOURNAMENT_JOIN = 138,
         OPPONENT_DISCONNECT = 250,
         CONNECT_DISCONNECT = 251,
         BACK_TO_CREATE = 252,

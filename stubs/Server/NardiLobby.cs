@@ -22,6 +22,8 @@ namespace StandIn.Server
             {
                 case CountPlayers:
                     return Lobby(server, server.GetOrAddPlayer(peer.UserId));
+                case NardiTournament.Join:
+                    return NardiTournament.Register(server, peer, data);
             }
             server.Log("realtime: op " + code + " from " + peer + " is not served");
             return null;
@@ -29,14 +31,14 @@ namespace StandIn.Server
 
         /// <summary>
         /// The lobby: the balance, the experience, each table as "id:stake:level:players" and the
-        /// tournaments (none).
+        /// tournament (NardiTournament.cs).
         /// </summary>
         private static Dictionary<byte, object> Lobby(GameServer server, Player me)
         {
             List<Room> rooms = server.Rooms;
             string tables = string.Join(",", Stakes.Select((stake, id) => id + ":" + stake + ":" + Levels[id] + ":"
                 + rooms.Where(r => r.Properties["C0"] is int && (int)r.Properties["C0"] == stake).Sum(r => r.Actors.Count)));
-            return Answer(CountPlayers, true, me.Balance.ToString(), "", me.Exp.ToString(), tables, "");
+            return Answer(CountPlayers, true, me.Balance.ToString(), "", me.Exp.ToString(), tables, NardiTournament.Lobby(server));
         }
 
         public static Dictionary<byte, object> Answer(short code, bool ok, params string[] payload)
