@@ -265,6 +265,7 @@ namespace ru.galnenex.narde
                 case "end_tournament_join":
                     if ((bool) passedArgs[0])
                     {
+                        ParentAdvanced.SetActiveLogic("tournament", StaticHelpers.TournamentGame, passedArgs[1]);
                     }
                     break;
                 case "end_transition_scroll":
