@@ -22,6 +22,8 @@ namespace StandIn.Server
             {
                 case CountPlayers:
                     return Lobby(server, server.GetOrAddPlayer(peer.UserId));
+                case NardiInvite.Present:
+                    return NardiInvite.Invite(server, peer, data);
             }
             server.Log("realtime: op " + code + " from " + peer + " is not served");
             return null;
