@@ -38,6 +38,9 @@ static class Program
             }
         }
 
+        // The pushes come from the stand-in server, as the game's requests do.
+        OneSignal.ServerUrl = "http://" + MainSettings.HOST_HTTP + ":" + MainSettings.HTTP_PORT + "/onesignal/";
+
         var game = typeof(ru.galnenex.logic.GameMainLogic).Assembly;
         using (var scene = new StreamReader(game.GetManifestResourceStream("Scene.txt")))
             SceneLoader.Load(scene.ReadToEnd(), game);
