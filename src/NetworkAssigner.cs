@@ -51,7 +51,9 @@ public class NetworkAssigner : AssignerBase, IAssigner
         { (short)TypeAnswer.GAME_INIT, "end_game_initialization" },
         { (short)TypeAnswer.END_TURN, "end_end_turn" },
         { (short)TypeAnswer.GAME_OVER, "end_game_over" },
-        { (short)TypeAnswer.REMATCH_INVITE, "end_rematch_invite" }
+        { (short)TypeAnswer.REMATCH_INVITE, "end_rematch_invite" },
+        { (short)OpCodeCustom.PRESENT, "end_friend_game_invite_response" },
+        { 140, "end_friends_response" }
     };
 
     private Client client;
@@ -178,7 +180,8 @@ public class NetworkAssigner : AssignerBase, IAssigner
 
     /// <summary>
     /// A Client of a scene that is gone (static handlers stay) is not heard. The delivery of a
-    /// turn carries the index to resend from (the answer's id) instead of strings.
+    /// turn carries the index to resend from (the answer's id) instead of strings, the friends'
+    /// answer its one JSON text.
     /// </summary>
     private void DataReceived(PhotonDataStructure data)
     {
@@ -190,7 +193,7 @@ public class NetworkAssigner : AssignerBase, IAssigner
             Debug.Log("Not for the logics: " + data);
             return;
         }
-        Send(end, data.Result == "1", data.Cmd == (short)TypeAnswer.TURN_DELIVERED ? (object)data.CmdId : data.Payload);
+        Send(end, data.Result == "1", data.Cmd == (short)TypeAnswer.TURN_DELIVERED ? (object)data.CmdId : data.Cmd == 140 ? (object)data.Payload[0] : data.Payload);
     }
 
     /// <summary>

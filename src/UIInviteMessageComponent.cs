@@ -56,6 +56,9 @@ public class UIInviteMessageComponent : UIComponent
     {
         InitOneSignal();
         base._Start();
+        // The popup is on screen only while an invitation waits.
+        if (!inviteActive)
+            base.Hide();
     }
         
     void InitOneSignal()

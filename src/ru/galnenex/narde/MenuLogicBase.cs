@@ -52,6 +52,19 @@ namespace ru.galnenex.narde
         }
 
         /// <summary>
+        /// An invitation accepted on the popup of a push: the friend's room is joined.
+        /// </summary>
+        public override void End(params object[] args)
+        {
+            switch ((string)args[0])
+            {
+                case "ons_game_invite_accepted_not_loaded":
+                    ParentAdvanced.SetActiveLogic("custom_game", args[1]);
+                    break;
+            }
+        }
+
+        /// <summary>
         /// Goes to the logic; a footer item (none: null) is marked. The lobby tells by currentMenu
         /// that it is entered from another screen.
         /// </summary>
