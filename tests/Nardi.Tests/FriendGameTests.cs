@@ -1,0 +1,80 @@
+using System.Linq;
+using Newtonsoft.Json;
+using StandIn.Server;
+using Xunit;
+
+// A game with a friend by invitation: A makes a private room (PLAY VS FRIEND) and invites B from its
+// friends; the push reaches B's device, and B answers on the popup.
+public class FriendGameTests
+{
+    static string Quoted(string text) { return "\"" + System.Text.RegularExpressions.Regex.Escape(text) + "\""; }
+
+    // A and B are friends on the server. Until the server answers the friends' operation 140 (another
+    // branch), the test's server answers it from the players' friends.
+    static void Befriend(OnlineGame game)
+    {
+        GameServer server = game.Server;
+        var served = server.CustomOp;
+        server.CustomOp = (peer, code, data) => code != 140 ? served(peer, code, data) : NardiLobby.Answer(140, true,
+            JsonConvert.SerializeObject(new
+            {
+                friends_online = server.GetOrAddPlayer(peer.UserId).Friends.Select(server.GetOrAddPlayer)
+                    .Select(f => new { status = 2, id = f.Number, username = f.Name, avatar = f.Avatar }),
+                friends_offline = new object[0],
+                ignore = new object[0]
+            }));
+        lock (server.Sync)
+        {
+            server.GetOrAddPlayer(game.A.Device).Friends.Add(game.B.Device);
+            server.GetOrAddPlayer(game.B.Device).Friends.Add(game.A.Device);
+        }
+        foreach (var p in new[] { game.A, game.B })
+            p.Expect("\\[Button FriendGameBtn\\]");
+        game.A.Click("FriendsBtn");
+        game.A.Expect(Quoted(game.Name(game.B)));
+        game.A.Click("MainLobbyBtn");
+    }
+
+    // A invites B from its private room; B sees the popup.
+    static void Invite(OnlineGame game)
+    {
+        Befriend(game);
+        game.A.Click("FriendGameBtn");
+        game.A.Click("InviteFriendBtn");
+        game.A.Click("invite");
+        game.A.Expect(Quoted(game.Name(game.B)));
+        game.B.Expect(Quoted(game.Name(game.A) + " challenged you to play Narde! Are you ready?"));
+    }
+
+    [Fact]
+    public void A_friend_invited_to_a_private_room_accepts_the_push_and_they_play()
+    {
+        using (var game = new OnlineGame())
+        {
+            Invite(game);
+            game.B.Click("accept");
+            game.A.Expect("\\[Button Rdy\\]");
+            game.B.Expect("\\[Button Rdy\\]");
+            game.Ready();
+            // The invitee plays at the inviter's stake (the friend game's table, 100).
+            game.B.Expect("\"Bank\"\\s+\"200\"");
+            GameProcess mover = game.A.HasTurn ? game.A : game.B, other = game.Other(mover);
+            mover.PlayTurn();
+            other.Expect("\\[Button RollBtn\\]| pick\"");
+            Assert.False(mover.HasTurn);
+        }
+    }
+
+    [Fact]
+    public void A_friend_who_cancels_the_invitation_has_the_popup_closed_and_stays_in_the_lobby()
+    {
+        using (var game = new OnlineGame())
+        {
+            Invite(game);
+            game.B.Click("cancel");
+            Assert.DoesNotContain("challenged you", game.B.Screen);
+            Assert.DoesNotContain("[Button accept]", game.B.Screen);
+            Assert.Contains("[Button FriendGameBtn]", game.B.Screen);
+        }
+    }
+}
