@@ -55,6 +55,7 @@ public class NetworkAssigner : AssignerBase, IAssigner
         { (short)TypeAnswer.REMATCH_INVITE, "end_rematch_invite" },
         { 132, "end_new_mail_response" },
         { 136, "end_friend_action" },
+        { (short)OpCodeCustom.PRESENT, "end_friend_game_invite_response" },
         { 140, "end_friends_response" }
     };
 

@@ -11,7 +11,7 @@ namespace StandIn.Server
     {
         /// <summary>The lobby's tables, in the order of the game's list (Moscow first): stake and level.</summary>
         public static readonly int[] Stakes = { 50, 100, 250, 500, 1000, 2500, 5000, 10000, 25000, 50000, 100000, 250000 };
-        public static readonly int[] Levels = { 1, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 };
+        public static readonly int[] Levels = { 1, 1, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10 };
 
         const short CountPlayers = 130;
 
@@ -31,6 +31,8 @@ namespace StandIn.Server
                     return NardiFriends.Operation(server, peer, code, data);
                 case NardiTournament.Join:
                     return NardiTournament.Register(server, peer, data);
+                case NardiInvite.Present:
+                    return NardiInvite.Invite(server, peer, data);
             }
             server.Log("realtime: op " + code + " from " + peer + " is not served");
             return null;

@@ -22,8 +22,8 @@ namespace StandIn.Server
     public class NardiTournament
     {
         public const short Join = 138;
-        /// <summary>The lobby's table (Mexico), the players, the entry fee and the seconds a game waits for its players.</summary>
-        public const int Table = 1, Size = 2, Bet = 500, Timer = 90;
+        /// <summary>The lobby's table (London; the friend game takes the stake of Mexico), the players, the entry fee and the seconds a game waits for its players.</summary>
+        public const int Table = 2, Size = 2, Bet = 500, Timer = 90;
 
         public readonly int Id;
         /// <summary>The players' uids in the order they registered.</summary>

@@ -14,7 +14,7 @@ public class FriendsMailTests
         using (var game = new OnlineGame())
         {
             game.B.Expect("\"Bet 50\"");
-            Assert.Contains("[Button London (disabled)]", game.B.Screen);
+            Assert.Contains("[Button Istanbul (disabled)]", game.B.Screen);
             game.A.Expect("\"Bet 50\"");
             game.A.Click("Moscow");
             game.B.Expect("\\[Button Moscow\\]\\s+\"Bet 50\"[^\\[]*\"PLAYERS: 1\"", 25);

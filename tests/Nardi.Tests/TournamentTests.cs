@@ -1,7 +1,7 @@
 using StandIn.Server;
 using Xunit;
 
-// Tournaments: the stand-in server's tournament of two on the lobby's Mexico table; two players as
+// Tournaments: the stand-in server's tournament of two on the lobby's London table; two players as
 // processes of the example, by clicks.
 public class TournamentTests
 {
@@ -12,9 +12,9 @@ public class TournamentTests
         {
             foreach (var p in new[] { game.A, game.B })
                 p.Expect("\"PLAYERS: \\d/" + NardiTournament.Size + "\"");
-            game.A.Click("Mexico");
+            game.A.Click("London");
             game.A.Expect("\"WAITING FOR PLAYERS\"");
-            game.B.Click("Mexico");
+            game.B.Click("London");
             string bracket = "\"" + game.Name(game.A) + " - " + game.Name(game.B) + "\"";
             foreach (var p in new[] { game.A, game.B })
             {
