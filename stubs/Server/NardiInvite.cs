@@ -6,7 +6,6 @@
 // room). A friend's id is the server's player number (Player.Number).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Newtonsoft.Json;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -28,7 +27,7 @@ namespace StandIn.Server
         {
             Player me = server.GetOrAddPlayer(peer.UserId);
             int id = data == null ? -1 : Convert.ToInt32(data[(byte)0]);
-            Player friend = server.Players.Values.FirstOrDefault(p => p.Number == id);
+            Player friend = server.FindPlayer(id);
             Room room = peer.Room;
             if (friend == null || friend.OneSignal.Length == 0 || room == null)
             {
