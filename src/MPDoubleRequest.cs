@@ -17,12 +17,12 @@ public class MPDoubleRequest : GamePlayBaseLogic
 	public override void OnEnter(params object[] args)
     {
 		base.OnEnter(args);
-        // The holder of the cube chooses between the roll and a double; anyone else rolls right
-        // away, and RollDices then hands control back to the callback logic.
-        if (nardi.IsDoubleCubeMine && nardi.DoubleMulti < 64)
-            ParentAdvanced.DoGlobalEvent(this, "on_show_roll_btn", nardi.Player);
-        else
-            RollDices();
+		// The holder of the cube chooses between the roll and a double; anyone else rolls right
+		// away, and RollDices then hands control back to the callback logic.
+		if (nardi.IsDoubleCubeMine && nardi.DoubleMulti < 64)
+			ParentAdvanced.DoGlobalEvent(this, "on_show_roll_btn", nardi.Player);
+		else
+			RollDices();
 	}
 
 	public override void Btn(params object[] args)

@@ -25,11 +25,6 @@ public class ReceiptCollection : IEnumerable<AppStoreReceiptModel>
         get { return receipts.Count; }
     }
 
-    public AppStoreReceiptModel this[int index]
-    {
-        get { return receipts[index]; }
-    }
-
     public void Add(AppStoreReceiptModel receipt)
     {
         receipts.Add(receipt);

@@ -1,7 +1,6 @@
 // Stand-in for part of Unity's UnityEngine (not the engine): Time, Input, Screen, SystemInfo,
 // Resources and the raycasts. Input is fed by the host: Input.Click(go) makes the next frame a
-// mouse press and release "on" that object, which the raycasts then hit; Input.PressKey(key) a key
-// press (down that frame, up the frame after).
+// mouse press and release "on" that object, which the raycasts then hit. There is no keyboard.
 using System;
 using System.Collections.Generic;
 
@@ -16,12 +15,11 @@ namespace UnityEngine
     public static class Input
     {
         static GameObject pendingClick, click;
-        static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && click != null; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && click != null; }
 
@@ -32,18 +30,11 @@ namespace UnityEngine
             mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         }
 
-        public static void PressKey(KeyCode key) { pendingKeys.Add(key); }
-
         /// <summary>The object clicked this frame, while it is alive and active.</summary>
         internal static GameObject Target { get { return click != null && click.activeInHierarchy ? click : null; } }
 
         internal static void BeginFrame()
         {
-            up.Clear();
-            up.UnionWith(down);
-            down.Clear();
-            down.UnionWith(pendingKeys);
-            pendingKeys.Clear();
             click = pendingClick;
             pendingClick = null;
         }
@@ -53,7 +44,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             pendingClick = click = null;
-            pendingKeys.Clear(); down.Clear(); up.Clear();
         }
     }
 

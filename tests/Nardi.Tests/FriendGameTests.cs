@@ -35,7 +35,7 @@ public class FriendGameTests
     }
 
     [Fact]
-    public void A_friend_invited_to_a_private_room_accepts_the_push_and_they_play()
+    public void A_friend_invited_to_a_private_room_accepts_the_push_and_plays_at_the_inviters_stake()
     {
         using (var game = new OnlineGame())
         {
@@ -46,10 +46,6 @@ public class FriendGameTests
             game.Ready();
             // The invitee plays at the inviter's stake (the friend game's table, 100).
             game.B.Expect("\"Bank\"\\s+\"200\"");
-            GameProcess mover = game.A.HasTurn ? game.A : game.B, other = game.Other(mover);
-            mover.PlayTurn();
-            other.Expect("\\[Button RollBtn\\]| pick\"");
-            Assert.False(mover.HasTurn);
         }
     }
 

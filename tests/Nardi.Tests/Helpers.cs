@@ -2,62 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using moverules;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-// A backgammon game as the program would hold one: a BGBoard and MoveRulesBG.
-public class BGGame : INardiGame
-{
-    public Board Board { get; private set; }
-    public ChipModel[] Chips { get; private set; }
-    public INardiMoveRules MoveRules { get; private set; }
-    public int Player { get; set; }
-    public int Computer { get { return 1; } }
-    public int Human { get { return 0; } }
-    public List<int> Dices { get; } = new List<int>();
-    public bool IsDouble { get; private set; }
-    public int DoubleDice { get; private set; }
-    public int DoubleCntr { get; set; }
-    public int TakenFromHead { get; set; }
-    public int DoubleMulti { get; set; }
-    public bool IsDoubleCubeMine { get; set; }
-    public bool FirstRoll { get; set; }
-    public bool IsHotseat { get; set; }
-    public bool IsMyTurn { get; set; }
-    public Stack<Move> MovesStack { get { return null; } }
-    public int UndoCtr { get { return 0; } }
-    public ChipModel MovingChip { get; set; }
-    public List<int> PlMoves { get { return null; } }
-    public int MultiplayerID { get; set; }
-    public string RoomUUID { get; set; }
-    public IMoneyGame MoneyGame { get; set; }
-    public BGGame() { Init(); }
-
-    public void Init()
-    {
-        Chips = Enumerable.Range(0, 30).Select(i => new ChipModel()).ToArray();
-        Board.chips.Clear();
-        Board = new BGBoard(Chips);
-        MoveRules = new MoveRulesBG(this);
-        DoubleMulti = 1;
-        IsDoubleCubeMine = true;
-    }
-
-    public void SetDices(int d1, int d2)
-    {
-        Dices.Clear();
-        IsDouble = d1 == d2;
-        DoubleDice = IsDouble ? d1 : 0;
-        DoubleCntr = IsDouble ? 4 : 0;
-        Dices.Add(d1);
-        if (!IsDouble) Dices.Add(d2);
-        TakenFromHead = 0;
-    }
-
-    public void UnselectChip() { }
-}
 
 public static class H
 {
@@ -104,7 +51,7 @@ public static class H
 
     static List<int> Roll(int d1, int d2) { return d1 == d2 ? Enumerable.Repeat(d1, 4).ToList() : new List<int> { d1, d2 }; }
 
-    static int Head(INardiGame g) { return g.Board.units.Length == 26 ? g.Player * 12 : -1; }
+    static int Head(INardiGame g) { return g.Player * 12; }
 
     // The AI's search as Game.DoAI runs it; returns [from,to,...]. The board must be the same afterwards.
     public static int[] RunAI(IAI ai, INardiGame g, int d1, int d2)
@@ -189,8 +136,7 @@ public static class H
                     var r = new List<int>(rem);
                     r.Remove(d);
                     best = Math.Max(best, 1 + MaxDice(g, d1, d2, r, p == Head(g) ? taken + 1 : taken, first));
-                    if (g.MoveRules is MoveRulesBG) g.MoveRules.UndoMoveCheck();
-                    else g.MoveRules.MoveChipCheck(c, p);
+                    g.MoveRules.MoveChipCheck(c, p);
                     if (best == rem.Count) return best;
                 }
             }

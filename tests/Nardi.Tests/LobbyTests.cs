@@ -86,21 +86,6 @@ public class LobbyTests
         Assert.DoesNotContain("Rolls:", GameRunner.Screen());
     }
 
-    [Fact]
-    public void Profile_shows_the_offline_statistics()
-    {
-        StatisticSP.Games = 7;
-        StatisticSP.Wins = 4;
-        StatisticSP.Mars = 2;
-        StatisticSP.LoseMars = 1;
-        StatisticSP.WinStreak = 3;
-        GameRunner.Start(GameRunner.NewDataFolder());
-        GameRunner.Click("ProfileBtn");
-        string screen = GameRunner.Screen();
-        foreach (string text in new[] { "WINS: 4", "MARS: 2", "LOSSES: 3", "LOST MARS: 1", "GAMES: 7", "WIN STREAK: 3" })
-            Assert.Contains("\"" + text + "\"", screen);
-    }
-
     static int Total(int[][] disp)
     {
         int n = 0;

@@ -29,25 +29,6 @@ public class ServerApiTests
     }
 
     [Fact]
-    public void After_a_game_against_the_computer_the_server_holds_the_statistics()
-    {
-        using (StartWithServer())
-        {
-            int wins = StatisticSP.Wins, games = StatisticSP.Games;
-            GameRunner.Click("SingleGameBtn");
-            for (int i = 0; i < 60 && BoardPlayer.Marked(GameRunner.Screen(), "pick").Count == 0; i++)
-                GameRunner.Run(0.5f);
-            GameRunner.Click("DoubleBet");
-            GameRunner.Click("PositiveBtn");
-            Player me = GameRunner.Server.Players[Me];
-            for (int i = 0; i < 100 && me.Games != games + 1; i++)
-                GameRunner.WaitFor("never", 0.05f);
-            Assert.Equal(games + 1, me.Games);
-            Assert.Equal(wins + 1, me.Wins);
-        }
-    }
-
-    [Fact]
     public void Each_leaderboard_tab_shows_its_rows_with_the_player_lit()
     {
         using (StartWithServer())

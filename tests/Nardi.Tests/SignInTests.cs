@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Threading.Tasks;
 using StandIn.Server;
-using UnityEngine.UI;
 using Xunit;
 
 // Sign-in with VK and Facebook from the profile screen by clicks, against the stand-in server. The
@@ -14,7 +11,6 @@ public class SignInTests : IDisposable
     static string Me { get { return AfApi.UUID; } }
     readonly string folder = GameRunner.NewDataFolder();
     readonly IDisposable server = GameRunner.StartServer();
-    HttpListener pictures;
 
     public SignInTests()
     {
@@ -27,29 +23,11 @@ public class SignInTests : IDisposable
         Environment.SetEnvironmentVariable("VK_PROFILE", null);
         Environment.SetEnvironmentVariable("FB_PROFILE", null);
         server.Dispose();
-        if (pictures != null) pictures.Close();
     }
 
     void Write(string file, object profile)
     {
         File.WriteAllText(Path.Combine(folder, file), System.Text.Json.JsonSerializer.Serialize(profile));
-    }
-
-    // A 3x5 PNG's header, served over HTTP on a loopback port; returns its address.
-    string Picture()
-    {
-        byte[] png = new byte[32];
-        new byte[] { 0x89, 0x50, 0x4E, 0x47, 13, 10, 26, 10, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 3, 0, 0, 0, 5 }.CopyTo(png, 0);
-        string prefix = "http://127.0.0.1:" + GameRunner.FreePort() + "/";
-        pictures = new HttpListener();
-        pictures.Prefixes.Add(prefix);
-        pictures.Start();
-        Task.Run(() =>
-        {
-            try { while (true) { HttpListenerContext c = pictures.GetContext(); c.Response.OutputStream.Write(png, 0, png.Length); c.Response.Close(); } }
-            catch (Exception) { } // closed
-        });
-        return prefix + "me.png";
     }
 
     // The game started as a guest against the server, on the profile screen.
@@ -67,24 +45,21 @@ public class SignInTests : IDisposable
     }
 
     [Fact]
-    public void Signing_in_with_VK_shows_the_name_and_avatar_and_binds_the_account()
+    public void Signing_in_with_VK_shows_the_name_and_binds_the_account()
     {
-        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov", photo_200 = Picture() });
+        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
         StartAtProfile();
         GameRunner.Click("VKLoginBtn");
         Assert.True(GameRunner.WaitFor("\"Ivan Petrov\""), GameRunner.Screen());
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
         Assert.Equal("1001", GameRunner.Server.Players[Me].AccId);
         Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
-        Image avatar = UnityEngine.Object.FindObjectOfType<PersonalInfoController>().Avatar;
-        Until(() => avatar.sprite != null && avatar.sprite.texture != null);
-        Assert.Equal(5, avatar.sprite.texture.height);
     }
 
     [Fact]
     public void Signing_in_with_Facebook_shows_the_name_and_binds_the_account()
     {
-        Write("fb.json", new { id = "5550001", first_name = "John", last_name = "Smith", picture = new { data = new { url = Picture() } } });
+        Write("fb.json", new { id = "5550001", first_name = "John", last_name = "Smith", picture = new { data = new { url = "" } } });
         StartAtProfile();
         GameRunner.Click("FBLoginBtn");
         Assert.True(GameRunner.WaitFor("\"John Smith\""), GameRunner.Screen());

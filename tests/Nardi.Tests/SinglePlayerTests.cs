@@ -37,19 +37,31 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void A_game_against_the_computer_is_played_to_its_result_and_counted()
+    public void A_game_against_the_computer_is_played_to_its_result_and_counted_in_the_profile_and_on_the_server()
     {
-        GameRunner.Start(GameRunner.NewDataFolder());
-        int games = StatisticSP.Games, wins = StatisticSP.Wins;
-        GameRunner.Click("SingleGameBtn");
-        Assert.True(BoardPlayer.PlayUntil("MATCH OVER", 3000), GameRunner.Screen());
-        Assert.Contains("\"WINNER\"", GameRunner.Screen());
-        Assert.Equal(games + 1, StatisticSP.Games);
-        Assert.Equal(wins + (Nardi.Instance.Board.units[24].Chips == 15 ? 1 : 0), StatisticSP.Wins);
-        GameRunner.Run(2f);
-        GameRunner.Click("MainMenu");
-        GameRunner.Click("ProfileBtn");
-        Assert.Contains("\"GAMES: " + StatisticSP.Games + "\"", GameRunner.Screen());
+        using (GameRunner.StartServer())
+        {
+            GameRunner.Start(GameRunner.NewDataFolder(), true);
+            Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
+            int games = StatisticSP.Games, wins = StatisticSP.Wins;
+            GameRunner.Click("SingleGameBtn");
+            Assert.True(BoardPlayer.PlayUntil("MATCH OVER", 3000), GameRunner.Screen());
+            Assert.Contains("\"WINNER\"", GameRunner.Screen());
+            Assert.Equal(games + 1, StatisticSP.Games);
+            Assert.Equal(wins + (Nardi.Instance.Board.units[24].Chips == 15 ? 1 : 0), StatisticSP.Wins);
+            StandIn.Server.Player me = GameRunner.Server.Players[AfApi.UUID];
+            for (int i = 0; i < 100 && me.Games != StatisticSP.Games; i++)
+                GameRunner.WaitFor("never", 0.05f);
+            Assert.Equal(StatisticSP.Games, me.Games);
+            Assert.Equal(StatisticSP.Wins, me.Wins);
+            GameRunner.Run(2f);
+            GameRunner.Click("MainMenu");
+            GameRunner.Click("ProfileBtn");
+            string screen = GameRunner.Screen();
+            foreach (string text in new[] { "WINS: " + StatisticSP.Wins, "MARS: " + StatisticSP.Mars, "LOSSES: " + (StatisticSP.Games - StatisticSP.Wins),
+                "LOST MARS: " + StatisticSP.LoseMars, "GAMES: " + StatisticSP.Games, "WIN STREAK: " + StatisticSP.WinStreak })
+                Assert.Contains("\"" + text + "\"", screen);
+        }
     }
 
     [Fact]

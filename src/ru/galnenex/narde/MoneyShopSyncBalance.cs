@@ -1,7 +1,7 @@
 namespace ru.galnenex.narde
 {
     /// <summary>
-    /// Fetches the balance from the server ("moneygamesyncbalance").
+    /// Registered as "moneygamesyncbalance"; nothing enters it. Adds no members.
     /// </summary>
     public class MoneyShopSyncBalance : NardiUnityLogicAdvanced
     {
