@@ -50,6 +50,19 @@ public class AI : IAI {
     private int[] AIplFirst = new int[2], AIplLast = new int[2];
 
     /// <summary>
+    /// Перевес в гонке (в процентах), с которого AI предлагает удвоение до каждой ставки; чем
+    /// выше ставка, тем больше нужен перевес.
+    /// </summary>
+    private readonly Dictionary<int, int> doubleValues = new Dictionary<int, int>() {
+        {2, 8},
+        {4, 10},
+        {8, 13},
+        {16, 14},
+        {32, 16},
+        {64, 18}
+    };
+
+    /// <summary>
     /// Индекс "головы" искусственного интелекта.
     /// </summary>
     private int aiHead = 12;
@@ -134,17 +147,43 @@ public class AI : IAI {
     }
 
     /// <summary>
-    /// Заглушка: всегда возвращает 0.
+    /// Ответ на удвоение по гонке: 2 - принять и передвоить, 1 - принять, 0 - отказаться.
     /// </summary>
     public int ResponseToDouble(int doubleMulti, bool isBeaver = false) {
-        return 0;
+        int wEval = EvaluateDouble();
+        // Answers 2 for a redouble when the lead beats the threshold for twice the offered stake;
+        // beavers are never redoubled, and the cube stops at 64.
+        if (!isBeaver && doubleMulti < 64 && wEval > doubleValues[doubleMulti * 2]) {
+            return 2;
+        }
+
+        // A race lost by more than 12% is dropped.
+        return wEval >= -12 ? 1 : 0; // take : drop
     }
 
     /// <summary>
-    /// Заглушка: всегда возвращает false.
+    /// Предлагает удвоение, когда AI ведёт в гонке не меньше, чем нужно для этой ставки.
     /// </summary>
     public bool OfferDouble(int doubleMulti) {
+        // The computer may double when it does not own the cube or the cube is still at 1.
+        if (!nardi.IsDoubleCubeMine || nardi.DoubleMulti == 1) {
+            if (doubleMulti <= 64 && EvaluateDouble() >= doubleValues[doubleMulti]) {
+                return true;
+            }
+        }
+
         return false;
+    }
+
+    /// <summary>
+    /// Перевес AI в гонке, в процентах от счёта очков ведущего. В нардах нет бара и боя, так что
+    /// позицию решает счёт очков.
+    /// </summary>
+    /// <returns>Выгода удвоения.</returns>
+    private int EvaluateDouble() {
+        int humPips = nardi.MoveRules.GetPlayerPipsCount(nardi.Human);
+        int aiPips = nardi.MoveRules.GetPlayerPipsCount(nardi.Computer);
+        return (humPips - aiPips) * 100 / Mathf.Min(humPips, aiPips);
     }
 
     /// <summary>

@@ -39,6 +39,22 @@ public class NardiAITests
         Assert.Equal(15, g.Board.units[25].Chips);
     }
 
+    // The race decides: White (the human) 30 pips against Black's 31, 4 or 30 against 4.
+    [Fact]
+    public void AI_takes_a_close_double_drops_a_lost_race_and_doubles_a_won_one()
+    {
+        AI ai = NewAI();
+        INardiGame g = Nardi.Instance;
+        H.Place(g, "18*5", "6*4,5");
+        Assert.Equal(1, ai.ResponseToDouble(2));
+        Assert.False(ai.OfferDouble(2));
+        H.Place(g, "22*2", "6*4,5");
+        Assert.Equal(0, ai.ResponseToDouble(2));
+        H.Place(g, "18*5", "10*2");
+        Assert.True(ai.OfferDouble(2));
+        Assert.Equal(2, ai.ResponseToDouble(2));
+    }
+
     [Fact]
     public void AI_against_AI_game_reaches_its_end()
     {

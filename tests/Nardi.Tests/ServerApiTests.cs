@@ -34,6 +34,7 @@ public class ServerApiTests
         using (StartWithServer())
         {
             int wins = StatisticSP.Wins, games = StatisticSP.Games;
+            SinglePlayerTests.SaveGame();
             GameRunner.Click("SingleGameBtn");
             for (int i = 0; i < 60 && BoardPlayer.Marked(GameRunner.Screen(), "pick").Count == 0; i++)
                 GameRunner.Run(0.5f);

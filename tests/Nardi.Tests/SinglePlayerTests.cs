@@ -23,8 +23,8 @@ public class SinglePlayerTests
     }
 
     // A saved game against the computer, White (the human) to play 6-5: White on 5 and 17, Black
-    // on 16 and 22, the rest borne off.
-    static void SaveGame()
+    // on 16 and 22, the rest borne off: the computer is far behind in the race.
+    public static void SaveGame()
     {
         INardiGame n = Nardi.Instance;
         n.Init();
@@ -108,6 +108,7 @@ public class SinglePlayerTests
     {
         GameRunner.Start(GameRunner.NewDataFolder());
         int wins = StatisticSP.Wins;
+        SaveGame();
         GameRunner.Click("SingleGameBtn");
         HumanTurn();
         GameRunner.Click("DoubleBet");
