@@ -93,6 +93,8 @@ static class Program
                     Run(0f);
                     break;
                 case "quit":
+                    // The Unity player pauses an app that leaves the screen.
+                    Engine.Pause(true);
                     return 0;
                 default:
                     Console.WriteLine("commands: click NAME | type NAME TEXT | screen | wait SECONDS | quit");

@@ -50,6 +50,15 @@ public class Game : AssignerBase
         Bind();
     }
 
+    /// <summary>
+    /// The app leaving the screen keeps the game in play (end_app_save).
+    /// </summary>
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if (pauseStatus)
+            SendActiveLogic("end_app_save");
+    }
+
     public void Show()
     {
         gameObject.SetActive(true);

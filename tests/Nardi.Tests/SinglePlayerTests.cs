@@ -104,6 +104,23 @@ public class SinglePlayerTests
     }
 
     [Fact]
+    public void A_game_quit_mid_way_comes_back_at_its_position()
+    {
+        string data = GameRunner.NewDataFolder();
+        GameRunner.Start(data);
+        GameRunner.Click("SingleGameBtn");
+        HumanTurn();
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "pick")[0]);
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
+        string position = Board(HumanTurn());
+        // The example's quit: the pause that the Unity player gives an app leaving the screen.
+        Engine.Pause(true);
+        GameRunner.Start(data);
+        GameRunner.Click("SingleGameBtn");
+        Assert.Equal(position, Board(GameRunner.Screen()));
+    }
+
+    [Fact]
     public void The_computer_drops_the_double_and_the_game_is_won()
     {
         GameRunner.Start(GameRunner.NewDataFolder());
