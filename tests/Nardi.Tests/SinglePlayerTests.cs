@@ -142,6 +142,7 @@ public class SinglePlayerTests
         GameRunner.Start(GameRunner.NewDataFolder());
         GameRunner.Click("PvPBtn");
         GameRunner.Click("HotSeatBtn");
+        Assert.Contains("[Button DoubleBet (disabled)]", GameRunner.Screen());
         Assert.True(BoardPlayer.PlayUntil("MATCH OVER", 4000), GameRunner.Screen());
         Assert.True(Nardi.Instance.IsHotseat);
         Assert.Contains(" won!", GameRunner.Screen());

@@ -90,6 +90,10 @@ namespace ru.galnenex.narde
 			ParentAdvanced.DoGlobalEvent (this, "on_create_game", nardi.IsHotseat, string.Empty);
 			Dice.IsLocal = true;
 			ParentAdvanced.DoGlobalEvent (this, "on_offline_ui_mode", true);
+			// The double belongs to games against the computer and online.
+			if (nardi.IsHotseat) {
+				ParentAdvanced.DoGlobalEvent (this, "on_btn_disable_only", new string[]{"DoubleBet"});
+			}
 			StaticHelpers.InGame = true;
 		}
 
