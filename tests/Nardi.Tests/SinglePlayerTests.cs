@@ -95,6 +95,8 @@ public class SinglePlayerTests
         GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
         string position = Board(HumanTurn());
         GameRunner.Click("MenuOn");
+        GameRunner.Click("Resume");
+        GameRunner.Click("MenuOn");
         GameRunner.Click("MainMenu");
         Assert.Contains("[Button SingleGameBtn]", GameRunner.Screen());
         Assert.DoesNotContain("[Button Point0]", GameRunner.Screen());

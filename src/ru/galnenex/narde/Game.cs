@@ -138,6 +138,7 @@ namespace ru.galnenex.narde
 					break;
 			case "btn_Resume":
 				isPause = false;
+				isMenu = false;
 				ParentAdvanced.DoGlobalEvent (this, "on_pause", isPause);
 				if (!nardi.IsHotseat) {
 					ParentAdvanced.DoGlobalEvent (this, "on_btn_enable_only", new string[]{ "StatBtn" });
