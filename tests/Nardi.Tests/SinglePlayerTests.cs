@@ -136,6 +136,9 @@ public class SinglePlayerTests
         Assert.Contains("\"MATCH OVER\"", GameRunner.Screen());
         Assert.Contains("\"WINNER\"", GameRunner.Screen());
         Assert.Equal(wins + 1, StatisticSP.Wins);
+        GameRunner.Run(2f);
+        GameRunner.Click("MainMenu");
+        Assert.DoesNotContain("\"ACCEPT\"", GameRunner.Screen());
     }
 
     [Fact]
