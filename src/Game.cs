@@ -146,11 +146,13 @@ public class Game : AssignerBase
     private void Refresh()
     {
         Unit[] units = Nardi.Instance.Board.units;
+        // Against the computer the player's chips have the colour of the setting ("side" 1: Black).
+        int white = IsHotseat ? 0 : PlayerPrefs.GetInt("side", 0);
         for (int i = 0; i < buttons.Count && i < 26; i++)
         {
             string label = i + ":";
             if (units[i].Count > 0)
-                label += " " + (units[i].Player == 0 ? "W" : "B") + units[i].Count;
+                label += " " + (units[i].Player == white ? "W" : "B") + units[i].Count;
             if (pick.Contains(i))
                 label += " pick";
             else if (moves.Length > 0 && moves[0] == i)
@@ -159,7 +161,7 @@ public class Game : AssignerBase
                 label += " to";
             buttons[i].GetComponent<Text>().text = label;
         }
-        Pips.text = string.Format("{0} {1}  {2} {3}", TextManager.GetString("White"), pips[0], TextManager.GetString("Black"), pips[1]);
+        Pips.text = string.Format("{0} {1}  {2} {3}", TextManager.GetString("White"), pips[white], TextManager.GetString("Black"), pips[1 - white]);
     }
 
     /// <summary>

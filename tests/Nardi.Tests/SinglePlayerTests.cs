@@ -142,6 +142,19 @@ public class SinglePlayerTests
     }
 
     [Fact]
+    public void With_the_colour_set_to_Black_the_players_chips_are_black()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        GameRunner.Click("SettingsBtn");
+        GameRunner.Click("ColorSlider");
+        GameRunner.Click("MainLobbyBtn");
+        GameRunner.Click("SingleGameBtn");
+        string screen = HumanTurn();
+        Assert.Contains("\"Black\"", screen);
+        Assert.Contains("\"0: B15 pick\"", screen);
+    }
+
+    [Fact]
     public void In_hot_seat_both_sides_move_by_clicks()
     {
         GameRunner.Start(GameRunner.NewDataFolder());
