@@ -31,6 +31,7 @@ public class SinglePlayerTests
         H.Place(n, "5,17", "16,22");
         n.SetDices(6, 5);
         n.FirstRoll = false;
+        n.IsHotseat = false;
         PlayerPrefs.SetString("savegamevar_hs_false", "{\"Dices\":[6,5],\"DoubleState\":0,\"IsBeaver\":false}");
         PlayerPrefs.SetString("savegameobj_hs_false", JsonConvert.SerializeObject((Nardi)n, Formatting.None, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate }));
         PlayerPrefs.Save();
