@@ -23,7 +23,7 @@ public class SinglePlayerTests
     }
 
     // A saved game against the computer, White (the human) to play 6-5: White on 5 and 17, Black
-    // on 16 and 22, the rest borne off.
+    // on 16 and 22, the rest borne off: the computer is far behind in the race.
     static void SaveGame()
     {
         INardiGame n = Nardi.Instance;
@@ -31,6 +31,7 @@ public class SinglePlayerTests
         H.Place(n, "5,17", "16,22");
         n.SetDices(6, 5);
         n.FirstRoll = false;
+        n.IsHotseat = false;
         PlayerPrefs.SetString("savegamevar_hs_false", "{\"Dices\":[6,5],\"DoubleState\":0,\"IsBeaver\":false}");
         PlayerPrefs.SetString("savegameobj_hs_false", JsonConvert.SerializeObject((Nardi)n, Formatting.None, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate }));
         PlayerPrefs.Save();
@@ -107,6 +108,8 @@ public class SinglePlayerTests
         GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
         string position = Board(HumanTurn());
         GameRunner.Click("MenuOn");
+        GameRunner.Click("Resume");
+        GameRunner.Click("MenuOn");
         GameRunner.Click("MainMenu");
         Assert.Contains("[Button SingleGameBtn]", GameRunner.Screen());
         Assert.DoesNotContain("[Button Point0]", GameRunner.Screen());
@@ -116,10 +119,28 @@ public class SinglePlayerTests
     }
 
     [Fact]
+    public void A_game_quit_mid_way_comes_back_at_its_position()
+    {
+        string data = GameRunner.NewDataFolder();
+        GameRunner.Start(data);
+        GameRunner.Click("SingleGameBtn");
+        HumanTurn();
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "pick")[0]);
+        GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
+        string position = Board(HumanTurn());
+        // The example's quit: the pause that the Unity player gives an app leaving the screen.
+        Engine.Pause(true);
+        GameRunner.Start(data);
+        GameRunner.Click("SingleGameBtn");
+        Assert.Equal(position, Board(GameRunner.Screen()));
+    }
+
+    [Fact]
     public void The_computer_drops_the_double_and_the_game_is_won()
     {
         GameRunner.Start(GameRunner.NewDataFolder());
         int wins = StatisticSP.Wins;
+        SaveGame();
         GameRunner.Click("SingleGameBtn");
         HumanTurn();
         GameRunner.Click("DoubleBet");
@@ -128,6 +149,22 @@ public class SinglePlayerTests
         Assert.Contains("\"MATCH OVER\"", GameRunner.Screen());
         Assert.Contains("\"WINNER\"", GameRunner.Screen());
         Assert.Equal(wins + 1, StatisticSP.Wins);
+        GameRunner.Run(2f);
+        GameRunner.Click("MainMenu");
+        Assert.DoesNotContain("\"ACCEPT\"", GameRunner.Screen());
+    }
+
+    [Fact]
+    public void With_the_colour_set_to_Black_the_players_chips_are_black()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        GameRunner.Click("SettingsBtn");
+        GameRunner.Click("ColorSlider");
+        GameRunner.Click("MainLobbyBtn");
+        GameRunner.Click("SingleGameBtn");
+        string screen = HumanTurn();
+        Assert.Contains("\"Black\"", screen);
+        Assert.Contains("\"0: B15 pick\"", screen);
     }
 
     [Fact]
@@ -136,6 +173,7 @@ public class SinglePlayerTests
         GameRunner.Start(GameRunner.NewDataFolder());
         GameRunner.Click("PvPBtn");
         GameRunner.Click("HotSeatBtn");
+        Assert.Contains("[Button DoubleBet (disabled)]", GameRunner.Screen());
         Assert.True(BoardPlayer.PlayUntil("MATCH OVER", 4000), GameRunner.Screen());
         Assert.True(Nardi.Instance.IsHotseat);
         Assert.Contains(" won!", GameRunner.Screen());
