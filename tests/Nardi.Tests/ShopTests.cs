@@ -65,22 +65,6 @@ public class ShopTests
     }
 
     [Fact]
-    public void A_board_is_bought_for_coins_and_used()
-    {
-        using (OpenShop())
-        {
-            GameRunner.Click("BoardsTabBtn");
-            Assert.Contains("\"MOSCOW\"", GameRunner.Screen().ToUpper());
-            GameRunner.Click("InAppBoard(Clone)");
-            Assert.True(GameRunner.WaitFor("\"Purchase completed\""), GameRunner.Screen());
-            Assert.Equal(GameServer.StartBalance - 5000, UnityEngine.PlayerPrefs.GetInt("game_balance"));
-            Assert.Contains("\"Take!\"", GameRunner.Screen());
-            Assert.Equal("Moscow_b", UnityEngine.PlayerPrefs.GetString("choosen_board"));
-            Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("using_my_board"));
-        }
-    }
-
-    [Fact]
     public void Too_few_coins_for_a_table_open_the_fast_buy()
     {
         using (GameRunner.StartServer())
