@@ -20,13 +20,20 @@ public class ShopTests
     static int Balance { get { lock (GameRunner.Server.Sync) return GameRunner.Server.Players[AfApi.UUID].Balance; } }
 
     [Fact]
-    public void The_shop_lists_the_six_coin_packs_and_no_free_coins()
+    public void The_shop_lists_the_six_coin_packs_once_and_no_free_coins()
     {
         using (OpenShop())
         {
             foreach (string pack in Packs)
                 Assert.Contains("[Button " + pack + "]", GameRunner.Screen());
             Assert.Contains("[Button freeCoinsBtn (disabled)]", GameRunner.Screen());
+            // A second visit lists each pack once.
+            GameRunner.Click("MainMenuBtn");
+            GameRunner.Click("ShopBtn");
+            string screen = GameRunner.Screen();
+            foreach (string pack in Packs)
+                Assert.Equal(screen.IndexOf("[Button " + pack + "]"), screen.LastIndexOf("[Button " + pack + "]"));
+            Assert.Contains("[Button 10 K]", screen);
         }
     }
 

@@ -5,6 +5,8 @@ namespace ru.galnenex.narde
 {
     public class AppShopInit : NardiUnityLogicAdvanced
     {
+        private bool filled;
+
         public override void OnEnter(params object[] args)
         {
             ParentAdvanced.DoGlobalEvent(this, "on_create_shop");
@@ -19,7 +21,10 @@ namespace ru.galnenex.narde
                     Controller.Balance = PlayerPrefs.GetInt("game_balance", 0);
                     FillShop();
                     ParentAdvanced.DoGlobalEvent(this, "on_btn_disable");
-                    ParentAdvanced.DoGlobalEvent(this, "on_shop_filled", Controller.shop);
+                    // The shop's views keep their items: a second visit shows them as they are.
+                    if (!filled)
+                        ParentAdvanced.DoGlobalEvent(this, "on_shop_filled", Controller.shop);
+                    filled = true;
                     ParentAdvanced.SetActiveLogic("appshopready");
                     break;
             }
