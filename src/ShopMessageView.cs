@@ -2,8 +2,8 @@ using ru.galnenex.logic;
 using UnityEngine.UI;
 
 /// <summary>
-/// The shop's message box (on_shop_message_show): the text and an OK button that closes it and
-/// sends end_click_ok.
+/// The shop's message box (on_shop_message_show): the text and an OK button, enabled whenever a
+/// message shows, that closes it and sends end_click_ok.
 /// </summary>
 public class ShopMessageView : UIComponent
 {
@@ -22,6 +22,7 @@ public class ShopMessageView : UIComponent
             case "on_shop_message_show":
                 MessageText.text = (string)args.Args[0];
                 Show();
+                Enable(true);
                 break;
             case "on_shop_message_hide":
             case "on_close_menus":
