@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The shop's message box (on_shop_message_show): the text and an OK button, enabled whenever a
-/// message shows, that closes it and sends end_click_ok.
+/// message shows, that closes it and sends btn_OkBtn.
 /// </summary>
 public class ShopMessageView : UIComponent
 {
@@ -12,7 +12,7 @@ public class ShopMessageView : UIComponent
     public override void OnBtnClick(string name)
     {
         Hide();
-        SendActiveLogic("end_click_ok");
+        base.OnBtnClick(name);
     }
 
     protected override void HandleOnGlobalEvent(object sender, LogicEventArgs args)

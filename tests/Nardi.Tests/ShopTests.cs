@@ -98,6 +98,11 @@ public class ShopTests
             GameRunner.Click("OkBtn");
             Assert.DoesNotContain("Purchases restored", GameRunner.Screen());
             GameRunner.Click("10 K");
+            // Back in the shop, the message comes again and closes with OK.
+            GameRunner.Click("RestoreBtn");
+            Assert.Contains("\"Purchases restored\"", GameRunner.Screen());
+            GameRunner.Click("OkBtn");
+            Assert.DoesNotContain("Purchases restored", GameRunner.Screen());
         }
     }
 }

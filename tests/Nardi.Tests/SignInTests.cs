@@ -67,7 +67,7 @@ public class SignInTests : IDisposable
     }
 
     [Fact]
-    public void Signing_in_with_VK_shows_the_name_and_avatar_and_binds_the_account()
+    public void Signing_in_with_VK_shows_the_name_and_avatar_binds_the_account_and_shares()
     {
         Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov", photo_200 = Picture() });
         StartAtProfile();
@@ -76,6 +76,10 @@ public class SignInTests : IDisposable
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
         Assert.Equal("1001", GameRunner.Server.Players[Me].AccId);
         Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
+        GameRunner.Click("ShareBtn");
+        Assert.Contains("\"Share successfull\"", GameRunner.Screen());
+        GameRunner.Click("OkBtn");
+        Assert.Contains("[Button ShareBtn]", GameRunner.Screen());
         Image avatar = UnityEngine.Object.FindObjectOfType<PersonalInfoController>().Avatar;
         Until(() => avatar.sprite != null && avatar.sprite.texture != null);
         Assert.Equal(5, avatar.sprite.texture.height);
@@ -97,10 +101,13 @@ public class SignInTests : IDisposable
     public void A_failed_sign_in_brings_the_buttons_back_and_the_game_goes_on_as_a_guest()
     {
         StartAtProfile();
-        // The failure comes on the next frame, well within the second that a click runs.
+        // The failure comes on the next frame, well within the second that a click runs; its
+        // message's OK brings the buttons back.
         GameRunner.Click("VKLoginBtn");
+        GameRunner.Click("OkBtn");
         Assert.Contains("[Button VKLoginBtn]", GameRunner.Screen());
         GameRunner.Click("FBLoginBtn");
+        GameRunner.Click("OkBtn");
         Assert.Contains("[Button FBLoginBtn]", GameRunner.Screen());
         Assert.Contains("\"Player1\"", GameRunner.Screen());
         Assert.Equal("", GameRunner.Server.Players[Me].AccId);

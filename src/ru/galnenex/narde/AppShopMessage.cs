@@ -11,10 +11,12 @@ namespace ru.galnenex.narde
             ParentAdvanced.DoGlobalEvent(this, "on_shop_message_show", (string)args[0]);
         }
 
-        public override void End(params object[] args)
+        public override void Btn(params object[] args)
         {
-            if ((string)args[0] == "end_click_ok")
+            if ((string)args[0] == "btn_OkBtn")
                 ParentAdvanced.SetActiveLogic("appshopready");
+            else
+                base.Btn(args);
         }
 
         public override void OnExit(params object[] args)

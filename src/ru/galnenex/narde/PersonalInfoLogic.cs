@@ -129,7 +129,6 @@ namespace ru.galnenex.narde
                     break;
                 case "end_auth_fail":
                 case "end_data_fail":
-                    EnableBtns();
                     ParentAdvanced.DoGlobalEvent(this, "on_shop_message_show", TextManager.GetString("Oops! Action failed. Please try again"));
                     break;
                 case "end_late_unbind":
