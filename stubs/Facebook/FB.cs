@@ -2,9 +2,10 @@
 // initializes at once. LogInWithReadPermissions logs in as the user of the local profile file (the
 // file that FB_PROFILE names, else stubs/FacebookProfile.json; see README: a Graph API user object,
 // friends as {"data":[{"id":..}]}), or is cancelled when there is none; like the SDK's token, the
-// login is kept in PlayerPrefs. Graph API calls on /me answer the fields asked for from that file;
-// app requests and app invites answer done. Callbacks come at once; without a login, or without the
-// file, each call answers with an error.
+// login is kept in PlayerPrefs. Graph API calls on /me answer the fields asked for from that file
+// (friends, as Graph does, with an empty data when the file has none); app requests and app
+// invites answer done. Callbacks come at once; without a login, or without the file, each call
+// answers with an error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,7 +63,8 @@ namespace Facebook.Unity
             PlayerPrefs.Save();
         }
 
-        /// <summary>"/me?fields=a,b.type(large),c.limit(100).fields(id)": the profile's a, b and c.</summary>
+        /// <summary>"/me?fields=a,b.type(large),c.limit(100).fields(id)": the profile's a, b and c;
+        /// friends, when the profile has none, {"data":[]}.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
             JsonObject me = IsLoggedIn ? Profile() : null;
@@ -78,6 +80,7 @@ namespace Facebook.Unity
                 var answer = new JsonObject();
                 foreach (string field in fields.Split(',').Select(f => f.Split('.', '(')[0]).Distinct())
                     if (me[field] != null) answer[field] = me[field].DeepClone();
+                    else if (field == "friends") answer[field] = new JsonObject { ["data"] = new JsonArray() };
                 result = new Result(null, answer.ToJsonString());
             }
             if (callback != null) callback(result);

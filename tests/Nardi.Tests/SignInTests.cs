@@ -86,7 +86,7 @@ public class SignInTests : IDisposable
     }
 
     [Fact]
-    public void Signing_in_with_Facebook_shows_the_name_and_binds_the_account()
+    public void Signing_in_with_Facebook_shows_the_name_binds_the_account_and_opens_the_friends()
     {
         Write("fb.json", new { id = "5550001", first_name = "John", last_name = "Smith", picture = new { data = new { url = Picture() } } });
         StartAtProfile();
@@ -95,6 +95,9 @@ public class SignInTests : IDisposable
         Assert.True(GameRunner.WaitFor("[Button FBLogoutBtn]"), GameRunner.Screen());
         Assert.Equal("5550001", GameRunner.Server.Players[Me].AccId);
         Assert.Equal((int)AuthType.FB, GameRunner.Server.Players[Me].AccType);
+        // A user with no friends opens the friends screen.
+        GameRunner.Click("FriendsBtn");
+        Assert.Contains("[Button SelectInviteBtn]", GameRunner.Screen());
     }
 
     [Fact]
