@@ -101,6 +101,24 @@ public class SignInTests : IDisposable
     }
 
     [Fact]
+    public void Signing_in_with_VK_on_the_account_screen_binds_the_account_and_Back_returns_to_the_settings()
+    {
+        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
+        GameRunner.Start(GameRunner.NewDataFolder(), true);
+        Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
+        GameRunner.Click("SettingsBtn");
+        GameRunner.Click("AccountBtn");
+        GameRunner.Click("VKontakte");
+        Until(() => GameRunner.Server.Players[Me].AccId == "1001");
+        Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
+        GameRunner.Click("Back");
+        Assert.DoesNotContain("[Button VKontakte]", GameRunner.Screen());
+        // The settings take their buttons again.
+        GameRunner.Click("AccountBtn");
+        Assert.Contains("[Button VKontakte]", GameRunner.Screen());
+    }
+
+    [Fact]
     public void A_failed_sign_in_brings_the_buttons_back_and_the_game_goes_on_as_a_guest()
     {
         StartAtProfile();

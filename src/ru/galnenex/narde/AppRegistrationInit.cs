@@ -9,7 +9,7 @@ namespace ru.galnenex.narde
     public class AppRegistrationInit : NardiUnityLogicAdvanced
     {
 
-        private string nameBlock = "settingsmenu";
+        private string nameBlock = "settings";
         private bool sentBindReq;
         private int bindRetry = 3;
         private bool gotUnbindResp;
@@ -21,7 +21,7 @@ namespace ru.galnenex.narde
             if (args.Length > 0)
                 nameBlock = (string)args[0];
             else
-                nameBlock = "settingsmenu";
+                nameBlock = "settings";
             ParentAdvanced.DoGlobalEvent(this, "on_show_registration");
         }
 
@@ -41,7 +41,7 @@ namespace ru.galnenex.narde
                         ParentAdvanced.DoGlobalEvent(this, "on_show_fail", "*Сперва необходимо залогиниться какой-либо социвальной сетью!");
                     break;
                 case "btn_FacebookBtn":
-                    ParentAdvanced.DoGlobalEvent(this, "on_logout_vk");
+                    ParentAdvanced.DoGlobalEvent(this, "on_auth_fb");
                     break;
                 case "btn_GooglePlusBtn":
                     ParentAdvanced.DoGlobalEvent(this, "on_auth_g+");
