@@ -7,8 +7,8 @@ using UnityEngine;
 /// The component that sends the game's HTTP requests to the server: on_afapi_request(kind,
 /// request, method) comes through its AfApiAssigner, and the request's keys go as the params of a
 /// JSON-RPC call named kind, sent by the AFJsonRpc beside it to the server of MainSettings; the
-/// replies come back as its results. UUID is this device's id, which the server knows the player
-/// by.
+/// replies come back as its results. UUID is the id that AFJsonRpc makes of this device, which the
+/// server knows the player by.
 /// </summary>
 public class AfApi : MonoBehaviour, IGameComponent
 {
@@ -18,7 +18,7 @@ public class AfApi : MonoBehaviour, IGameComponent
 
     public static string UUID
     {
-        get { return SystemInfo.deviceUniqueIdentifier; }
+        get { return AFJsonRpc.UUID; }
     }
 
     public bool IsShow { get; set; }

@@ -13,8 +13,8 @@ public class FriendGameTests
         GameServer server = game.Server;
         lock (server.Sync)
         {
-            server.GetOrAddPlayer(game.A.Device).Friends.Add(game.B.Device);
-            server.GetOrAddPlayer(game.B.Device).Friends.Add(game.A.Device);
+            server.GetOrAddPlayer(GameRunner.Uid(game.A.Device)).Friends.Add(GameRunner.Uid(game.B.Device));
+            server.GetOrAddPlayer(GameRunner.Uid(game.B.Device)).Friends.Add(GameRunner.Uid(game.A.Device));
         }
         foreach (var p in new[] { game.A, game.B })
             p.Expect("\\[Button FriendGameBtn\\]");

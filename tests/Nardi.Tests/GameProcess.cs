@@ -157,9 +157,9 @@ public sealed class OnlineGame : IDisposable
         B = new GameProcess("b" + id, Server, http);
     }
 
-    public string Name(GameProcess p) { lock (Server.Sync) return Server.GetOrAddPlayer(p.Device).Name; }
+    public string Name(GameProcess p) { lock (Server.Sync) return Server.GetOrAddPlayer(GameRunner.Uid(p.Device)).Name; }
 
-    public int Balance(GameProcess p) { lock (Server.Sync) return Server.GetOrAddPlayer(p.Device).Balance; }
+    public int Balance(GameProcess p) { lock (Server.Sync) return Server.GetOrAddPlayer(GameRunner.Uid(p.Device)).Balance; }
 
     // Both choose the table and get matched.
     public void Match()

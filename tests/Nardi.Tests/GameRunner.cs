@@ -22,6 +22,12 @@ public static class GameRunner
         return port;
     }
 
+    // The id that the game sends to its servers for a device id (AFJsonRpc's, on this machine).
+    public static string Uid(string device)
+    {
+        return AFJsonRpc.GetMD5(device + SystemInfo.deviceModel + SystemInfo.deviceName);
+    }
+
     // The stand-in server (HTTP and realtime) on free ports, which the game is then pointed at.
     public static StandIn.Server.GameServer Server;
     public static IDisposable StartServer()

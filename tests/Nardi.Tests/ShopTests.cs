@@ -77,7 +77,7 @@ public class ShopTests
         using (GameRunner.StartServer())
         {
             lock (GameRunner.Server.Sync)
-                GameRunner.Server.GetOrAddPlayer(AfApi.UUID).Balance = 10;
+                GameRunner.Server.GetOrAddPlayer(GameRunner.Uid(UnityEngine.SystemInfo.deviceUniqueIdentifier)).Balance = 10;
             GameRunner.Start(GameRunner.NewDataFolder(), true);
             // The table's stake comes with the lobby's counts.
             Assert.True(GameRunner.WaitFor("\"Bet 50\""), GameRunner.Screen());
