@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using ru.galnenex.logic;
 using ru.galnenex.narde;
 using UnityEngine;
@@ -59,12 +60,7 @@ public class StoreController : AssignerBase, IAssigner, IStoreListener
 
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
-        controller.receipts.Add(new AppStoreReceiptModel
-        {
-            Store = "StandIn",
-            TransactionID = e.purchasedProduct.transactionID,
-            Payload = e.purchasedProduct.receipt
-        });
+        controller.receipts.Add(JsonConvert.DeserializeObject<AppStoreReceiptModel>(e.purchasedProduct.receipt));
         controller.receipts.SaveReceipts();
         SendActiveLogic("end_purchased_item", new object[] { e.purchasedProduct.definition.id });
         return PurchaseProcessingResult.Complete;

@@ -1,9 +1,11 @@
 // Stand-in for Unity IAP's UnityEngine.Purchasing (not the SDK): a store with no money behind it.
-// Every purchase fails as unpaid (PaymentDeclined), restore finds nothing, and a paid purchase with
-// a receipt signed by StandIn.Billing.StoreReceipt happens only after a test's own call has set
-// StandInStore.Paid. Only the members the game's store adapter calls.
+// Every purchase fails as unpaid (PaymentDeclined), restore finds nothing, and a paid purchase happens
+// only after a test's own call has set StandInStore.Paid; its receipt comes in Unity IAP's shape
+// {"Store", "TransactionID", "Payload"}, the Payload signed by StandIn.Billing.StoreReceipt. Only
+// the members the game's store adapter calls.
 using System;
 using System.Collections.Generic;
+using System.Text.Json.Nodes;
 using StandIn.Billing;
 
 namespace UnityEngine.Purchasing
@@ -116,7 +118,8 @@ namespace UnityEngine.Purchasing
                 return;
             }
             product.definition.type = type;
-            product.receipt = StoreReceipt.Issue(productId, product.transactionID);
+            product.receipt = new JsonObject { ["Store"] = "StandIn", ["TransactionID"] = product.transactionID,
+                ["Payload"] = StoreReceipt.Issue(productId, product.transactionID) }.ToJsonString();
             listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
         }
 
