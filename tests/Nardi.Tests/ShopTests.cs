@@ -20,13 +20,20 @@ public class ShopTests
     static int Balance { get { lock (GameRunner.Server.Sync) return GameRunner.Server.Players[AfApi.UUID].Balance; } }
 
     [Fact]
-    public void The_shop_lists_the_six_coin_packs_and_no_free_coins()
+    public void The_shop_lists_the_six_coin_packs_once_and_no_free_coins()
     {
         using (OpenShop())
         {
             foreach (string pack in Packs)
                 Assert.Contains("[Button " + pack + "]", GameRunner.Screen());
             Assert.Contains("[Button freeCoinsBtn (disabled)]", GameRunner.Screen());
+            // A second visit lists each pack once.
+            GameRunner.Click("MainMenuBtn");
+            GameRunner.Click("ShopBtn");
+            string screen = GameRunner.Screen();
+            foreach (string pack in Packs)
+                Assert.Equal(screen.IndexOf("[Button " + pack + "]"), screen.LastIndexOf("[Button " + pack + "]"));
+            Assert.Contains("[Button 10 K]", screen);
         }
     }
 
@@ -65,28 +72,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void A_board_is_bought_for_coins_and_used()
-    {
-        using (OpenShop())
-        {
-            GameRunner.Click("BoardsTabBtn");
-            Assert.Contains("\"MOSCOW\"", GameRunner.Screen().ToUpper());
-            GameRunner.Click("InAppBoard(Clone)");
-            Assert.True(GameRunner.WaitFor("\"Purchase completed\""), GameRunner.Screen());
-            Assert.Equal(GameServer.StartBalance - 5000, UnityEngine.PlayerPrefs.GetInt("game_balance"));
-            Assert.Contains("\"Take!\"", GameRunner.Screen());
-            Assert.Equal("Moscow_b", UnityEngine.PlayerPrefs.GetString("choosen_board"));
-            Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("using_my_board"));
-        }
-    }
-
-    [Fact]
     public void Too_few_coins_for_a_table_open_the_fast_buy()
     {
         using (GameRunner.StartServer())
         {
             lock (GameRunner.Server.Sync)
-                GameRunner.Server.GetOrAddPlayer(AfApi.UUID).Balance = 10;
+                GameRunner.Server.GetOrAddPlayer(GameRunner.Uid(UnityEngine.SystemInfo.deviceUniqueIdentifier)).Balance = 10;
             GameRunner.Start(GameRunner.NewDataFolder(), true);
             // The table's stake comes with the lobby's counts.
             Assert.True(GameRunner.WaitFor("\"Bet 50\""), GameRunner.Screen());
@@ -107,6 +98,11 @@ public class ShopTests
             GameRunner.Click("OkBtn");
             Assert.DoesNotContain("Purchases restored", GameRunner.Screen());
             GameRunner.Click("10 K");
+            // Back in the shop, the message comes again and closes with OK.
+            GameRunner.Click("RestoreBtn");
+            Assert.Contains("\"Purchases restored\"", GameRunner.Screen());
+            GameRunner.Click("OkBtn");
+            Assert.DoesNotContain("Purchases restored", GameRunner.Screen());
         }
     }
 }

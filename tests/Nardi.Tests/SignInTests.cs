@@ -45,7 +45,7 @@ public class SignInTests : IDisposable
     }
 
     [Fact]
-    public void Signing_in_with_VK_shows_the_name_and_binds_the_account()
+    public void Signing_in_with_VK_shows_the_name_binds_the_account_and_shares()
     {
         Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
         StartAtProfile();
@@ -54,10 +54,14 @@ public class SignInTests : IDisposable
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
         Assert.Equal("1001", GameRunner.Server.Players[Me].AccId);
         Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
+        GameRunner.Click("ShareBtn");
+        Assert.Contains("\"Share successfull\"", GameRunner.Screen());
+        GameRunner.Click("OkBtn");
+        Assert.Contains("[Button ShareBtn]", GameRunner.Screen());
     }
 
     [Fact]
-    public void Signing_in_with_Facebook_shows_the_name_and_binds_the_account()
+    public void Signing_in_with_Facebook_shows_the_name_binds_the_account_and_opens_the_friends()
     {
         Write("fb.json", new { id = "5550001", first_name = "John", last_name = "Smith", picture = new { data = new { url = "" } } });
         StartAtProfile();
@@ -66,16 +70,40 @@ public class SignInTests : IDisposable
         Assert.True(GameRunner.WaitFor("[Button FBLogoutBtn]"), GameRunner.Screen());
         Assert.Equal("5550001", GameRunner.Server.Players[Me].AccId);
         Assert.Equal((int)AuthType.FB, GameRunner.Server.Players[Me].AccType);
+        // A user with no friends opens the friends screen.
+        GameRunner.Click("FriendsBtn");
+        Assert.Contains("[Button SelectInviteBtn]", GameRunner.Screen());
+    }
+
+    [Fact]
+    public void Signing_in_with_VK_on_the_account_screen_binds_the_account_and_Back_returns_to_the_settings()
+    {
+        Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
+        GameRunner.Start(GameRunner.NewDataFolder(), true);
+        Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
+        GameRunner.Click("SettingsBtn");
+        GameRunner.Click("AccountBtn");
+        GameRunner.Click("VKontakte");
+        Until(() => GameRunner.Server.Players[Me].AccId == "1001");
+        Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
+        GameRunner.Click("Back");
+        Assert.DoesNotContain("[Button VKontakte]", GameRunner.Screen());
+        // The settings take their buttons again.
+        GameRunner.Click("AccountBtn");
+        Assert.Contains("[Button VKontakte]", GameRunner.Screen());
     }
 
     [Fact]
     public void A_failed_sign_in_brings_the_buttons_back_and_the_game_goes_on_as_a_guest()
     {
         StartAtProfile();
-        // The failure comes on the next frame, well within the second that a click runs.
+        // The failure comes on the next frame, well within the second that a click runs; its
+        // message's OK brings the buttons back.
         GameRunner.Click("VKLoginBtn");
+        GameRunner.Click("OkBtn");
         Assert.Contains("[Button VKLoginBtn]", GameRunner.Screen());
         GameRunner.Click("FBLoginBtn");
+        GameRunner.Click("OkBtn");
         Assert.Contains("[Button FBLoginBtn]", GameRunner.Screen());
         Assert.Contains("\"Player1\"", GameRunner.Screen());
         Assert.Equal("", GameRunner.Server.Players[Me].AccId);

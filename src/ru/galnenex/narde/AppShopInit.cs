@@ -5,6 +5,8 @@ namespace ru.galnenex.narde
 {
     public class AppShopInit : NardiUnityLogicAdvanced
     {
+        private bool filled;
+
         public override void OnEnter(params object[] args)
         {
             ParentAdvanced.DoGlobalEvent(this, "on_create_shop");
@@ -19,7 +21,10 @@ namespace ru.galnenex.narde
                     Controller.Balance = PlayerPrefs.GetInt("game_balance", 0);
                     FillShop();
                     ParentAdvanced.DoGlobalEvent(this, "on_btn_disable");
-                    ParentAdvanced.DoGlobalEvent(this, "on_shop_filled", Controller.shop);
+                    // The shop's views keep their items: a second visit shows them as they are.
+                    if (!filled)
+                        ParentAdvanced.DoGlobalEvent(this, "on_shop_filled", Controller.shop);
+                    filled = true;
                     ParentAdvanced.SetActiveLogic("appshopready");
                     break;
             }
@@ -51,9 +56,6 @@ namespace ru.galnenex.narde
             Controller.shop.Add(new ItemModel("ru.galnenex.narde.160000coins", string.Empty, ProductType.Consumable, ItemModel.ShopTypes.@global, false, 160000, 41, 20f, ItemModel.PurchaseTypes.coins));
             Controller.shop.Add(new ItemModel("ru.galnenex.narde.450000coins", string.Empty, ProductType.Consumable, ItemModel.ShopTypes.@global, false, 450000, 46, 50f, ItemModel.PurchaseTypes.coins));
             Controller.shop.Add(new ItemModel("ru.galnenex.narde.1000000coins", string.Empty, ProductType.Consumable, ItemModel.ShopTypes.@global, false, 1000000, 112, 100f, ItemModel.PurchaseTypes.coins));
-            // The boards of the tables' cities, bought for coins.
-            foreach (string city in Controller.MoneyGamesList)
-                Controller.shop.Add(new ItemModel("ru.galnenex.narde." + city.ToLower() + "board", city, ProductType.NonConsumable, ItemModel.ShopTypes.local, false, 0, 0, 5000f, ItemModel.PurchaseTypes.board));
             SaveShop();
         }
 
