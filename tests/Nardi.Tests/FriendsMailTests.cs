@@ -9,7 +9,7 @@ public class FriendsMailTests
     static string Quoted(string text) { return "\"" + System.Text.RegularExpressions.Regex.Escape(text) + "\""; }
 
     [Fact]
-    public void The_lobby_counts_a_player_at_a_table_and_locks_the_tables_above_the_level()
+    public void The_lobby_counts_a_player_at_a_table_until_it_goes_back_and_locks_the_tables_above_the_level()
     {
         using (var game = new OnlineGame())
         {
@@ -18,6 +18,9 @@ public class FriendsMailTests
             game.A.Expect("\"Bet 50\"");
             game.A.Click("Moscow");
             game.B.Expect("\\[Button Moscow\\]\\s+\"Bet 50\"[^\\[]*\"PLAYERS: 1\"", 25);
+            game.A.Click("MainMenuBtn");
+            game.B.Expect("\\[Button Moscow\\]\\s+\"Bet 50\"[^\\[]*\"PLAYERS: 0\"", 25);
+            Assert.DoesNotContain("\"BACK\"", game.A.Screen);
         }
     }
 
