@@ -94,8 +94,14 @@ public class UIComponent : MonoBehaviour
         SendActiveLogic("btn_" + name);
     }
 
+    /// <summary>
+    /// All the buttons of a view that is shown; a hidden view's are left as they are, for the screen
+    /// shown later turns on only the buttons it names.
+    /// </summary>
     protected void Enable(bool enable)
     {
+        if (!isShow)
+            return;
         foreach (Button b in buttons)
             EnableBtn(enable, b.name);
     }
@@ -114,7 +120,8 @@ public class UIComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// The buttons' events: all on or off, or only the named ones (the rest left as they are).
+    /// The buttons' events: all on or off (of a view shown), or only the named ones (the rest left as
+    /// they are).
     /// </summary>
     protected virtual void HandleOnGlobalEvent(object sender, LogicEventArgs args)
     {

@@ -54,10 +54,14 @@ public class FriendGameTests
     }
 
     [Fact]
-    public void A_friend_who_cancels_the_invitation_has_the_popup_closed_and_stays_in_the_lobby()
+    public void After_an_online_game_a_friend_who_cancels_the_invitation_has_the_popup_closed_and_stays_in_the_lobby()
     {
         using (var game = new OnlineGame())
         {
+            game.Start();
+            game.Refuse();
+            foreach (var p in new[] { game.A, game.B })
+                p.Click("MainMenu");
             Invite(game);
             game.B.Click("cancel");
             Assert.DoesNotContain("challenged you", game.B.Screen);
