@@ -7,7 +7,7 @@
 // --http-port and --pvp-port point the game at a stand-in server on other ports than its own
 // (MainSettings.HTTP_PORT 9010 and PVP_PORT 5055).
 //
-// Commands, one a line: click NAME | type NAME TEXT | screen | wait SECONDS | quit
+// Commands, one a line: click NAME [N] | type NAME TEXT | screen | wait SECONDS | quit
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -64,7 +64,10 @@ static class Program
             switch (words[0])
             {
                 case "click":
-                    if (words.Length < 2 || !Engine.Click(words[1]))
+                    // click NAME N: the N-th of the buttons NAME that can be pressed (a list's items).
+                    string[] target = words.Length < 2 ? new string[0] : words[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    int n = 1;
+                    if (target.Length == 0 || target.Length > 1 && !int.TryParse(target[1], out n) || !Engine.Click(target[0], n))
                     {
                         Console.WriteLine("nothing to click: " + (words.Length < 2 ? "" : words[1]));
                         continue;
@@ -95,7 +98,7 @@ static class Program
                 case "quit":
                     return 0;
                 default:
-                    Console.WriteLine("commands: click NAME | type NAME TEXT | screen | wait SECONDS | quit");
+                    Console.WriteLine("commands: click NAME [N] | type NAME TEXT | screen | wait SECONDS | quit");
                     continue;
             }
             if (Engine.QuitRequested)

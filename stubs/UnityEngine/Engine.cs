@@ -125,23 +125,24 @@ namespace UnityEngine
                 if (mb.awoken && !mb.destroyed && mb.go.activeInHierarchy) Send(mb, "OnApplicationPause", paused);
         }
 
-        /// <summary>The active object of this name that a click can reach (a Button or a collider), or null.</summary>
-        public static GameObject FindClickable(string name)
+        /// <summary>The n-th (from 1, in the screen's order) active object of this name that a click can
+        /// reach (a Button or a collider), or null.</summary>
+        public static GameObject FindClickable(string name, int n = 1)
         {
             foreach (GameObject g in Visible())
             {
                 if (g.name != name) continue;
                 Button b = g.GetComponent<Button>();
-                if (b != null && b.enabled && Interactable(b)) return g;
-                if (b == null && HasCollider(g)) return g;
+                if (b != null && b.enabled && Interactable(b) && --n == 0) return g;
+                if (b == null && HasCollider(g) && --n == 0) return g;
             }
             return null;
         }
 
         /// <summary>A Button gets onClick.Invoke(); a collider gets a mouse click next frame. False when nothing matches.</summary>
-        public static bool Click(string name)
+        public static bool Click(string name, int n = 1)
         {
-            GameObject g = FindClickable(name);
+            GameObject g = FindClickable(name, n);
             if (g == null) return false;
             Button b = g.GetComponent<Button>();
             if (b != null)

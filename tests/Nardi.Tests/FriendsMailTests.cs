@@ -96,15 +96,18 @@ public class FriendsMailTests
     }
 
     [Fact]
-    public void A_friend_request_blocked_puts_the_asker_on_the_blacklist()
+    public void A_friend_request_arriving_after_earlier_mail_and_blocked_puts_the_asker_on_the_blacklist()
     {
         Player me, other;
         using (StartWithServer(out me, out other))
         {
-            GameRunner.Server.AddMail(me, new Mail { MsgId = 1, FromUid = other.Uid, Username = other.Name, Title = "FRIEND REQUEST" });
             GameRunner.Click("MessagesBtn");
+            Assert.True(GameRunner.WaitFor("\"WELCOME\""), GameRunner.Screen());
+            // A request that arrives later is listed below the earlier mail.
+            GameRunner.Server.AddMail(me, new Mail { MsgId = 1, FromUid = other.Uid, Username = other.Name, Title = "FRIEND REQUEST" });
+            GameRunner.Click("RefreshMailBtn");
             Assert.True(GameRunner.WaitFor("\"FRIEND REQUEST\""), GameRunner.Screen());
-            GameRunner.Click("MailItem");
+            GameRunner.Click("MailItem", 2);
             GameRunner.Click("BlockFriendBtn");
             GameRunner.Run(1f);
             Assert.DoesNotContain("\"FRIEND REQUEST\"", GameRunner.Screen());

@@ -73,9 +73,9 @@ public static class GameRunner
         return true;
     }
 
-    public static void Click(string name)
+    public static void Click(string name, int n = 1)
     {
-        if (!Engine.Click(name))
+        if (!Engine.Click(name, n))
             throw new InvalidOperationException("nothing to click: " + name + "\n" + Screen());
         Run(1f);
     }
