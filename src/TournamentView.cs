@@ -5,7 +5,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The tournament screen (on_show_tournament: the TournamentModel, or null when the player is in
 /// none, and whether the player's game may be joined): the tournament's number, its players as
-/// "joined/size", and the games of the bracket, one a line as "name - name". PlayBtn joins the player's game. It closes when a game or another screen opens.
+/// "joined/size", and the games of the bracket, one a line as "name - name" (and, once played, a line
+/// "WINNER: name"). PlayBtn joins the player's game. It closes when a game or another screen opens.
 /// </summary>
 public class TournamentView : UIComponent
 {
@@ -28,7 +29,8 @@ public class TournamentView : UIComponent
             Games.text = TextManager.GetString("WAITING FOR PLAYERS");
             return;
         }
-        Games.text = string.Join("\n", model.games.Select(g => string.Join(" - ", g.players.Select(p => model.usernames[p]).ToArray())).ToArray());
+        Games.text = string.Join("\n", model.games.Select(g => string.Join(" - ", g.players.Select(p => model.usernames[p]).ToArray())
+            + (g.winner > -1 ? "\n" + TextManager.GetString("WINNER") + ": " + model.usernames[g.winner] : string.Empty)).ToArray());
     }
 
     protected override void HandleOnGlobalEvent(object sender, LogicEventArgs args)

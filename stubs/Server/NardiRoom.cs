@@ -6,7 +6,7 @@
 // White from point 0 on its own board, so a move is turned half the board round for the other),
 // the doubles, the chat and the rematch, ends the game when a player has borne off all 15 chips or
 // resigned, dropped or refused a double, and settles the balances and experience in the players'
-// data.
+// data (and a tournament's game in its tournament, NardiTournament.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,6 +119,8 @@ namespace StandIn.Server
             }
             if (!dropped)
             {
+                if (over)
+                    NardiTournament.Left(server, room.Name, actor.UserId);
                 uids[me] = null;
                 Array.Clear(ready, 0, 2);
                 Array.Clear(rematch, 0, 2);
@@ -341,6 +343,7 @@ namespace StandIn.Server
                     Username = other == null ? "" : other.Name
                 });
             }
+            NardiTournament.End(server, room.Name, uids[winner]);
             Player[] ps = { PlayerAt(0), PlayerAt(1) };
             SendBoth(GameOver, true, winner.ToString(), "", kind.ToString(), amount.ToString(), amount.ToString(), "", "",
                 Balances(","), string.Join(",", ps.Select(p => p == null ? "0" : Rank(p).ToString())), string.Join(",", xp));

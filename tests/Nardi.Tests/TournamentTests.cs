@@ -6,7 +6,7 @@ using Xunit;
 public class TournamentTests
 {
     [Fact]
-    public void Two_players_register_see_the_bracket_and_play_its_game()
+    public void Two_players_register_see_the_bracket_and_play_its_game_whose_winner_is_marked_and_paid_the_prize()
     {
         using (var game = new OnlineGame())
         {
@@ -23,13 +23,15 @@ public class TournamentTests
                 p.Click("PlayBtn");
             }
             game.Ready();
+            GameProcess winner = game.Mover;
             game.Refuse();
             foreach (var p in new[] { game.A, game.B })
             {
                 p.Expect("\"MATCH OVER\"");
                 p.Click("MainMenu");
-                p.Expect(bracket + "\\s+\\[Button PlayBtn \\(disabled\\)\\]");
+                p.Expect(bracket.TrimEnd('"') + " \\| WINNER: " + game.Name(winner) + "\"\\s+\\[Button PlayBtn \\(disabled\\)\\]");
             }
+            Assert.Equal(GameServer.StartBalance - NardiTournament.Bet + NardiTournament.Bet * NardiTournament.Size, game.Balance(winner));
         }
     }
 }
