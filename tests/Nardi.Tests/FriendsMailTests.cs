@@ -9,7 +9,7 @@ public class FriendsMailTests
     static string Quoted(string text) { return "\"" + System.Text.RegularExpressions.Regex.Escape(text) + "\""; }
 
     [Fact]
-    public void The_lobby_counts_a_player_at_a_table_and_locks_the_tables_above_the_level()
+    public void The_lobby_counts_a_player_at_a_table_until_it_goes_back_and_locks_the_tables_above_the_level()
     {
         using (var game = new OnlineGame())
         {
@@ -18,6 +18,9 @@ public class FriendsMailTests
             game.A.Expect("\"Bet 50\"");
             game.A.Click("Moscow");
             game.B.Expect("\\[Button Moscow\\]\\s+\"Bet 50\"[^\\[]*\"PLAYERS: 1\"", 25);
+            game.A.Click("MainMenuBtn");
+            game.B.Expect("\\[Button Moscow\\]\\s+\"Bet 50\"[^\\[]*\"PLAYERS: 0\"", 25);
+            Assert.DoesNotContain("\"BACK\"", game.A.Screen);
         }
     }
 
@@ -93,15 +96,18 @@ public class FriendsMailTests
     }
 
     [Fact]
-    public void A_friend_request_blocked_puts_the_asker_on_the_blacklist()
+    public void A_friend_request_arriving_after_earlier_mail_and_blocked_puts_the_asker_on_the_blacklist()
     {
         Player me, other;
         using (StartWithServer(out me, out other))
         {
-            GameRunner.Server.AddMail(me, new Mail { MsgId = 1, FromUid = other.Uid, Username = other.Name, Title = "FRIEND REQUEST" });
             GameRunner.Click("MessagesBtn");
+            Assert.True(GameRunner.WaitFor("\"WELCOME\""), GameRunner.Screen());
+            // A request that arrives later is listed below the earlier mail.
+            GameRunner.Server.AddMail(me, new Mail { MsgId = 1, FromUid = other.Uid, Username = other.Name, Title = "FRIEND REQUEST" });
+            GameRunner.Click("RefreshMailBtn");
             Assert.True(GameRunner.WaitFor("\"FRIEND REQUEST\""), GameRunner.Screen());
-            GameRunner.Click("MailItem");
+            GameRunner.Click("MailItem", 2);
             GameRunner.Click("BlockFriendBtn");
             GameRunner.Run(1f);
             Assert.DoesNotContain("\"FRIEND REQUEST\"", GameRunner.Screen());
