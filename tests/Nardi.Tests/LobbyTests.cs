@@ -69,15 +69,6 @@ public class LobbyTests
     public void Dice_statistics_show_the_players_and_the_computers_rolls()
     {
         GameRunner.Start(GameRunner.NewDataFolder());
-        // The settings seen, then a game against the computer (which drops the double offered at once).
-        GameRunner.Click("SettingsBtn");
-        GameRunner.Click("MainLobbyBtn");
-        GameRunner.Click("SingleGameBtn");
-        Assert.True(GameRunner.WaitFor(" pick\"", 30f), GameRunner.Screen());
-        GameRunner.Click("DoubleBet");
-        GameRunner.Click("PositiveBtn");
-        GameRunner.Run(2f);
-        GameRunner.Click("MainMenu");
         int before = Total(Dice.Disp), beforeAI = Total(Dice.DispAI);
         for (int i = 0; i < 5; i++)
             Dice.Roll(false, i % 2);

@@ -136,11 +136,14 @@ public class SinglePlayerTests
     }
 
     [Fact]
-    public void The_computer_drops_the_double_and_the_game_is_won()
+    public void The_computer_drops_the_double_and_the_game_is_won_leaving_the_settings_as_they_were()
     {
         GameRunner.Start(GameRunner.NewDataFolder());
         int wins = StatisticSP.Wins;
         SaveGame();
+        // The settings seen before the game keep their buttons after it.
+        GameRunner.Click("SettingsBtn");
+        GameRunner.Click("MainLobbyBtn");
         GameRunner.Click("SingleGameBtn");
         HumanTurn();
         GameRunner.Click("DoubleBet");
@@ -152,6 +155,8 @@ public class SinglePlayerTests
         GameRunner.Run(2f);
         GameRunner.Click("MainMenu");
         Assert.DoesNotContain("\"ACCEPT\"", GameRunner.Screen());
+        GameRunner.Click("SettingsBtn");
+        Assert.Contains("[Button DiceStatBtn]", GameRunner.Screen());
     }
 
     [Fact]
