@@ -112,6 +112,8 @@ public class FriendsMailTests
             GameRunner.Run(1f);
             Assert.DoesNotContain("\"FRIEND REQUEST\"", GameRunner.Screen());
             GameRunner.Click("FriendsBtn");
+            // The blacklist shows the friend list's answer, which comes in real time, as before a user's next click.
+            GameRunner.WaitFor("never", 2f);
             GameRunner.Click("SelectBlockedBtn");
             Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
             Assert.Contains(other.Uid, me.Ignore);
