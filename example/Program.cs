@@ -64,10 +64,15 @@ static class Program
             switch (words[0])
             {
                 case "click":
-                    // click NAME N: the N-th of the buttons NAME that can be pressed (a list's items).
-                    string[] target = words.Length < 2 ? new string[0] : words[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    int n = 1;
-                    if (target.Length == 0 || target.Length > 1 && !int.TryParse(target[1], out n) || !Engine.Click(target[0], n))
+                    // click NAME N: the N-th of the buttons NAME that can be pressed (a list's items);
+                    // the last word is N only when it is a number after a name ("10 K" is a name).
+                    string target = words.Length < 2 ? "" : words[1];
+                    int last = target.LastIndexOf(' '), n = 1;
+                    if (last > 0 && int.TryParse(target.Substring(last + 1), out n))
+                        target = target.Substring(0, last).TrimEnd();
+                    else
+                        n = 1;
+                    if (target.Length == 0 || !Engine.Click(target, n))
                     {
                         Console.WriteLine("nothing to click: " + (words.Length < 2 ? "" : words[1]));
                         continue;
