@@ -446,12 +446,25 @@ public class UIBotPanel : UIComponent
         }
     }
 
+    /// <summary>
+    /// args[0] is the stake's multiplier; the cube shows the face of its power of two, so Multi[0]
+    /// is the face of a cube not yet doubled and Multi[1] to Multi[6] are 2 to 64.
+    /// </summary>
     void SetDoubleMulti(params object[] args)
     {
+        int face = 0;
+        for (int multi = (int)args[0]; multi > 1; multi /= 2)
+            face++;
+        Multiplicator.sprite = Multi[face];
     }
 
+    /// <summary>
+    /// args[1] is true when the cube is now the player's; the cube moves to that side.
+    /// </summary>
     void SetDoubleMultiWithPos(params object[] args)
     {
+        SetDoubleMulti(args[0]);
+        Cube.SetParent((bool)args[1] ? MeCube : OppCube, false);
     }
 
     void SetBarChip(params object[] args)
@@ -538,5 +551,7 @@ public class UIBotPanel : UIComponent
 
     void ResetDouble()
     {
+        SetDoubleMulti(1);
+        Cube.SetParent(DefaultCube, false);
     }
 }

@@ -160,6 +160,23 @@ public class SinglePlayerTests
     }
 
     [Fact]
+    public void The_cube_shows_a_taken_double_on_the_computers_side_and_goes_back_for_a_new_game()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        GameRunner.Click("SingleGameBtn");
+        HumanTurn();
+        GameRunner.Click("DoubleBet");
+        GameRunner.Click("PositiveBtn");
+        UIBotPanel panel = Object.FindObjectOfType<UIBotPanel>();
+        Assert.Same(panel.OppCube, panel.Cube.parent);
+        Assert.Same(panel.Multi[1], panel.Multiplicator.sprite);
+        GameRunner.Click("Restart");
+        GameRunner.Click("PositiveBtn");
+        Assert.Same(panel.DefaultCube, panel.Cube.parent);
+        Assert.Same(panel.Multi[0], panel.Multiplicator.sprite);
+    }
+
+    [Fact]
     public void With_the_colour_set_to_Black_the_players_chips_are_black()
     {
         GameRunner.Start(GameRunner.NewDataFolder());
