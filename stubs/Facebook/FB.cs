@@ -4,9 +4,11 @@
 // friends as {"data":[{"id":..}]}), or is cancelled when there is none; like the SDK's token, the
 // login is kept in PlayerPrefs. Graph API calls on /me answer the fields asked for from that file
 // (friends, as Graph does, with an empty data when the file has none); app requests and app
-// invites answer done. Callbacks come at once; without a login, or without the file, each call
+// invites answer done. As the SDK's, after its dialog or request, the callbacks come on the next
+// frame, never inside the call (Init's at once); without a login, or without the file, each call
 // answers with an error.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -35,6 +37,7 @@ namespace Facebook.Unity
     {
         const string SessionKey = "fb_stand_in_user_id";
         static int lastId;
+        static FacebookMono mono;
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return PlayerPrefs.GetString(SessionKey, "").Length > 0; } }
@@ -49,12 +52,15 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            JsonObject me = Profile();
-            string id = me != null && me["id"] != null ? me["id"].ToString() : "";
-            PlayerPrefs.SetString(SessionKey, id);
-            PlayerPrefs.Save();
-            if (callback != null)
-                callback(id.Length > 0 ? new Result(null, "{\"user_id\":\"" + id + "\",\"access_token\":\"stand-in-token\"}") : new Result(null, "{\"cancelled\":true}"));
+            Later(() =>
+            {
+                JsonObject me = Profile();
+                string id = me != null && me["id"] != null ? me["id"].ToString() : "";
+                PlayerPrefs.SetString(SessionKey, id);
+                PlayerPrefs.Save();
+                if (callback != null)
+                    callback(id.Length > 0 ? new Result(null, "{\"user_id\":\"" + id + "\",\"access_token\":\"stand-in-token\"}") : new Result(null, "{\"cancelled\":true}"));
+            });
         }
 
         public static void LogOut()
@@ -66,6 +72,11 @@ namespace Facebook.Unity
         /// <summary>"/me?fields=a,b.type(large),c.limit(100).fields(id)": the profile's a, b and c;
         /// friends, when the profile has none, {"data":[]}.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+        {
+            Later(() => { if (callback != null) callback(Graph(query)); });
+        }
+
+        static Result Graph(string query)
         {
             JsonObject me = IsLoggedIn ? Profile() : null;
             string[] parts = query.Split(new[] { '?' }, 2);
@@ -83,7 +94,7 @@ namespace Facebook.Unity
                     else if (field == "friends") answer[field] = new JsonObject { ["data"] = new JsonArray() };
                 result = new Result(null, answer.ToJsonString());
             }
-            if (callback != null) callback(result);
+            return result;
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
@@ -91,7 +102,7 @@ namespace Facebook.Unity
             FacebookDelegate<IAppRequestResult> callback = null)
         {
             if (callback != null)
-                callback(IsLoggedIn ? new Result(null, "{\"request\":\"" + ++lastId + "\",\"to\":[]}") : Failed("Not logged in"));
+                Later(() => callback(IsLoggedIn ? new Result(null, "{\"request\":\"" + ++lastId + "\",\"to\":[]}") : Failed("Not logged in")));
         }
 
         public static class Mobile
@@ -99,11 +110,24 @@ namespace Facebook.Unity
             public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
             {
                 if (callback != null)
-                    callback(IsLoggedIn ? new Result(null, "{\"didComplete\":true}") : Failed("Not logged in"));
+                    Later(() => callback(IsLoggedIn ? new Result(null, "{\"didComplete\":true}") : Failed("Not logged in")));
             }
         }
 
         static JsonObject Profile() { return ProfileFile.Read("FB_PROFILE", "FacebookProfile.json"); }
+
+        /// <summary>Runs the answer on the next frame.</summary>
+        static void Later(Action answer)
+        {
+            if (mono == null) mono = new GameObject("FacebookMono").AddComponent<FacebookMono>();
+            mono.StartCoroutine(NextFrame(answer));
+        }
+
+        static IEnumerator NextFrame(Action action)
+        {
+            yield return null;
+            action();
+        }
 
         static Result Failed(string message)
         {
@@ -117,4 +141,6 @@ namespace Facebook.Unity
             public string RawResult { get; private set; }
         }
     }
+
+    internal sealed class FacebookMono : MonoBehaviour { }
 }

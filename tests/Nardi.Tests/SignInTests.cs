@@ -76,13 +76,20 @@ public class SignInTests : IDisposable
     }
 
     [Fact]
-    public void Signing_in_with_VK_on_the_account_screen_binds_the_account_and_Back_returns_to_the_settings()
+    public void Signing_in_on_the_account_screen_binds_the_account_and_Back_returns_to_the_settings()
     {
         Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
+        Write("fb.json", new { id = "5550001", first_name = "John", last_name = "Smith", picture = new { data = new { url = "" } } });
         GameRunner.Start(GameRunner.NewDataFolder(), true);
         Assert.True(GameRunner.WaitFor("\"Player1\""), GameRunner.Screen());
         GameRunner.Click("SettingsBtn");
         GameRunner.Click("AccountBtn");
+        GameRunner.Click("Facebook");
+        Until(() => GameRunner.Server.Players[Me].AccId == "5550001");
+        Assert.Equal((int)AuthType.FB, GameRunner.Server.Players[Me].AccType);
+        // The buttons, disabled while signing in, come back when the answer has come.
+        Assert.True(GameRunner.WaitFor("[Button Facebook]"), GameRunner.Screen());
+        Assert.Contains("[Button VKontakte]", GameRunner.Screen());
         GameRunner.Click("VKontakte");
         Until(() => GameRunner.Server.Players[Me].AccId == "1001");
         Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
