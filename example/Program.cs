@@ -67,7 +67,7 @@ static class Program
                     // click NAME N: the N-th of the buttons NAME that can be pressed (a list's items);
                     // the last word is N only when it is a number after a name ("10 K" is a name).
                     string target = words.Length < 2 ? "" : words[1];
-                    int last = target.LastIndexOf(' '), n = 1;
+                    int last = target.LastIndexOf(' '), n;
                     if (last > 0 && int.TryParse(target.Substring(last + 1), out n))
                         target = target.Substring(0, last).TrimEnd();
                     else

@@ -73,7 +73,8 @@ namespace Facebook.Unity
         /// friends, when the profile has none, {"data":[]}.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
-            Later(() => { if (callback != null) callback(Graph(query)); });
+            if (callback != null)
+                Later(() => callback(Graph(query)));
         }
 
         static Result Graph(string query)

@@ -82,8 +82,9 @@ namespace StandIn.Server
             if (t == null || t.Winners[game] >= 0)
                 return;
             t.Winners[game] = t.Uids.IndexOf(winnerUid);
-            server.GetOrAddPlayer(winnerUid).Balance += Bet * Size;
-            server.Log("tournament " + t.Id + ": " + server.GetOrAddPlayer(winnerUid).Name + " wins " + Bet * Size);
+            Player winner = server.GetOrAddPlayer(winnerUid);
+            winner.Balance += Bet * Size;
+            server.Log("tournament " + t.Id + ": " + winner.Name + " wins " + Bet * Size);
         }
 
         /// <summary>A player leaves the room of a tournament's game: event 100 with the bracket as it is now.</summary>

@@ -65,6 +65,13 @@ public static class GameRunner
             Engine.Frame(1f / 30f);
     }
 
+    // Runs frames in real time until done() holds, at most the seconds given.
+    public static void Until(Func<bool> done, float seconds = 10f)
+    {
+        for (int i = 0; i < seconds * 20 && !done(); i++)
+            WaitFor("never", 0.05f);
+    }
+
     // Runs frames in real time until the screen shows the text (false when it does not in time).
     public static bool WaitFor(string text, float seconds = 10f)
     {

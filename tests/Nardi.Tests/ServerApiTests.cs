@@ -87,8 +87,7 @@ public class ServerApiTests
             GameRunner.Click("FeedbackBtn");
             Assert.True(Engine.Type("InputFieldText", "The dice hate me"));
             GameRunner.Click("SendFeedbackBtn");
-            for (int i = 0; i < 100 && GameRunner.Server.Feedback.Count == 0; i++)
-                GameRunner.WaitFor("never", 0.05f);
+            GameRunner.Until(() => GameRunner.Server.Feedback.Count > 0, 5f);
             Assert.Equal("The dice hate me", GameRunner.Server.Feedback.Single().Text);
             Assert.Equal(Me, GameRunner.Server.Feedback.Single().Uid);
         }

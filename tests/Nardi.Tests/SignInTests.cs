@@ -38,12 +38,6 @@ public class SignInTests : IDisposable
         GameRunner.Click("ProfileBtn");
     }
 
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 200 && !done(); i++)
-            GameRunner.WaitFor("never", 0.05f);
-    }
-
     [Fact]
     public void Signing_in_with_VK_shows_the_name_binds_the_account_and_shares()
     {
@@ -85,13 +79,13 @@ public class SignInTests : IDisposable
         GameRunner.Click("SettingsBtn");
         GameRunner.Click("AccountBtn");
         GameRunner.Click("Facebook");
-        Until(() => GameRunner.Server.Players[Me].AccId == "5550001");
+        GameRunner.Until(() => GameRunner.Server.Players[Me].AccId == "5550001");
         Assert.Equal((int)AuthType.FB, GameRunner.Server.Players[Me].AccType);
         // The buttons, disabled while signing in, come back when the answer has come.
         Assert.True(GameRunner.WaitFor("[Button Facebook]"), GameRunner.Screen());
         Assert.Contains("[Button VKontakte]", GameRunner.Screen());
         GameRunner.Click("VKontakte");
-        Until(() => GameRunner.Server.Players[Me].AccId == "1001");
+        GameRunner.Until(() => GameRunner.Server.Players[Me].AccId == "1001");
         Assert.Equal((int)AuthType.VK, GameRunner.Server.Players[Me].AccType);
         GameRunner.Click("Back");
         Assert.DoesNotContain("[Button VKontakte]", GameRunner.Screen());
@@ -153,7 +147,7 @@ public class SignInTests : IDisposable
         GameRunner.Click("VKLoginBtn");
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
         GameRunner.Click("FriendsBtn");
-        Until(() => GameRunner.Server.Players[Me].Friends.Contains("olga-device"));
+        GameRunner.Until(() => GameRunner.Server.Players[Me].Friends.Contains("olga-device"));
         Assert.Contains("olga-device", GameRunner.Server.Players[Me].Friends);
         GameRunner.Click("SelectInviteBtn");
         Assert.True(GameRunner.WaitFor("\"Boris Orlov\""), GameRunner.Screen());

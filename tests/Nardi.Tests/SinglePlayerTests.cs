@@ -51,8 +51,7 @@ public class SinglePlayerTests
             Assert.Equal(games + 1, StatisticSP.Games);
             Assert.Equal(wins + (Nardi.Instance.Board.units[24].Chips == 15 ? 1 : 0), StatisticSP.Wins);
             StandIn.Server.Player me = GameRunner.Server.Players[AfApi.UUID];
-            for (int i = 0; i < 100 && me.Games != StatisticSP.Games; i++)
-                GameRunner.WaitFor("never", 0.05f);
+            GameRunner.Until(() => me.Games == StatisticSP.Games, 5f);
             Assert.Equal(StatisticSP.Games, me.Games);
             Assert.Equal(StatisticSP.Wins, me.Wins);
             GameRunner.Run(2f);
