@@ -22,17 +22,17 @@ public class SinglePlayerTests
         return GameRunner.Screen();
     }
 
-    // A saved game against the computer, White (the human) to play 6-5: White on 5 and 17, Black
-    // on 16 and 22, the rest borne off: the computer is far behind in the race.
-    static void SaveGame()
+    // A saved game against the computer, White (the human) to play; by default 6-5 with White on
+    // 5 and 17, Black on 16 and 22, the rest borne off: the computer is far behind in the race.
+    static void SaveGame(string white = "5,17", string black = "16,22", int d1 = 6, int d2 = 5)
     {
         INardiGame n = Nardi.Instance;
         n.Init();
-        H.Place(n, "5,17", "16,22");
-        n.SetDices(6, 5);
+        H.Place(n, white, black);
+        n.SetDices(d1, d2);
         n.FirstRoll = false;
         n.IsHotseat = false;
-        PlayerPrefs.SetString("savegamevar_hs_false", "{\"Dices\":[6,5],\"DoubleState\":0,\"IsBeaver\":false}");
+        PlayerPrefs.SetString("savegamevar_hs_false", "{\"Dices\":[" + d1 + "," + d2 + "],\"DoubleState\":0,\"IsBeaver\":false}");
         PlayerPrefs.SetString("savegameobj_hs_false", JsonConvert.SerializeObject((Nardi)n, Formatting.None, new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate }));
         PlayerPrefs.Save();
     }
@@ -156,6 +156,22 @@ public class SinglePlayerTests
         Assert.DoesNotContain("\"ACCEPT\"", GameRunner.Screen());
         GameRunner.Click("SettingsBtn");
         Assert.Contains("[Button DiceStatBtn]", GameRunner.Screen());
+    }
+
+    // White, all on its head, has no move with 6-6 (Black holds 6): the restored computer offers a
+    // double, and declining it loses the game.
+    [Fact]
+    public void The_computers_double_declined_is_a_lost_game()
+    {
+        GameRunner.Start(GameRunner.NewDataFolder());
+        int games = StatisticSP.Games, wins = StatisticSP.Wins;
+        SaveGame("0*15", "6", 6, 6);
+        GameRunner.Click("SingleGameBtn");
+        GameRunner.Click("RejectDouble");
+        Assert.Contains("\"MATCH OVER\"", GameRunner.Screen());
+        Assert.Equal(games + 1, StatisticSP.Games);
+        Assert.Equal(wins, StatisticSP.Wins);
+        Assert.Equal(0, StatisticSP.WinStreak);
     }
 
     [Fact]

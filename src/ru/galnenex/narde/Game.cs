@@ -575,9 +575,9 @@ namespace ru.galnenex.narde
 				loseMes = TextManager.GetString ("Black won!");
 			}
 
-			// The message and result are chosen from nardi.Player, the side that moved last, not
-			// from winPlayer. Outside hotseat both messages stay empty.
-			string resultMessage = (nardi.Player == nardi.Human) ? winMes : loseMes;
+			// The message and result follow winPlayer, which after a declined double need not be
+			// the side to move. Outside hotseat both messages stay empty.
+			string resultMessage = (winPlayer == nardi.Human) ? winMes : loseMes;
 			// A declined double always scores as a single win (winType 1). Otherwise MoveRules
 			// decides, and a winType of 2 counts as a gammon (mars) in the statistics.
 			int winType = (rejected) ? 1 : nardi.MoveRules.GetScoreWin (winPlayer);
@@ -590,7 +590,7 @@ namespace ru.galnenex.narde
 
 			int playerOut = nardi.Player;
 
-			bool isWin = nardi.Player == nardi.Human;
+			bool isWin = winPlayer == nardi.Human;
 			GameResultState resState;
 			if (!rejected) {
 				resState = (isWin) ? GameResultState.WinGame : GameResultState.LoseGame;
@@ -602,13 +602,13 @@ namespace ru.galnenex.narde
 				resultMessage += TextManager.GetString ("GAMMON");
 			}
 
-			if (!nardi.IsHotseat && nardi.Player == nardi.Human) {
+			if (!nardi.IsHotseat && winPlayer == nardi.Human) {
 				Controller.Wins++;
 				this.isWin = true;
 				if (winType == 2) {
 					Controller.Mars++;
 				}
-			} else if (!nardi.IsHotseat && nardi.Player == nardi.Computer) {
+			} else if (!nardi.IsHotseat && winPlayer == nardi.Computer) {
 				Controller.WinStreak = 0;
 				if (winType == 2) {
 					Controller.LoseMars++;
