@@ -178,7 +178,7 @@ public static class Dice {
             }
         }
 
-        if (isDouble) {
+        if (num[0] == num[1]) {
             // A kept double cuts the weight by 6, or by 10 once more than 40 rolls were made. For
             // example, 10 becomes 4, or 0 late in a game, and at 0 the next double is always
             // redrawn. Each non-double then raises the weight by 1, up to 10.
@@ -760,7 +760,7 @@ public static class Dice {
                 }
             }
 
-            if (isDouble) {
+            if (dicesPool[i][0] == dicesPool[i][1]) {
                 doubleWeight[0] -= 5;
             } else if (doubleWeight[0] < 10) {
                 doubleWeight[0]++;
@@ -940,7 +940,7 @@ public static class Dice {
     static void ManWeights(int pl, byte rng) {
 
         float decr = decrs[pl][rng];
-        weights_old[pl] = weights[pl];
+        weights_old[pl] = (float[])weights[pl].Clone();
         weights[pl][rng] -= decr;
 
         decrs[pl][rng] *= 2;
@@ -961,7 +961,7 @@ public static class Dice {
     static void ManWeights(int pl, byte[] rng) {
 
         float[] decr = new float[] { decrs[pl][rng[0]], decrs[pl][rng[1]] };
-        weights_old[pl] = weights[pl];
+        weights_old[pl] = (float[])weights[pl].Clone();
         weights[pl][rng[0]] -= decr[0];
         weights[pl][rng[1]] -= decr[1];
 

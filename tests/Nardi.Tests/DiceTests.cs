@@ -46,4 +46,20 @@ public class DiceTests
         Assert.Equal("1", PlayerPrefs.GetString("dispers_ctr_game1"));
         Assert.Contains(Dice.D1 + ":" + Dice.D2 + ":1", PlayerPrefs.GetString("dispers_game1"));
     }
+
+    // The throttled roll: a double it redraws does not count as kept, so doubles still come late
+    // in a game (about 15 in 200 rolls; none when each redraw cut the weight).
+    [Fact]
+    public void Throttled_roll_keeps_giving_doubles_after_redrawn_ones()
+    {
+        H.FreshPrefs();
+        Dice.ResetGameStat();
+        int doubles = 0;
+        for (int i = 0; i < 300; i++)
+        {
+            Dice._Roll(true, 0);
+            if (i >= 100 && Dice.D1 == Dice.D2) doubles++;
+        }
+        Assert.True(doubles >= 4, doubles + " doubles in rolls 100-299");
+    }
 }
