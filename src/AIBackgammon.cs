@@ -114,8 +114,8 @@ public class AIBackgammon: IAI {
         if (isDoubleContact) {
 
             // Answers 2 for a redouble when the lead beats the threshold for twice the offered
-            // stake; beavers are never redoubled.
-            if (!isBeaver && wEval > doubleValues[doubleMulti * 2]) {
+            // stake; beavers are never redoubled, and the cube stops at 64.
+            if (!isBeaver && doubleMulti < 64 && wEval > doubleValues[doubleMulti * 2]) {
                 return 2;
             } else {
                 // The contact game accepts a deficit down to -60, a race only down to -40.

@@ -96,7 +96,7 @@ public class ChipView : MonoBehaviour
 			PartialMove nm = moveQueue.Dequeue ();
 			// Dequeueing stops while isDelaying is set, so queued moves run one after another and
 			// never overlap.
-			StartCoroutine (StartMovingWithDelay (nm.NewPos, nm.Line, nm.NumInRow));
+			StartCoroutine (StartMovingWithDelay (nm.NewPos, nm.NewScale, nm.Line, nm.NumInRow));
 		}
 	}
 
@@ -159,11 +159,12 @@ public class ChipView : MonoBehaviour
 		Move (move.NewPos, move.NewScale, move.Line, move.NumInRow);
 	}
 
-	IEnumerator StartMovingWithDelay (Vector3 newPos, bool line, int num)
+	IEnumerator StartMovingWithDelay (Vector3 newPos, Vector3 newScale, bool line, int num)
 	{
 		isMovinLine = line;
 		moveChipLerpStep = 0;
 		chipTargetPos = newPos;
+		chipTargetScale = newScale;
 		if (!line) {
 			GetParabolaCoef(this.transform.position, chipTargetPos);
 		}

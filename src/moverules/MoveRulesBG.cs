@@ -382,13 +382,13 @@ namespace moverules
             return result;
         }
         /// <summary>
-        /// 3 if the loser still has a chip on its bar or in its start quarter, 2 if it bore off
-        /// none, otherwise 1.
+        /// 3 if the loser bore off none and still has a chip on its bar or in its start quarter, 2
+        /// if it bore off none, otherwise 1.
         /// </summary>
         public int GetScoreWin(int pl)
         {
             int score = 0;
-            if (game.Board.units[26 + OppositePlayer(pl)].Count > 0 || CountInStartLoc(OppositePlayer(pl)) > 0)
+            if (game.Board.units[24 + OppositePlayer(pl)].Count == 0 && (game.Board.units[26 + OppositePlayer(pl)].Count > 0 || CountInStartLoc(OppositePlayer(pl)) > 0))
                 score = 3;
             else if (game.Board.units[24 + OppositePlayer(pl)].Count == 0)
                 score = 2;
@@ -526,7 +526,7 @@ namespace moverules
         public int GetScoreLose(int pl)
         {
             int score = 0;
-            if (game.Board.units[26 + pl].Count > 0 || CountInStartLoc(pl) > 0)
+            if (game.Board.units[24 + pl].Count == 0 && (game.Board.units[26 + pl].Count > 0 || CountInStartLoc(pl) > 0))
                 score = 3;
             else if (game.Board.units[24 + pl].Count == 0)
                 score = 2;
