@@ -116,7 +116,12 @@ public class Board : IEquatable<Board> {
     }
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        int hash = 17;
+        foreach (Unit unit in units)
+        {
+            hash = hash * 31 + unit.GetHashCode();
+        }
+        return hash;
     }
 
     public string ToDebugString()

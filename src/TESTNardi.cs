@@ -112,18 +112,20 @@ public static class TESTNardi
                 wc++;
             }
         }
+        // The chips left on the start point restack from 0, plus the base lowered below.
+        for (int i = wc; i < 15; i++) ChipVertPos[i] += 1 - wc;
 
 
-        // Stacking pass: a chip one index after another with the same point is raised one more.
-        // For example white {3,3,5} gives heights 1,2,1, later lowered to 0,1,0. It indexes by
-        // list position, so it lines up with chips only when every entry is moved.
-        int org =  0;
+        // Stacking pass: a chip one index after another with the same point is raised one above
+        // it. For example white {3,3,3,5} gives heights 1,2,3,1, later lowered to 0,1,2,0. It
+        // indexes by list position, so it lines up with chips only when every entry is moved.
+        int org = -1;
         for (int i = 0; i < whitePos.Length; i++)
         {
             ChipVertPos[i]++;
             if (whitePos[i] == org)
             {
-                ChipVertPos[i]++;
+                ChipVertPos[i] = ChipVertPos[i - 1] + 1;
             }
             org = whitePos[i];
         }
@@ -142,14 +144,15 @@ public static class TESTNardi
                 bc++;
             }
         }
+        for (int i = bc; i < 30; i++) ChipVertPos[i] += 16 - bc;
 
-        org = 0;
+        org = -1;
         for (int i = 0; i < blackPos.Length; i++)
         {
             ChipVertPos[i + 15]++;
             if (blackPos[i] == org)
             {
-                ChipVertPos[i + 15]++;
+                ChipVertPos[i + 15] = ChipVertPos[i + 14] + 1;
             }
             org = blackPos[i];
         }

@@ -58,7 +58,7 @@ public class Unit : Stack<ChipModel>, IEquatable<Unit>
     }
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return Player * 31 + Chips;
     }
     private string GetChips(ChipModel[] top)
     {
