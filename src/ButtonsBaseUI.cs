@@ -19,6 +19,14 @@ public class ButtonsBaseUI : AssignerBase, IAssigner {
 		// EnableBtn never changes buttons whose names are cached here.
 		foreach (Button nb in NonBlockButtons)
 			nonBlockingNames.Add(nb.name);
+		// The buttons assigned in the inspector are keyed by name too, so EnableBtn finds them
+		// without a scene search.
+		foreach (Button b in buttons)
+		{
+			if (!buttonsDict.ContainsKey(b.name))
+				buttonsDict.Add(b.name, new List<Button>());
+			buttonsDict[b.name].Add(b);
+		}
 	}
 
 	void AddButton(Button button)
@@ -43,8 +51,8 @@ public class ButtonsBaseUI : AssignerBase, IAssigner {
 	}
 		
 	protected void Enable (bool enable) {
-		// Every name in buttons is already in buttonsDict, so EnableBtn never adds to the list
-		// during this loop.
+		// Every name in buttons is already in buttonsDict (_Start keys the inspector's), so
+		// EnableBtn never adds to the list during this loop.
 		foreach (Button button in buttons) {
 			EnableBtn (enable, button.name);
 		}
@@ -86,8 +94,8 @@ public class ButtonsBaseUI : AssignerBase, IAssigner {
 	}
 
 	public virtual void EnableButton (bool enabled, string[] names) {
-		foreach (Button button in buttons) {
-			EnableBtn (enabled, button.name);
+		foreach (string name in names) {
+			EnableBtn (enabled, name);
 		}
 	}
 

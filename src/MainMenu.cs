@@ -16,6 +16,7 @@ public class MainMenu : GameComponentBase, IGameComponent
     public GameObject PvpWIndow, SettingsWIndow, RecordsWindow, BTWIndow;
     private PvpMsg pvpmsg;
     private bool btnsInited;
+    private bool started;
 
     public Sprite[] ChatBtnsSprites;
     /// events 
@@ -28,13 +29,15 @@ public class MainMenu : GameComponentBase, IGameComponent
     /// </summary>
     void OnEnable()
     {
-        // Start is a coroutine, so starting it by name lets Unity also call it once on its own at
-        // startup; labels and button lists can therefore be built twice.
-        StartCoroutine("Start");
+        // Unity calls Start once on its own after the first enable, so it is started by name
+        // here only on a later enable.
+        if (started)
+            StartCoroutine("Start");
     }
 
     IEnumerator Start()
     {
+        started = true;
         if (this != null)
         {
             InitTexts();

@@ -424,7 +424,7 @@ public class MainMenuView : AssignerBase,IAssigner
                 CurrentState = MenuState.main;
                 SendActiveLogic("btn_HotSeatBtn");
                 break;
-			case "btnOnlineMode":
+			case "btnOnLineMode":
 				CurrentState = MenuState.main;
 				SendActiveLogic("btn_OnlineBtn");
 				break;
@@ -450,7 +450,7 @@ public class MainMenuView : AssignerBase,IAssigner
                 HintsSwitch();
                 break;
                 
-            case "btnRandomOpt":
+            case "btnRandomOrgOpt":
                 RndSwitch();
                 break;
             case "btnColorOpt":

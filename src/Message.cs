@@ -62,9 +62,9 @@ public class Message:GameComponentBase,IGameComponent
 
     IEnumerator Start()
     {
-        // The labels are set before the waits only when there is at least one button; InitText
-        // needs three buttons or it throws.
-        if (this != null && btns.Length > 0)
+        // The labels are set before the waits only for the three-button pause layout, the one
+        // InitText labels.
+        if (this != null && btns.Length == 3)
         {
             InitText();
         }
@@ -117,7 +117,8 @@ public class Message:GameComponentBase,IGameComponent
     {
         if (buttons != null)
         {
-            buttons.buttons.Clear();
+            foreach (var b in btns)
+                buttons.buttons.Remove(b);
         }
     }
 }

@@ -98,7 +98,6 @@ public class Native2dSimpleButton : GameComponentBase
 
             if (viewCamera == null) viewCamera = Camera.main;
         }
-        viewCamera = Camera.main;
         sprite = GetComponent<SpriteRenderer>();
 
         RefreshButton();

@@ -132,14 +132,16 @@ public class OnlineView : AssignerBase, IAssigner
                 {
                     complexHide = false;
                     // Undoes HideMenuComplete. Items parked under this transform with disabled
-                    // canvases go back under Content and become visible again.
+                    // canvases go back under Content and become visible again; the end events go
+                    // once, as after the scroll transition.
                     for (int i = 0; i < canvCollection.Count; i++)
                     {
                         canvCollection[i].GameObject.transform.SetParent(Content.transform, false);
                         
                         canvCollection[i].Canvas.enabled = true;
-                        SendActiveLogic("end_transition_scroll", null);
                     }
+                    SendActiveLogic("end_transition_scroll", null);
+                    SendActiveLogic("end_menu_shown", null);
                 }
                 else
                     ScrollTransition.StartTransition(canvCollection, transform);

@@ -46,6 +46,9 @@ public class SelectGameScroll : MonoBehaviour {
             // Wraps forward. With 3 groups, 2 becomes 0.
             if ((++startIndex) >= gameGroup.Length)
                 startIndex = 0;
+            // The group leaving the first slot goes to the left hide position; with as many
+            // groups as slots the loop below places it again in the last slot.
+            gameGroup[(startIndex + gameGroup.Length - 1) % gameGroup.Length].transforms.localPosition = positionHideLeft.localPosition;
 
             for (int i = 0; i < positionShow.Length; i++)
             {
@@ -79,6 +82,9 @@ public class SelectGameScroll : MonoBehaviour {
             // Wraps backward. 0 becomes the last group.
             if ((--startIndex) < 0)
                 startIndex = gameGroup.Length - 1;
+            // The group leaving the last slot goes to the right hide position; with as many
+            // groups as slots the loop below places it again in the first slot.
+            gameGroup[(startIndex + positionShow.Length) % gameGroup.Length].transforms.localPosition = positionHideRight.localPosition;
 
             for (int i = 0; i < positionShow.Length; i++)
             {

@@ -97,8 +97,8 @@ public class SelectedMessageViewController : UITransitionComponent {
 					CustomData = new object[]{ model.id },
 					onFinished = (dr) => { 
 						// Drops the result on error, on an empty texture, or when the user has
-						// moved to another mail meanwhile.
-						if (string.IsNullOrEmpty (dr.DownloadResult.error) && null != dr.DownloadResult.texture && dr.CustomData [0].Equals (model.id)) {
+						// moved to another mail or left the view (model cleared) meanwhile.
+						if (string.IsNullOrEmpty (dr.DownloadResult.error) && null != dr.DownloadResult.texture && null != model && dr.CustomData [0].Equals (model.id)) {
 							model.bannerTexture = dr.DownloadResult.texture;
 							MessageBanner.texture = model.bannerTexture;
 							MessageBanner.gameObject.SetActive (true);

@@ -124,12 +124,12 @@ public class UIBotPanel : UIComponent
 
     /// <summary>
     /// Keeps the first word and the next character plus a dot: "John Smith" becomes "John S.". A
-    /// trailing space makes Substring go past the end.
+    /// name whose only space ends it ("John ") is kept as it is.
     /// </summary>
     string TruncateName(string name)
     {
         int i = name.IndexOf(' ');
-        if (i > -1)
+        if (i > -1 && i + 1 < name.Length)
             return (name.Substring(0, i + 2) + ".");
         else
             return (name);

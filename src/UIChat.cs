@@ -12,13 +12,13 @@ public class UIChat : UIComponent
 {
     void RestoreChatHistory(params object[] args)
     {
-        // Each history entry is passed alone, so args[1] is missing and SetNewMessage's bool cast
-        // throws.
+        // The history keeps only the texts, "[name]: message", so an entry is the player's own
+        // when it starts with the player's name.
         List<string> list = args[0] as List<string>;
 
         for (int i = 0; i < list.Count; i++)
         {
-            SetNewMessage(list[i]);
+            SetNewMessage(list[i], list[i].StartsWith("[" + StaticHelpers.MyName + "]: "));
         }
     }
 

@@ -73,19 +73,23 @@ public class UIRollStatistic : UIComponent
             rows.Add(r.ToArray());
         }
 
-        // Items are created only for my rows and reused for the opponent, so SwitchStatistic
-        // writes rows[ri] into that same list.
+        // The rows of an earlier populate are replaced, not added to.
+        if (items != null)
+            foreach (var v in items)
+                Destroy(v.gameObject);
+        // Items are created for the longer of the two players' rows and shared by both, so
+        // SwitchStatistic writes rows[ri] into that same list and hides the items left over.
         items = new List<RollStatisticItem>(rows[myIdx].Length);
-        for (int i = 0; i < rows[myIdx].Length; i++)
+        for (int i = 0; i < Mathf.Max(rows[0].Length, rows[1].Length); i++)
         {
             GameObject g =
                 (GameObject)
                     Instantiate(Resources.Load("RollStatisticItem"));
             g.transform.SetParent(ScrollContent, false);
             RollStatisticItem item = g.GetComponent<RollStatisticItem>();
-            item.SetStatistic(rows[myIdx][i].Row, rows[myIdx][i].Rolls);
             items.Add(item);
         }
+        SwitchStatistic(0);
     }
 
     private void SwitchStatistic(int p)
@@ -98,9 +102,11 @@ public class UIRollStatistic : UIComponent
         else
             ri = myIdx - p;
 
-        for (int i = 0; i < rows[ri].Length; i++)
+        for (int i = 0; i < items.Count; i++)
         {
-            items[i].SetStatistic(rows[ri][i].Row, rows[ri][i].Rolls);
+            items[i].gameObject.SetActive(i < rows[ri].Length);
+            if (i < rows[ri].Length)
+                items[i].SetStatistic(rows[ri][i].Row, rows[ri][i].Rolls);
         }
 
         Hash.text = hash[p];

@@ -100,8 +100,13 @@ public class SinglePlayerTests
     [Fact]
     public void A_game_left_for_the_menu_comes_back_where_it_was()
     {
-        GameRunner.Start(GameRunner.NewDataFolder());
+        // A name with no family name ends in its space.
+        Application.persistentDataPath = GameRunner.NewDataFolder();
+        PlayerPrefs.SetString("player_name", "Ayaz ");
+        PlayerPrefs.Save();
+        GameRunner.Start(Application.persistentDataPath);
         GameRunner.Click("SingleGameBtn");
+        UIBotPanel panel = Object.FindObjectOfType<UIBotPanel>();
         HumanTurn();
         GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "pick")[0]);
         GameRunner.Click("Point" + BoardPlayer.Marked(GameRunner.Screen(), "to")[0]);
@@ -109,9 +114,17 @@ public class SinglePlayerTests
         GameRunner.Click("MenuOn");
         GameRunner.Click("Resume");
         GameRunner.Click("MenuOn");
+        System.IO.TextWriter log = Debug.Out;
+        Debug.Out = new System.IO.StringWriter();
         GameRunner.Click("MainMenu");
+        string told = Debug.Out.ToString();
+        Debug.Out = log;
         Assert.Contains("[Button SingleGameBtn]", GameRunner.Screen());
         Assert.DoesNotContain("[Button Point0]", GameRunner.Screen());
+        // The lobby's name reaches the game's panel, and the tables come back with one end of
+        // the transition, not one a table.
+        Assert.Equal("Ayaz ", panel.MeFullName.text);
+        Assert.Single(Regex.Matches(told, "end_transition_scroll"));
         GameRunner.Click("SingleGameBtn");
         Assert.Equal(position, Board(GameRunner.Screen()));
         Assert.NotEmpty(BoardPlayer.Marked(GameRunner.Screen(), "pick"));
