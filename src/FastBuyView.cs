@@ -90,17 +90,16 @@ public class FastBuyView : GameComponentBase, IGameComponent {
 
 	//включаем кнопки
 	public void BtnEnable() {
-		// The free coins button is not touched here; its visibility is set only by
-		// SetFreeCoinsBtnState.
+		// The free coins button's visibility is set only by SetFreeCoinsBtnState.
 		buyBtn.interactable = true;
-
+		getFreeCoinsBtn.interactable = true;
 		backBtn.interactable = true;
 	}
 
 	//выклюачем
 	public void BtnDisable() {
 		buyBtn.interactable = false;
-
+		getFreeCoinsBtn.interactable = false;
 		backBtn.interactable = false;
 	}
 

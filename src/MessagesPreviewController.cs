@@ -29,6 +29,9 @@ public class MessagesPreviewController : UITransitionComponent
         list = list.Where(m => !m.self).ToArray();
 
         if (null == Mails) Mails = new List<MailItemScript>();
+        // A mail no longer in the list (answered, read or deleted on the server) leaves it.
+        foreach (var stale in Mails.Where(m => !list.Any(l => l.id == m.Model.id)).ToArray())
+            RemoveMessage(stale.Model);
 
         for (int i = 0; i < list.Length; i++)
         {

@@ -228,7 +228,7 @@ public class NardiMain : GameComponentBase, IGameComponent
 				try
 				{
 					Destroy(go);
-					go = go;
+					go = null;
 				}
 				catch(Exception e)
 				{

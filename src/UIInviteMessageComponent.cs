@@ -69,6 +69,11 @@ public class UIInviteMessageComponent : UIComponent
         OneSignalClass.onSetData += HandleonSetData;
     }
 
+    void OnDestroy()
+    {
+        OneSignalClass.onSetData -= HandleonSetData;
+    }
+
     void HandleonSetData(string message, Dictionary<string, object> additionalData, bool isActive)
     {
         Debug.Log("[" + System.DateTime.Now.TimeOfDay + "]    *** *** *** " + message);
@@ -120,6 +125,7 @@ public class UIInviteMessageComponent : UIComponent
         else
         {
             AcceptGameInvite(additionalData);
+            inviteActive = false;
         }
     }
 
