@@ -39,8 +39,9 @@ public class FriendViewItem : UIComponent {
 
 	public void InitFriend(FriendModel model)
 	{
-		// Re-init with an equal model is skipped, keeping the current sprite and status.
-		if (!model.Equals(Model))
+		// Re-init with an equal model (same id) of the same status and name is skipped, keeping the
+		// current sprite.
+		if (!model.Equals(Model) || model.status != Model.status || model.username != Model.username)
 		{
 			Name.text = model.username;
 			if (model.avatar_sprite != null)
@@ -68,11 +69,13 @@ public class FriendViewItem : UIComponent {
 				switch (model.status)
 				{
 					case FriendOnlineStatus.Ingame:
+						StatusImage.enabled = true;
 						StatusImage.sprite = InGameSprite;
 						StatusText.text = TextManager.GetString("In Game");
 						StatusText.color = new Color32(255,246, 0, 255);
 						break;
 					case FriendOnlineStatus.Lobby:
+						StatusImage.enabled = true;
 						StatusImage.sprite = OnlineSprite;
 						StatusText.text = TextManager.GetString("Online");
 						StatusText.color = new Color32(0, 219, 0, 255);

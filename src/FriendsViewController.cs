@@ -56,8 +56,8 @@ public class FriendsViewController : UITransitionComponent
 
     /// <summary>
     /// All keyed items are hidden first, and only ids in models are shown again; newly created ones
-    /// are shown by InitFriendItem. A model whose id already exists keeps its old view without
-    /// InitFriend, so changed data is not refreshed.
+    /// are shown by InitFriendItem. A model whose id already exists reuses its view, initialised
+    /// again with the model's data.
     /// </summary>
     private void Populate(FriendModel[] models, GameObject prefab, bool restoreBtns = false)
     {
@@ -77,7 +77,7 @@ public class FriendsViewController : UITransitionComponent
             }
             else
             {
-                ShowItem(fItem, restoreBtns);
+                InitFriendItem(models[i], fItem, restoreBtns);
             }
         }
     }

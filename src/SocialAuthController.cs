@@ -47,12 +47,11 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 	public override event DLogicEvent OnResult;
 
 	/// <summary>
-	/// Subscribes to the VkApi singleton. LoggedIn is also added again before each Login() call,
-	/// since the handler removes itself.
+	/// Subscribes to the VkApi singleton. LoggedIn is added before each Login() call instead, since
+	/// the handler removes itself.
 	/// </summary>
 	private void Start() {
 		vkapi = VkApi.VkApiInstance;
-		vkapi.LoggedIn += OnAuthStateChanged;
 		vkapi.LoggedOut += OnLoggedOut;
 		vkapi.AccessDenied += (sender, e) => {
 			OnResult.Invoke(this, new LogicEventArgs("EventAuthedFAILED"));
@@ -308,11 +307,18 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		if(null != arg1.error) {
 			Debug.LogError("VK >> GET USER DATA FAILED");
 
-			// Error code 5 starts a new login instead of reporting failure. GlobalErrorHandler is
-			// notified in both branches.
+			// Error code 5 starts a new login, after which the data is requested again, instead of
+			// reporting failure. GlobalErrorHandler is notified in both branches.
 			if(arg1.error.error_code == "5") {
 				this.vkapi.LoggedIn += this.OnAuthStateChanged;
 				vkapi.Login();
+				onVkLoginAction = new OnVKLogin {
+					Action = "GET USER DATA",
+					Callback = () => {
+						VkGetUserData();
+					},
+					Args = new LogicEventArgs("EventAuthedFAILED")
+				};
 			} else {
 				OnResult.Invoke(this, new LogicEventArgs("EventGetDataFAILED"));
 			}
@@ -419,12 +425,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 				onVkLoginAction = new OnVKLogin {
 					Action = "SHARE",
 					Callback = () => {
-						VKRequest request = new VKRequest {
-							url = urlSave,
-							CallBackFunction = this.HandleVKSHare
-						};
-
-						vkapi.Call(request);
+						VKShare();
 					},
 					Args = new LogicEventArgs("EventVKShare", false)
 				};

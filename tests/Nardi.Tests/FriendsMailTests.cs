@@ -96,6 +96,32 @@ public class FriendsMailTests
     }
 
     [Fact]
+    public void A_friend_who_comes_online_is_shown_online_when_the_friends_are_listed_again()
+    {
+        Player me, other;
+        using (StartWithServer(out me, out other))
+        {
+            string device = "f" + System.Guid.NewGuid().ToString("N");
+            lock (GameRunner.Server.Sync)
+            {
+                me.Friends.Add(GameRunner.Uid(device));
+                GameRunner.Server.GetOrAddPlayer(GameRunner.Uid(device)).Friends.Add(me.Uid);
+            }
+            GameRunner.Click("FriendsBtn");
+            Assert.True(GameRunner.WaitFor("\"Player3\""), GameRunner.Screen());
+            Assert.DoesNotContain("\"Online\"", GameRunner.Screen());
+            using (var friend = new GameProcess(device, GameRunner.Server, MainSettings.HTTP_PORT))
+            {
+                friend.Expect("\\[Button FriendGameBtn\\]");
+                GameRunner.Click("MainLobbyBtn");
+                GameRunner.Click("FriendsBtn");
+                Assert.True(GameRunner.WaitFor("\"Online\""), GameRunner.Screen());
+                Assert.True(GameObject.Find("item_Player3").GetComponent<FriendViewItem>().StatusImage.enabled);
+            }
+        }
+    }
+
+    [Fact]
     public void A_friend_request_arriving_after_earlier_mail_and_blocked_puts_the_asker_on_the_blacklist()
     {
         Player me, other;

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using com.playGenesis.VkUnityPlugin;
 using StandIn.Server;
+using UnityEngine;
 using Xunit;
 
 // Sign-in with VK and Facebook from the profile screen by clicks, against the stand-in server. The
@@ -43,6 +46,8 @@ public class SignInTests : IDisposable
     {
         Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov" });
         StartAtProfile();
+        int inits = 0;
+        GameRunner.Server.Log = s => { if (s.StartsWith("init ") && s.Contains("Ivan Petrov")) System.Threading.Interlocked.Increment(ref inits); };
         GameRunner.Click("VKLoginBtn");
         Assert.True(GameRunner.WaitFor("\"Ivan Petrov\""), GameRunner.Screen());
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
@@ -52,6 +57,12 @@ public class SignInTests : IDisposable
         Assert.Contains("\"Share successfull\"", GameRunner.Screen());
         GameRunner.Click("OkBtn");
         Assert.Contains("[Button ShareBtn]", GameRunner.Screen());
+        // With VK's session ended meanwhile, the share signs in again and posts.
+        VkApi.CurrentToken = new VKToken();
+        GameRunner.Click("ShareBtn");
+        Assert.Contains("\"Share successfull\"", GameRunner.Screen());
+        // One sign-in, one init.
+        Assert.Equal(1, inits);
     }
 
     [Fact]
@@ -99,13 +110,15 @@ public class SignInTests : IDisposable
     {
         StartAtProfile();
         // The failure comes on the next frame, well within the second that a click runs; its
-        // message's OK brings the buttons back.
-        GameRunner.Click("VKLoginBtn");
-        GameRunner.Click("OkBtn");
-        Assert.Contains("[Button VKLoginBtn]", GameRunner.Screen());
-        GameRunner.Click("FBLoginBtn");
-        GameRunner.Click("OkBtn");
-        Assert.Contains("[Button FBLoginBtn]", GameRunner.Screen());
+        // message's OK brings the buttons back. The first VK sign-in finds a session left from before
+        // that VK no longer takes, the second none.
+        VkApi.CurrentToken = new VKToken { user_id = "1001", access_token = "expired" };
+        foreach (string button in new[] { "VKLoginBtn", "VKLoginBtn", "FBLoginBtn" })
+        {
+            GameRunner.Click(button);
+            GameRunner.Click("OkBtn");
+            Assert.Contains("[Button " + button + "]", GameRunner.Screen());
+        }
         Assert.Contains("\"Player1\"", GameRunner.Screen());
         Assert.Equal("", GameRunner.Server.Players[Me].AccId);
         GameRunner.Click("MainLobbyBtn");
@@ -136,7 +149,8 @@ public class SignInTests : IDisposable
         Write("vk.json", new { id = 1001, first_name = "Ivan", last_name = "Petrov", friends = new object[] {
             new { id = 2002, first_name = "Olga", last_name = "Smirnova", app = true },
             new { id = 2003, first_name = "Boris", last_name = "Orlov" },
-            new { id = 2004, first_name = "Gone", last_name = "Away", deactivated = "deleted" } } });
+            new { id = 2004, first_name = "Gone", last_name = "Away", deactivated = "deleted" } }
+            .Concat(Enumerable.Range(1, 20).Select(i => new { id = 3000 + i, first_name = "Friend", last_name = "No" + i })) });
         StartAtProfile();
         lock (GameRunner.Server.Sync)
         {
@@ -146,12 +160,25 @@ public class SignInTests : IDisposable
         }
         GameRunner.Click("VKLoginBtn");
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
-        GameRunner.Click("FriendsBtn");
+        // The invite tab opened before VK has answered shows no list yet, and no error.
+        TextWriter log = Debug.Out;
+        Debug.Out = new StringWriter();
+        Engine.Click("FriendsBtn");
+        GameRunner.Click("SelectInviteBtn");
+        string logged = Debug.Out.ToString();
+        Debug.Out = log;
+        Assert.DoesNotContain("Exception", logged);
         GameRunner.Until(() => GameRunner.Server.Players[Me].Friends.Contains("olga-device"));
         Assert.Contains("olga-device", GameRunner.Server.Players[Me].Friends);
         GameRunner.Click("SelectInviteBtn");
         Assert.True(GameRunner.WaitFor("\"Boris Orlov\""), GameRunner.Screen());
         Assert.DoesNotContain("Gone Away", GameRunner.Screen());
         Assert.DoesNotContain("Olga Smirnova", GameRunner.Screen());
+        // A friend invited from the 21st row stays off the list when the tab is opened again.
+        GameRunner.Click("invite", 21);
+        GameRunner.Click("SelectFriendsBtn");
+        GameRunner.Click("SelectInviteBtn");
+        Assert.Contains("\"Friend No19\"", GameRunner.Screen());
+        Assert.DoesNotContain("\"Friend No20\"", GameRunner.Screen());
     }
 }

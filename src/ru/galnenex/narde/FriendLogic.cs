@@ -13,8 +13,8 @@ namespace ru.galnenex.narde
         /// Starts empty so the first successful import posts every imported id.
         /// </summary>
         private long[] friendIds = new long[0];
-        private List<VKFriendsResponseUserModel> VKInvites;
-        private VKFriendsResponseUserModel[] top20;
+        private List<VKFriendsResponseUserModel> VKInvites = new List<VKFriendsResponseUserModel>();
+        private VKFriendsResponseUserModel[] top20 = new VKFriendsResponseUserModel[0];
         private bool top20IsDirty;
 
         public FriendLogic()
@@ -279,9 +279,9 @@ namespace ru.galnenex.narde
                         if (num2 > -1)
                         {
                             this.VKInvites.RemoveAt(num2);
-                            // Only removals from the first twenty entries mark the invite list
-                            // dirty; later removals leave the cached array as is.
-                            if (num2 < 20)
+                            // A removal from the cached array, which holds every candidate,
+                            // marks the invite list dirty.
+                            if (num2 < this.top20.Length)
                             {
                                 this.top20IsDirty = true;
                             }
