@@ -384,7 +384,7 @@ public class AFJsonRpc : MonoBehaviour, IGameComponent
 		activeTimeRequest = false;
 		counterTimeRequest = 0;
 
-		if (request.Exception != null)
+		if (request.Exception != null || request.Response == null)
 		{
 			if(currentRequestCount < requestCount)
 			{
@@ -470,7 +470,7 @@ public class AFJsonRpc : MonoBehaviour, IGameComponent
 		activeTimeRequest = false;
 		counterTimeRequest = 0;
 		
-		if (request.Exception != null)
+		if (request.Exception != null || request.Response == null)
 		{
 			if(currentRequestCount < requestCount)
 			{

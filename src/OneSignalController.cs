@@ -26,9 +26,14 @@ public class OneSignalController : AssignerBase
         osc = new OneSignalClass();
         osc.Init();
 
-        // The subscription is on a static event, so the handler holds this instance for as long as
-        // the event exists.
+        // The subscription is on a static event, so it is removed again when this instance is
+        // destroyed.
         OneSignalClass.onSetData += HandleonSetData;
+    }
+
+    private void OnDestroy()
+    {
+        OneSignalClass.onSetData -= HandleonSetData;
     }
 
     private void HandleonSetData(string message, Dictionary<string, object> additionalData, bool isActive)

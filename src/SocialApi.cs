@@ -383,7 +383,7 @@ public class SetStatisticRequest : RequestParams
     {
         var res = new Dictionary<string, object>
                     {
-                        {"values", string.Format("game:{0},score:{1},win:{2},mars:{3},oin:{4},koks:{5}", Games, WinStreak, Wins, Mars, LoseMars, Koks)}
+                        {"values", string.Format("game:{0},win_streak:{1},win:{2},mars:{3},lose_mars:{4}", Games, WinStreak, Wins, Mars, LoseMars)}
                     };
         var parent = base.ToDictionary();
         parent.AddRange(res);
