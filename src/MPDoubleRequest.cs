@@ -17,11 +17,12 @@ public class MPDoubleRequest : GamePlayBaseLogic
 	public override void OnEnter(params object[] args)
     {
 		base.OnEnter(args);
-		// The holder of the cube chooses between the roll and a double; anyone else rolls right
+		// The holder of the cube chooses between the roll and a double; a player who has just
+		// offered a redouble waits for the server's end_double_response; anyone else rolls right
 		// away, and RollDices then hands control back to the callback logic.
 		if (nardi.IsDoubleCubeMine && nardi.DoubleMulti < 64)
 			ParentAdvanced.DoGlobalEvent(this, "on_show_roll_btn", nardi.Player);
-		else
+		else if (!haveOfferedDouble)
 			RollDices();
 	}
 

@@ -48,8 +48,11 @@ public class OnlineTests
         }
     }
 
-    [Fact]
-    public void A_double_offered_and_accepted_doubles_the_stake_on_both_screens()
+    // A redouble (DoubleDouble) takes the double as the stand-in server does, and waits for its answer.
+    [Theory]
+    [InlineData("AcceptDouble")]
+    [InlineData("DoubleDouble")]
+    public void A_double_offered_and_accepted_doubles_the_stake_on_both_screens(string answer)
     {
         using (var game = new OnlineGame())
         {
@@ -58,7 +61,7 @@ public class OnlineTests
             mover.Click("DoubleBet");
             mover.Click("PositiveBtn");
             other.Expect("\"OPPONENT OFFERS TO DOUBLE TO\"[^#]*\"X2\"");
-            other.Click("AcceptDouble");
+            other.Click(answer);
             foreach (var p in new[] { mover, other })
                 p.Expect("\"Bank\"\\s+\"" + 4 * OnlineGame.Stake + "\"");
             mover.Expect(" pick\"");

@@ -85,7 +85,7 @@ namespace ru.galnenex.narde
                         ParentAdvanced.DoGlobalEvent(this, "on_wait_pause", 5f, "end_late_bind");
                         bindRetry--;
                     }
-                    else if (bindRetry <= 0) 
+                    else if (sentBindReq && bindRetry <= 0)
                     {
                         ParentAdvanced.DoGlobalEvent(this, "on_show_fail", TextManager.GetString("Something wrong. Please try again later"));
                         sentBindReq = false;

@@ -504,6 +504,7 @@ namespace ru.galnenex.narde
 			this.isInitedGame = false;
 			this.meRdy = false;
 			this.opprdy = false;
+			this.isDcedExit = false;
 			this.isDcedExitCounting = false;
 			this.leavingTimer = 0f;
 			this.prevleavingTimer = 0f;

@@ -37,7 +37,10 @@ namespace ru.galnenex.narde
 		{
 			if (Input.GetKeyDown(KeyCode.Escape))
 			{
-				Btn("btn_Menu");
+				if (isMenuOpened)
+					Btn("btn_MenuOff");
+				else
+					Btn("btn_MenuOn");
 			}
 		}
 

@@ -373,7 +373,7 @@ namespace ru.galnenex.narde
 
                 string[] chipInfo = prms[7].Split(',');
                 Controller.Balance = (int)float.Parse(chipInfo[nardi.MultiplayerID]);
-                int oppBalance = int.Parse(chipInfo[1 - nardi.MultiplayerID]);
+                int oppBalance = (int)float.Parse(chipInfo[1 - nardi.MultiplayerID]);
                 
                 string[] mplayerStatus = prms[8].Split(',');
                 string[] mplayerXp = prms[9].Split(',');

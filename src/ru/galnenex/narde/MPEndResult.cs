@@ -38,6 +38,8 @@ namespace ru.galnenex.narde
                 isLeaving = false;
                 afterAd = false;
                 requestReamtch = false;
+                isInitedGame = false;
+                storedCmdsForMp = new Queue<object[]>();
 
                 // A loss with Score above 1 is logged as "Sink", with the winnings minus the game
                 // cost. Other losses log 0, and wins log the full win amount.

@@ -54,6 +54,7 @@ namespace ru.galnenex.narde {
             isInitedGame = false;
             meRdy = false;
             opprdy = false;
+            isDcedExit = false;
             isDcedExitCounting = false;
             leavingTimer = 0;
             prevleavingTimer = 0;
@@ -87,8 +88,8 @@ namespace ru.galnenex.narde {
                 DoGlobalEvent("on_wait_pause", 0f, "end_late_main_connect");
             }
 
-            // The friend list for search is built only once for each instance. The invite button
-            // builds a fresh list every time.
+            // The friend list for search is built here on the first entry; the invite button
+            // builds a fresh list every time and the search then filters that one.
             if (allFriends == null) {
                 allFriends = Controller.Friends.friends_online.Concat(Controller.Friends.friends_offline).ToList();
             }
@@ -117,6 +118,7 @@ namespace ru.galnenex.narde {
                     } else if (inviteFriend) {
                         DoGlobalEvent("on_hide_invite");
                         inviteFriend = false;
+                        isLeaving = false;
                     } else {
                         StaticHelpers.OppAvatar = StaticHelpers.DefaultAvatar;
                         DoGlobalEvent("on_set_avatar", StaticHelpers.OppAvatar);
@@ -140,6 +142,7 @@ namespace ru.galnenex.narde {
                     if (notEnoughtMoney || friends.Length == 0) {
                         return;
                     }
+                    allFriends = friends.ToList();
                     DoGlobalEvent("on_show_invite");
                     DoGlobalEvent("on_populate_invite", friends);
                     inviteFriend = true;

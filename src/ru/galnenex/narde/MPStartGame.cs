@@ -126,9 +126,7 @@ namespace ru.galnenex.narde
                     Debug.Log("1");
                     foreach (object[] item in storedCmdsForMp)
                     {
-                        // Reference comparison of object against string; it matches only when both
-                        // sides are the same string instance.
-                        if (item[0] == "end_game_over")
+                        if (item[0].Equals("end_game_over"))
                             base.End(item);
                     }
                 }
@@ -220,12 +218,15 @@ namespace ru.galnenex.narde
                     if (!nardi.IsMyTurn)
                     {
                         // A turn the opponent finished while this client was offline is replayed
-                        // from the stored commands instead of starting the opponent's timer.
-                        if (storedCmdsForMp.Count > 0 && (string)storedCmdsForMp.Peek()[0] == "end_end_turn")
+                        // from the stored commands, wherever it is queued, instead of starting the
+                        // opponent's timer.
+                        object[] storedTurn = storedCmdsForMp.FirstOrDefault(o => o[0].Equals("end_end_turn"));
+                        if (storedTurn != null)
                         {
+                            storedCmdsForMp = new Queue<object[]>(storedCmdsForMp.Where(o => o != storedTurn));
                             // The stored command's payload is [cmd, object[]], and the turn data
                             // is the string[] at index 1 of the inner array.
-                            newTurnQueue.Enqueue((storedCmdsForMp.Dequeue()[1] as object[])[1] as string[]);
+                            newTurnQueue.Enqueue((storedTurn[1] as object[])[1] as string[]);
                             ParentAdvanced.SetActiveLogic("mp_start_turn");
                         }
                         else

@@ -268,8 +268,8 @@ namespace ru.galnenex.narde
             {
                 int newPos = pos;
                 int oldPos = nardi.MovingChip.Pos;
-                // Clicking the same point or a lower one cancels the selection instead of moving.
-                if (newPos <= oldPos)
+                // Clicking the same point cancels the selection instead of moving.
+                if (newPos == oldPos)
                 {
                     nardi.UnselectChip();
                     ActivateMoves();

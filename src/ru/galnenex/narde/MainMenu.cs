@@ -30,7 +30,7 @@ namespace ru.galnenex.narde
         private float elapsedTimeInGame;
         private bool isPauseGame;
         private bool db_inited = false;
-        private bool gotIp = false;
+        private volatile bool gotIp = false;
 
         /// <summary>
         /// Per-entry state is reset here, so returning to the lobby starts with no window flagged

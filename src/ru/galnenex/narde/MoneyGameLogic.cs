@@ -19,7 +19,7 @@ namespace ru.galnenex.narde
 
         private float df;
 
-        private bool gotIp = false;
+        private volatile bool gotIp = false;
         private bool firstStart = false;
         private bool dontUpdate = false;
 
@@ -189,8 +189,8 @@ namespace ru.galnenex.narde
                     args = args[1] as object[];
                     if ((bool) args[0])
                     {
-                        // dontUpdate stays set from "end_stop_update_scroll" until the next
-                        // OnEnter, so replies are ignored while the scroll is being moved.
+                        // dontUpdate stays set from "end_stop_update_scroll" until the scroll
+                        // transition ends, so replies are ignored while the scroll is being moved.
                         if (!dontUpdate)
                         {
                             string[] passedArg = (string[]) args[1];
@@ -269,6 +269,7 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_transition_scroll":
+                    dontUpdate = false;
                     StaticHelpers.CanSend130 = true;
                     ParentAdvanced.DoGlobalEvent(this, "on_send_opcustom", 130);
                     break;

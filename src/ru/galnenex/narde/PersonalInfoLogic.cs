@@ -22,6 +22,7 @@ namespace ru.galnenex.narde
             ParentAdvanced.DoGlobalEvent(this, "on_pers_info_show");
             RequestHistory();
             sentReq = true;
+            ReqCtr = 0;
         }
 
         public override void Btn(params object[] args)
