@@ -86,6 +86,22 @@ public static class GameRunner
         return true;
     }
 
+    // What the game logs while run() goes on.
+    public static string Logged(Action run)
+    {
+        TextWriter log = Debug.Out;
+        Debug.Out = new StringWriter();
+        try
+        {
+            run();
+            return Debug.Out.ToString();
+        }
+        finally
+        {
+            Debug.Out = log;
+        }
+    }
+
     public static void Click(string name, int n = 1)
     {
         if (!Engine.Click(name, n))

@@ -161,12 +161,11 @@ public class SignInTests : IDisposable
         GameRunner.Click("VKLoginBtn");
         Assert.True(GameRunner.WaitFor("[Button VKLogoutBtn]"), GameRunner.Screen());
         // The invite tab opened before VK has answered shows no list yet, and no error.
-        TextWriter log = Debug.Out;
-        Debug.Out = new StringWriter();
-        Engine.Click("FriendsBtn");
-        GameRunner.Click("SelectInviteBtn");
-        string logged = Debug.Out.ToString();
-        Debug.Out = log;
+        string logged = GameRunner.Logged(() =>
+        {
+            Engine.Click("FriendsBtn");
+            GameRunner.Click("SelectInviteBtn");
+        });
         Assert.DoesNotContain("Exception", logged);
         GameRunner.Until(() => GameRunner.Server.Players[Me].Friends.Contains("olga-device"));
         Assert.Contains("olga-device", GameRunner.Server.Players[Me].Friends);

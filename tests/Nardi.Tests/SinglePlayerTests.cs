@@ -114,11 +114,7 @@ public class SinglePlayerTests
         GameRunner.Click("MenuOn");
         GameRunner.Click("Resume");
         GameRunner.Click("MenuOn");
-        System.IO.TextWriter log = Debug.Out;
-        Debug.Out = new System.IO.StringWriter();
-        GameRunner.Click("MainMenu");
-        string told = Debug.Out.ToString();
-        Debug.Out = log;
+        string told = GameRunner.Logged(() => GameRunner.Click("MainMenu"));
         Assert.Contains("[Button SingleGameBtn]", GameRunner.Screen());
         Assert.DoesNotContain("[Button Point0]", GameRunner.Screen());
         // The lobby's name reaches the game's panel, and the tables come back with one end of
