@@ -12,7 +12,7 @@ public class AI : IAI {
     /// </summary>
     private int curPlayer;
     private int throwMove;
-    private int AIEnemyBottmoPos;
+    private int AIEnemyBottomPos;
     private int AIEnemyTopPos;
     public Board ba;
     private bool gameStart;
@@ -706,7 +706,7 @@ public class AI : IAI {
             allowTwoHead = false;
         }
 
-        AIEnemyBottmoPos = 0;
+        AIEnemyBottomPos = 0;
         AIEnemyTopPos = 25;
 
         int sum = 0; // Длина цепочки ячеек противника.
@@ -772,8 +772,8 @@ public class AI : IAI {
                     AIEnemyTopPos = i;
                 }
 
-                if (i < 12 && AIEnemyBottmoPos < i) {
-                    AIEnemyBottmoPos = i;
+                if (i < 12 && AIEnemyBottomPos < i) {
+                    AIEnemyBottomPos = i;
                 }
             } else if (bb.Player == curPlayer && i < 6) {
                 // Есть наши фишки в первой четверти доски.

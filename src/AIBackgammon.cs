@@ -12,7 +12,7 @@ public class AIBackgammon: IAI {
 
     private int curPlayer;
     private int throwMove;
-    private int AIEnemyBottmoPos;
+    private int AIEnemyBottomPos;
     private int AIEnemyTopPos;
     public BGBoard ba;
     private bool allowTwoHead;
@@ -438,7 +438,7 @@ public class AIBackgammon: IAI {
         if (Dice.D1 == Dice.D2) isDouble = true;
         else isDouble = false;
 
-        AIEnemyBottmoPos = 0;
+        AIEnemyBottomPos = 0;
         AIEnemyTopPos = 25;
         int sum = 0; // Длина цепочки ячеек противника.
         int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
@@ -493,8 +493,8 @@ public class AIBackgammon: IAI {
                     AIEnemyTopPos = i;
                 }
 
-                if (i < 12 && AIEnemyBottmoPos < i) {
-                    AIEnemyBottmoPos = i;
+                if (i < 12 && AIEnemyBottomPos < i) {
+                    AIEnemyBottomPos = i;
                 }
             }
 

@@ -27,7 +27,7 @@ public class ChipView : MonoBehaviour
 	private float c;
 	private ChipModel model;
 	private float chipMinDist = 0.001f;
-	private bool isMovinLine;
+	private bool isMovingLine;
 	private float moveChipLerpStep;
 	private Vector3 chipTargetPos;
 	private Vector3 chipTargetScale;
@@ -90,7 +90,7 @@ public class ChipView : MonoBehaviour
 	{
 		if (isMoving) {
 			moveChipLerpStep += Time.deltaTime * MoveChipLerpSpeed;
-			MoveChip (moveChipLerpStep, isMovinLine);
+			MoveChip (moveChipLerpStep, isMovingLine);
 		}
 		else if (moveQueue.Count > 0 && !isDelaying) {
 			PartialMove nm = moveQueue.Dequeue ();
@@ -142,7 +142,7 @@ public class ChipView : MonoBehaviour
 
 	public void Move (Vector3 newPos, Vector3 newScale, bool line, int num)
 	{
-		isMovinLine = line;
+		isMovingLine = line;
 		// The step restarts at 0 and grows with time in Update. The lerp moves from the current
 		// position, so it eases toward the target.
 		moveChipLerpStep = 0;
@@ -161,7 +161,7 @@ public class ChipView : MonoBehaviour
 
 	IEnumerator StartMovingWithDelay (Vector3 newPos, Vector3 newScale, bool line, int num)
 	{
-		isMovinLine = line;
+		isMovingLine = line;
 		moveChipLerpStep = 0;
 		chipTargetPos = newPos;
 		chipTargetScale = newScale;
@@ -187,7 +187,7 @@ public class ChipView : MonoBehaviour
 				this.transform.localScale = Vector3.Lerp (this.transform.localScale, chipTargetScale, step);
 			} else {
 				Vector3 lerp = ParabolaLerp(this.transform.position, new Vector3 (chipTargetPos.x, chipTargetPos.y, chipTargetPos.z - 0.01f), step);
-				this.transform.localScale = GentNewChipScale(this.transform.localScale, this.transform.position.y, lerp.y);
+				this.transform.localScale = GetNewChipScale(this.transform.localScale, this.transform.position.y, lerp.y);
 				this.transform.position = lerp;
 			}
 		} else {
@@ -218,7 +218,7 @@ public class ChipView : MonoBehaviour
 		return new Vector3 (newX, GetY(newX), -0.55f);
 	}
 
-	private Vector3 GentNewChipScale (Vector3 currentScale, float currentYPos, float newYPos)
+	private Vector3 GetNewChipScale (Vector3 currentScale, float currentYPos, float newYPos)
 	{
 		float delta;
 		// The scale shrinks as y rises and grows as y falls, by 0.001 for every

@@ -46,7 +46,7 @@ public static class Dice {
 
     static int[] rollCounter = new int[2];
 
-    static bool isAfterFirts = false;
+    static bool isAfterFirst = false;
 
 
 
@@ -607,7 +607,7 @@ public static class Dice {
     /// drawn from player 1's weights, and their pip sum (0-based faces) is pulled to match the
     /// original non-doubles. The original doubles are then placed back.
     /// </summary>
-    static byte[][] EqualePoolOfDices(byte[][] firstPool) {
+    static byte[][] EqualPoolOfDices(byte[][] firstPool) {
         List<byte[]> doubles = new List<byte[]>();
         int pips = 0;
         foreach (byte[] d in firstPool) {
@@ -733,16 +733,16 @@ public static class Dice {
 
     /// <summary>
     /// This returns two sequences: the raw pool followed by mini pools, and the same layout run
-    /// through EqualePoolOfDices. For example, with 75, 40 and 5 it makes (75 - 40) / 5 = 7 mini
+    /// through EqualPoolOfDices. For example, with 75, 40 and 5 it makes (75 - 40) / 5 = 7 mini
     /// pools.
     /// </summary>
     public static byte[][][] PregenerateDices(int numOfPair, int initPoolAmount, int miniPoolAmount) {
         byte[][] dicesPool = new byte[initPoolAmount][];
         byte[][] dicesPoolMutated;
 
-        int numOfMIniPools = numOfPair > initPoolAmount ? ((numOfPair - initPoolAmount) / miniPoolAmount) : 0;
-        List<byte[][]> miniPools = new List<byte[][]>(numOfMIniPools);
-        List<byte[][]> miniPoolsMutated = new List<byte[][]>(numOfMIniPools);
+        int numOfMiniPools = numOfPair > initPoolAmount ? ((numOfPair - initPoolAmount) / miniPoolAmount) : 0;
+        List<byte[][]> miniPools = new List<byte[][]>(numOfMiniPools);
+        List<byte[][]> miniPoolsMutated = new List<byte[][]>(numOfMiniPools);
         for (short i = 0; i < dicesPool.Length; i++) {
 
             dicesPool[i] = GetNum(0);
@@ -770,7 +770,7 @@ public static class Dice {
         byte[] d = new byte[2];
 
         for (short i = 0; i < miniPools.Capacity; i++) {
-            bool doubleFisrt = false;
+            bool doubleFirst = false;
             miniPools.Add(new byte[miniPoolAmount][]);
             for (short j = 0; j < miniPools[i].Length; j++) {
 
@@ -779,8 +779,8 @@ public static class Dice {
                 // Within one mini pool, only the first double is kept. Any later double is
                 // redrawn.
                 if (d[0] == d[1]) {
-                    if (!doubleFisrt) {
-                        doubleFisrt = true;
+                    if (!doubleFirst) {
+                        doubleFirst = true;
                     } else {
                         while (d[0] == d[1]) {
                             UndoWeights(0);
@@ -846,13 +846,13 @@ public static class Dice {
             }
         }
 
-        dicesPoolMutated = EqualePoolOfDices(dicesPool);
+        dicesPoolMutated = EqualPoolOfDices(dicesPool);
 
         List<byte[]> combo = new List<byte[]>(dicesPool);
         List<byte[]> comboMutated = new List<byte[]>(dicesPoolMutated);
 
         for (short i = 0; i < miniPools.Count; i++) {
-            miniPoolsMutated.Add(EqualePoolOfDices(miniPools[i]));
+            miniPoolsMutated.Add(EqualPoolOfDices(miniPools[i]));
 
             combo.AddRange(miniPools[i]);
             comboMutated.AddRange(miniPoolsMutated[i]);

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 [JsonObject(MemberSerialization.OptIn)]
 public class Move
 {
-    int oldPOs;
+    int oldPos;
     int newPos;
     ChipModel chip;
     Move hitMove;
@@ -37,12 +37,12 @@ public class Move
     {
         get
         {
-            return oldPOs;
+            return oldPos;
         }
 
         set
         {
-            oldPOs = value;
+            oldPos = value;
         }
     }
 

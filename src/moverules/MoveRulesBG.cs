@@ -120,7 +120,7 @@ namespace moverules
             }
 
 
-            bool canThrowa = false;
+            bool canThrow = false;
             int index = 0;
             for (int j = 0; j < moves.Count; j++)
             {
@@ -132,12 +132,12 @@ namespace moverules
                 // True when the step leaves the board; such a step is legal only as a bear-off
                 // with all 15 chips home.
                 bool cntanthrow = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[j] > 0 && movPos > 0 || cmoves[j] < 23 && !(movPos < 0)));
-                canThrowa = false;
+                canThrow = false;
                 if (cntanthrow)
                 {
                     if (CountInHomeFull(game.Player) == 15)
                     {
-                        canThrowa = CanThrow(chip, cmoves[j], chip.Player, moves[j], out throwPos);
+                        canThrow = CanThrow(chip, cmoves[j], chip.Player, moves[j], out throwPos);
                     }
                 }
 
@@ -145,11 +145,11 @@ namespace moverules
                 {
                     // Player 1 wraps below zero with LoopBoard, unless bearing off, where the raw
                     // position is kept.
-                    movPos = (canThrowa) ? movPos : LoopBoard(movPos);
+                    movPos = (canThrow) ? movPos : LoopBoard(movPos);
                 }
 
                 movPos = (throwPos > -1) ? throwPos : movPos;
-                if (cntanthrow && !canThrowa)
+                if (cntanthrow && !canThrow)
                     break;
                 bool cm = CanMove(chip, movPos);
                 if (cm)
@@ -163,7 +163,7 @@ namespace moverules
                     }
                 }
                 else break;
-                if (movPos == throwPos && canThrowa)
+                if (movPos == throwPos && canThrow)
                     break;
                 // A chip entering from a bar with other chips still there may take only one step,
                 // since the rest must enter too.
@@ -183,21 +183,21 @@ namespace moverules
                     else { movPos = cmoves[k * (cmoves.Count - 1)] - moves[k]; }
                     int throwPos = -1;
                     bool cntanthrow = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[k * (cmoves.Count - 1)] > 0 && movPos > 0 || cmoves[k * (cmoves.Count - 1)] < 23 && !(movPos < 0)));
-                    canThrowa = false;
+                    canThrow = false;
                     if (cntanthrow)
                     {
                         if (CountInHomeFull(game.Player) == 15)
                         {
-                            canThrowa = CanThrow(chip, cmoves[k * (cmoves.Count - 1)], chip.Player, moves[k], out throwPos);
+                            canThrow = CanThrow(chip, cmoves[k * (cmoves.Count - 1)], chip.Player, moves[k], out throwPos);
                         }
                     }
 
                     if (game.Player == 1)
                     {
-                        movPos = (canThrowa) ? movPos : LoopBoard(movPos);
+                        movPos = (canThrow) ? movPos : LoopBoard(movPos);
                     }
                     movPos = (throwPos > -1) ? throwPos : movPos;
-                    if (cntanthrow && !canThrowa)
+                    if (cntanthrow && !canThrow)
                         break;
                     bool cm = CanMove(chip, movPos);
                     if (cm)
@@ -209,7 +209,7 @@ namespace moverules
 
                     }
                     else break;
-                    if (movPos == throwPos && canThrowa)
+                    if (movPos == throwPos && canThrow)
                         break;
                     if (chip.Pos == (26 + game.Player) && game.Board.units[chip.Pos].Chips > 1)
                         break;
@@ -640,12 +640,12 @@ namespace moverules
 
             // Tested before the moving chip is pushed, while the target still holds only the
             // opponent chip.
-            bool isHitted = IsHitting(chip, pos);
+            bool isHit = IsHitting(chip, pos);
             //цепляем фишку с клетки и добавляем в конечную
             game.Board.units[chip.Pos].Pop();
 
             Move hitMove = null;
-            if (isHitted)
+            if (isHit)
             {
                 ChipModel iNeedChip = game.Board.units[pos].Pop();
                 int bInd = 26 + iNeedChip.Player;
