@@ -14,7 +14,7 @@ public class AI : IAI {
     private int throwMove;
     private int AIEnemyBottomPos;
     private int AIEnemyTopPos;
-    public Board ba;
+    public Board board;
     private bool gameStart;
     private bool hasInHome;
     private bool allowTwoHead;
@@ -86,7 +86,7 @@ public class AI : IAI {
     public bool CanPlace(ChipModel chip, int pos) {
         // Player -1 marks an empty cell, so a cell is free if it is empty or already holds this
         // chip's owner.
-        int plr = ba.units[pos].Player;
+        int plr = board.units[pos].Player;
         return plr == -1 || plr == chip.Player;
     }
 
@@ -130,7 +130,7 @@ public class AI : IAI {
         nardi = Nardi.Instance;
 
         // Инициализиурем доску.
-        ba = nardi.Board;
+        board = nardi.Board;
 
         // Heads sit at the two ends of opposite halves, so the computer at 1 starts from 12 and
         // the human at 0 starts from 0.
@@ -201,7 +201,7 @@ public class AI : IAI {
         // continuation.
         int prev = 0;
         for (int i = AIplLast[a]; i <= 23; i++) {
-            bb = ba.units[AILoop(a, i)]; // Вычисляем индекс для захвата Unit'а (ячейки доски).
+            bb = board.units[AILoop(a, i)]; // Вычисляем индекс для захвата Unit'а (ячейки доски).
             if (bb.Player == curPlayer) {
                 // Прибавляем к цепи если предыдущая ячейка была нашей.
                 if (bb.Player == prev) {
@@ -232,7 +232,7 @@ public class AI : IAI {
         // pos.
         for (int i = 1; i <= 5; i++) {
             // Если позади есть фишка игрока, то выбрасывание с перебором невозможно.
-            if (pos - i > 0 && ba.units[pos - i].Player == pl) {
+            if (pos - i > 0 && board.units[pos - i].Player == pl) {
                 can = false;
                 break;
             }
@@ -263,14 +263,14 @@ public class AI : IAI {
 
         int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
         // In the current player's frame index 0 is its own head.
-        Unit bb = ba.units[AILoop(curPlayer, 0)];
+        Unit bb = board.units[AILoop(curPlayer, 0)];
         if (bb.Chips > 1) {
             // Штраф за фишки, оставшиеся на голове.
             score += weights.Head_mul * bb.Chips * bb.Chips * -1 - weights.Head * bb.Chips;
         }
         // Head size picks which danger weight is used later: more than 7 chips counts as the early
         // game.
-        int comTempH = bb.Chips;
+        int headChips = bb.Chips;
         int sumEnemyChips = 0;
         int AIEnemyTop = AIplFirst[AIplr];
 
@@ -284,7 +284,7 @@ public class AI : IAI {
             // O is the same cell seen from the opponent's side, used to compare with the
             // opponent's first occupied cell.
             int O = AILoop(AIplr, P);
-            bb = ba.units[P];
+            bb = board.units[P];
 
             if (bb.Player == curPlayer) {
                 // Штраф за ячейки противника между нашими фишками.
@@ -348,10 +348,10 @@ public class AI : IAI {
 
                 // Риск для ячейки, примыкающей к цепочке ячеек противника.
                 if (AIaddWeights[i] > 0 && i != AIplFirst[curPlayer] && (O > AIEnemyTop || AIaddWeights[i] > 4)
-                    && (i != 11 || (i == 11 && ba.units[AILoop(curPlayer, 10)].Player == AIplr))) {
+                    && (i != 11 || (i == 11 && board.units[AILoop(curPlayer, 10)].Player == AIplr))) {
                     // Risk grows with the square of the adjacent enemy chain: a chain of 3 weighs
                     // 9 times the danger factor.
-                    score += AIaddWeights[i] * AIaddWeights[i] * ((comTempH > 7) ? weights.Danger_start : weights.Danger_end);
+                    score += AIaddWeights[i] * AIaddWeights[i] * ((headChips > 7) ? weights.Danger_start : weights.Danger_end);
 
                     // Если длина цепи уже больше 3-х.
                     if (AIaddWeights[i] > 3) {
@@ -360,7 +360,7 @@ public class AI : IAI {
                         for (int j = i + 1; j <= i + 4; j++) {
                             if (j > 23) break;
 
-                            if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                            if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
                                 basePoint += 1;
                             }
                         }
@@ -436,36 +436,36 @@ public class AI : IAI {
             }
 
             if (P > 17 && !gameStart) {
-                if (AILoop(AIplr, nextPl) <= AIEnemyTop || ba.units[nextPl].Chips != 1 || noWin) {
+                if (AILoop(AIplr, nextPl) <= AIEnemyTop || board.units[nextPl].Chips != 1 || noWin) {
                     score += ((O - P) * weights.MovInHome);
                 }
             }
 
             if (gameStart && P > 11) {
-                bool flag = true;
+                bool noOwnBehind = true;
                 // Early on, a move into the far half with no own chip on the four cells behind its
                 // target costs 1.5.
                 for (int k = O - 4; k <= O - 1; k++) {
-                    if (ba.units[AILoop(curPlayer, k - 1)].Player == curPlayer) {
-                        flag = false;
+                    if (board.units[AILoop(curPlayer, k - 1)].Player == curPlayer) {
+                        noOwnBehind = false;
                         break;
                     }
                 }
 
-                if (flag) {
+                if (noOwnBehind) {
                     score -= 1.5f;
                 }
             }
 
             if (!gameStart && nextPl < 24) {
-                if (ba.units[AImovesBuf[i]].Chips > 0 || AILoop(AIplr, AImovesBuf[i]) <= AIEnemyTop) {
+                if (board.units[AImovesBuf[i]].Chips > 0 || AILoop(AIplr, AImovesBuf[i]) <= AIEnemyTop) {
                     if (O < 18) {
                         prevPl = 0;
                         basePoint = 0;
                         // Counts adjacent pairs of enemy cells jumped over on the way, squared and
                         // weighted by Pass.
                         for (int k = P; k <= O; k++) {
-                            nextPl = ba.units[AILoop(curPlayer, k - 1)].Player;
+                            nextPl = board.units[AILoop(curPlayer, k - 1)].Player;
                             if (nextPl == AIplr && prevPl == nextPl) {
                                 basePoint++;
                             }
@@ -502,7 +502,7 @@ public class AI : IAI {
         } else score += money * weights.Home_end;
 
         // Unit 24 + player holds that player's borne-off chips.
-        score += ba.units[24 + curPlayer].Chips * weights.Throw;
+        score += board.units[24 + curPlayer].Chips * weights.Throw;
         if (noWin) score += 10000;
         // Random jitter of up to weights.Rand, so equal positions are not always chosen the same
         // way.
@@ -530,13 +530,13 @@ public class AI : IAI {
 
         Unit aa;
         for (int i = start; i <= end; i++) {
-            aa = ba.units[i];
+            aa = board.units[i];
             if (aa.Player == pl) {
                 sum += aa.Chips;
             }
         }
 
-        sum += ba.units[24 + pl].Chips;
+        sum += board.units[24 + pl].Chips;
         return sum;
     }
 
@@ -575,7 +575,7 @@ public class AI : IAI {
             if (curMove > 0) {
                 // Перебираем все ячейки доски.
                 for (int j = 0; j <= 23; j++) {
-                    bb = ba.units[j];
+                    bb = board.units[j];
                     if (test && j == 14 && lvl == 2) {
                         Debug.Log("bb.Chips " + bb.Chips);
                     }
@@ -606,10 +606,10 @@ public class AI : IAI {
                             if (moveAble) {
                                 if (!ar.ContainsKey(j)) ar.Add(j, new List<MovesTree>());
                                 int last = ar[j].Count;
-                                int tmp = thrPos > -1 ? thrPos : Loop(j + curMove);
-                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, tmp, 0));
+                                int target = thrPos > -1 ? thrPos : Loop(j + curMove);
+                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, target, 0));
                                 AImovesBuf.Add(j);
-                                AImovesBuf.Add(tmp);
+                                AImovesBuf.Add(target);
                                 isTree = false;
 
                                 // A spent die is zeroed so deeper levels cannot reuse it; on a
@@ -696,7 +696,7 @@ public class AI : IAI {
         else isDouble = false;
 
         // Дубли 3, 4 и 6 при полной голове позволяют взять с головы две фишки.
-        if (ba.units[curPlayer * 12].Chips == 15 && Dice.D1 == Dice.D2) {
+        if (board.units[curPlayer * 12].Chips == 15 && Dice.D1 == Dice.D2) {
             if (Dice.D1 == 3 || Dice.D1 == 4 || Dice.D1 == 6) {
                 allowTwoHead = true;
             } else {
@@ -711,11 +711,11 @@ public class AI : IAI {
 
         int sum = 0; // Длина цепочки ячеек противника.
         int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
-        Unit bb = ba.units[AILoop(AIplr, 0)];
+        Unit bb = board.units[AILoop(AIplr, 0)];
 
         // Если на голове противника больше 2 фишек - игра ещё в начале.
         gameStart = bb.Chips > 2 && bb.Player == AIplr;
-        bb = ba.units[AILoop(curPlayer, 0)];
+        bb = board.units[AILoop(curPlayer, 0)];
         if (bb.Player != curPlayer) gameStart = false;
 
         hasInHome = false;
@@ -732,9 +732,9 @@ public class AI : IAI {
         AIBestScore = -10000;
 
         for (int i = 0; i <= 23; i++) {
-            Unit aa = ba.units[i];
+            Unit aa = board.units[i];
             int P = AILoop(curPlayer, i);
-            bb = ba.units[P];
+            bb = board.units[P];
             AIaddWeights[i] = 0;
 
             // Считаем длину цепочки ячеек противника впереди и позади данной ячейки.
@@ -742,7 +742,7 @@ public class AI : IAI {
                 sum = 0;
                 if (i < 23) {
                     for (int j = i + 1; j <= 23; j++) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
                             sum++;
                         } else break;
                     }
@@ -750,7 +750,7 @@ public class AI : IAI {
 
                 if (i > 0) {
                     for (int j = i - 1; j >= 0; j--) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
                             sum++;
                         } else break;
                     }
@@ -791,7 +791,7 @@ public class AI : IAI {
         }
 
         // Borne-off chips count as being at home.
-        AIinHome[nardi.Human] += ba.units[24].Chips;
-        AIinHome[nardi.Computer] += ba.units[25].Chips;
+        AIinHome[nardi.Human] += board.units[24].Chips;
+        AIinHome[nardi.Computer] += board.units[25].Chips;
     }
 }

@@ -14,7 +14,7 @@ public class AIBackgammon: IAI {
     private int throwMove;
     private int AIEnemyBottomPos;
     private int AIEnemyTopPos;
-    public BGBoard ba;
+    public BGBoard board;
     private bool allowTwoHead;
     private bool isDouble;
     private bool isContact = true;
@@ -43,13 +43,13 @@ public class AIBackgammon: IAI {
 
     public void Init() {
         game = Nardi.Instance;
-        ba = game.Board as BGBoard;
+        board = game.Board as BGBoard;
 
         isDoubleContact = true;
     }
 
     public bool CanPlace(ChipModel chip, int pos) {
-        int plr = ba.units[pos].Player;
+        int plr = board.units[pos].Player;
         return plr == -1 || plr == chip.Player;
     }
 
@@ -62,18 +62,18 @@ public class AIBackgammon: IAI {
         int secondPlayerPos = 23;
         var isFirstPos = false;
 
-        if (ba.units[26].Chips > 0) {
+        if (board.units[26].Chips > 0) {
 
             return true;
 
         }
         // The last unit is skipped and only cells 0..23 are inspected.
-        for (int i = 0; i < ba.units.Length - 1; i++) {
+        for (int i = 0; i < board.units.Length - 1; i++) {
             if (i < 24) {
-                if (ba.units[i].Player == 1) {
+                if (board.units[i].Player == 1) {
                     secondPlayerPos = i;
                 }
-                else if (ba.units[i].Player == 0 && !isFirstPos) {
+                else if (board.units[i].Player == 0 && !isFirstPos) {
                     firstPlayerPos = i;
                     isFirstPos = true;
                 }
@@ -110,7 +110,7 @@ public class AIBackgammon: IAI {
         }
         game.IsDoubleCubeMine = isBeaver;
 
-        int wEval = this.EvaluateDouble(ba);
+        int wEval = this.EvaluateDouble(board);
         if (isDoubleContact) {
 
             // Answers 2 for a redouble when the lead beats the threshold for twice the offered
@@ -134,7 +134,7 @@ public class AIBackgammon: IAI {
         // The computer may double when it does not own the cube or the cube is still at 1.
         if (!game.IsDoubleCubeMine || (game.IsDoubleCubeMine && game.DoubleMulti == 1)) {
             if (doubleMulti < 64 && isDoubleContact) {
-                int wEval = this.EvaluateDouble(ba);
+                int wEval = this.EvaluateDouble(board);
                 if (wEval >= doubleValues[doubleMulti]) {
                     return true;
                 }
@@ -147,16 +147,16 @@ public class AIBackgammon: IAI {
     /// <summary>
     /// Проверка выгоды удвоения ставки.
     /// </summary>
-    /// <param name="ba">Board for work.</param>
+    /// <param name="board">Board for work.</param>
     /// <returns>Выгода удвоения.</returns>
-    int EvaluateDouble(Board ba) {
+    int EvaluateDouble(Board board) {
         // Pip lead of player 0 over player 1, plus closed home points, plus a bonus of 20 per
         // closed enemy point for each chip on the bar.
         int leadPipCount =  game.MoveRules.GetPlayerPipsCount(0) - game.MoveRules.GetPlayerPipsCount(1);
         int myClosedUnits = this.UnitsClosedInHome(0);
         int enemyClosedUnits = this.UnitsClosedInHome(1);
         int leadClosedUnits = enemyClosedUnits - myClosedUnits;
-        int homeLead = ba.units[26].Chips* ( enemyClosedUnits * 20) - ba.units[27].Chips * (myClosedUnits * 20);
+        int homeLead = board.units[26].Chips* ( enemyClosedUnits * 20) - board.units[27].Chips * (myClosedUnits * 20);
         return leadPipCount + leadClosedUnits + homeLead;
     }
 
@@ -186,7 +186,7 @@ public class AIBackgammon: IAI {
         if (pl == 0) {
             for (int i = 1; i <= 5; i++) {
                 // Если позади есть фишка игрока, то выбрасывание с перебором невозможно.
-                if (pos - i > 0 && ba.units[pos - i].Player == pl) {
+                if (pos - i > 0 && board.units[pos - i].Player == pl) {
                     newCan = false;
                     break;
                 }
@@ -201,7 +201,7 @@ public class AIBackgammon: IAI {
         } else {
             for (int i = 1; i <= 5; i++) {
                 // Если позади есть фишка игрока, то выбрасывание с перебором невозможно.
-                if (pos + i > 0 && ba.units[pos + i].Player == pl) {
+                if (pos + i > 0 && board.units[pos + i].Player == pl) {
                     newCan = false;
 
                     break;
@@ -241,13 +241,13 @@ public class AIBackgammon: IAI {
 
         Unit aa;
         for (int i = start; i <= end; i++) {
-            aa = ba.units[i];
+            aa = board.units[i];
             if (aa.Player == pl) {
                 sum += aa.Chips;
             }
         }
 
-        sum += ba.units[24 + pl].Chips;
+        sum += board.units[24 + pl].Chips;
         return sum;
     }
 
@@ -269,7 +269,7 @@ public class AIBackgammon: IAI {
 
         Unit aa;
         for (int i = start; i <= end; i++) {
-            aa = ba.units[i];
+            aa = board.units[i];
             if (aa.Player == pl) {
                 sum += 1;
             }
@@ -303,7 +303,7 @@ public class AIBackgammon: IAI {
                 // and 25 hold borne-off chips and are skipped.
                 for (int j = 27; j >= 0; j--)
                 {
-                    bb = ba.units[j];
+                    bb = board.units[j];
                     if (j != 24 && j != 25 && bb.Chips > 0)
                     {
                         ch = bb.Peek();
@@ -320,7 +320,7 @@ public class AIBackgammon: IAI {
                         {
                             int targetIndex = (thrPos > -1) ? thrPos : Loop(j - curMove);
 
-                            bool isBoardEntering = ba.units[27].Chips > 0;
+                            bool isBoardEntering = board.units[27].Chips > 0;
                             if (isBoardEntering && j == 27)
                             {
                                 // A chip from bar unit 27 enters at 24 minus the die: a 3 enters
@@ -363,7 +363,7 @@ public class AIBackgammon: IAI {
                                     {
                                         // Leaves are scored with the pubeval evaluator, switching
                                         // to the race weights when contact is over.
-                                        weight = BackgammonWeightFunc.PubEval(isContact ? 0 : 1, ba.ToGNUFormat());
+                                        weight = BackgammonWeightFunc.PubEval(isContact ? 0 : 1, board.ToGNUFormat());
 
                                         ar[j][last].Score = weight;
                                     }
@@ -442,7 +442,7 @@ public class AIBackgammon: IAI {
         AIEnemyTopPos = 25;
         int sum = 0; // Длина цепочки ячеек противника.
         int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
-        Unit bb = ba.units[AILoop(AIplr, 0)];
+        Unit bb = board.units[AILoop(AIplr, 0)];
 
         AIplLast[game.Human] = 0;
         AIplLast[game.Computer] = 0;
@@ -455,9 +455,9 @@ public class AIBackgammon: IAI {
 
         for (int i = 0; i <= 23; i++)
         {
-            Unit aa = ba.units[i];
+            Unit aa = board.units[i];
             int P = AILoop(curPlayer, i);
-            bb = ba.units[P];
+            bb = board.units[P];
             AIaddWeights[i] = 0;
 
             if (bb.Player != AIplr)
@@ -465,7 +465,7 @@ public class AIBackgammon: IAI {
                 sum = 0;
                 if (i < 23) {
                     for (int j = i + 1; j <= 23; j++) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
                             sum += 1;
                         } else break;
                     }
@@ -473,7 +473,7 @@ public class AIBackgammon: IAI {
 
                 if (i > 0) {
                     for (int j = i - 1; j >= 0; j--) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
                             sum += 1;
                         } else break;
                     }
@@ -507,7 +507,7 @@ public class AIBackgammon: IAI {
             }
         }
 
-        AIinHome[game.Human] += ba.units[24].Chips;
-        AIinHome[game.Computer] += ba.units[25].Chips;
+        AIinHome[game.Human] += board.units[24].Chips;
+        AIinHome[game.Computer] += board.units[25].Chips;
     }
 }

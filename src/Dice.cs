@@ -696,21 +696,21 @@ public static class Dice {
             int mutableCounter = 0;
             int mCounter = 0;
             int boxCount = 5;
-            int asd = 0;
+            int blockIndex = 0;
             for (int i = 0; i < poolOfDices.Length; i++) {
                 if (doubleCounter == 0) {
                     // doubleCounter counts 4 down to 0, so a new block of 5 starts every fifth
-                    // index, at positions 5 * asd to 5 * asd + 4.
+                    // index, at positions 5 * blockIndex to 5 * blockIndex + 4.
                     doubleCounter = 4;
-                    if(isDouble[asd]) {
+                    if(isDouble[blockIndex]) {
                         rndInt = UnityEngine.Random.Range(0, boxCount);
-                        pos = rndInt + (boxCount * asd);
+                        pos = rndInt + (boxCount * blockIndex);
                         poolOfDices[pos] = doubles[mCounter];
                         insPos.Add(pos);
 
                         mCounter++;
                     }
-                    asd++;
+                    blockIndex++;
                 } else {
                     doubleCounter--;
                 }
@@ -808,10 +808,10 @@ public static class Dice {
 
         // The number of doubles in the initial pool is forced into the range 4 to 8.
         if (doubleCounter < minInitDoubles) {
-            int difDDD = minInitDoubles - doubleCounter;
-            int[] doublesRND = new int[difDDD];
+            int difDoubles = minInitDoubles - doubleCounter;
+            int[] doublesRND = new int[difDoubles];
             int c = 0;
-            while (c < difDDD) {
+            while (c < difDoubles) {
                 // Range(0, 40) matches an initial pool of 40. The index limits 2..37 keep rnd +/-
                 // 2 in range, and a new double is made only where no double lies within two rolls.
                 int rnd = UnityEngine.Random.Range(0, 40);
@@ -826,10 +826,10 @@ public static class Dice {
                 }
             }
         } else if (doubleCounter > maxInitDoubles) {
-            int difDDD = doubleCounter - maxInitDoubles;
-            int[] doublesRND = new int[difDDD];
+            int difDoubles = doubleCounter - maxInitDoubles;
+            int[] doublesRND = new int[difDoubles];
             int c = 0;
-            while (c < difDDD) {
+            while (c < difDoubles) {
                 int rnd = UnityEngine.Random.Range(0, doublePos.Count);
                 if (dicesPool[doublePos[rnd]][0] == dicesPool[doublePos[rnd]][1] && !doublesRND.Contains(rnd)) {
                     // An excess double is broken by moving its first face one step, down unless it

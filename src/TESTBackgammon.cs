@@ -47,16 +47,16 @@ public static class TESTBackgammon
   /// </summary>
   public static void SetTestChips(int[] whitePosIn, int[] blackPosIn)
   {
-    int[] destinationArray1 = new int[15];
-    int[] destinationArray2 = new int[15];
-    for (int index = 0; index < destinationArray1.Length; ++index)
+    int[] whitePos = new int[15];
+    int[] blackPos = new int[15];
+    for (int index = 0; index < whitePos.Length; ++index)
     {
-      destinationArray1[index] = 0;
-      destinationArray2[index] = 23;
+      whitePos[index] = 0;
+      blackPos[index] = 23;
     }
-    Array.Copy(whitePosIn, destinationArray1, whitePosIn.Length);
-    Array.Copy(blackPosIn, destinationArray2, blackPosIn.Length);
-    TESTBackgammon.SetChips(destinationArray1, destinationArray2);
+    Array.Copy(whitePosIn, whitePos, whitePosIn.Length);
+    Array.Copy(blackPosIn, blackPos, blackPosIn.Length);
+    TESTBackgammon.SetChips(whitePos, blackPos);
   }
 
   /// <summary>
@@ -65,7 +65,7 @@ public static class TESTBackgammon
   /// </summary>
   public static void SetChips(int[] whitePosIn, int[] blackPosIn)
   {
-    int[] destinationArray1 = new int[15]
+    int[] whitePos = new int[15]
     {
       0,
       0,
@@ -83,7 +83,7 @@ public static class TESTBackgammon
       18,
       18
     };
-    int[] destinationArray2 = new int[15]
+    int[] blackPos = new int[15]
     {
       23,
       23,
@@ -101,8 +101,8 @@ public static class TESTBackgammon
       5,
       5
     };
-    Array.Copy(whitePosIn, destinationArray1, whitePosIn.Length);
-    Array.Copy(blackPosIn, destinationArray2, blackPosIn.Length);
+    Array.Copy(whitePosIn, whitePos, whitePosIn.Length);
+    Array.Copy(blackPosIn, blackPos, blackPosIn.Length);
     // Resets the counters so white fills chip slots 0-14 and black fills 15-29.
     TESTBackgammon.wc = 0;
     TESTBackgammon.bc = 15;
@@ -112,22 +112,22 @@ public static class TESTBackgammon
       TESTBackgammon.UnitPlayer[index] = -1;
       TESTBackgammon.UnitCount[index] = 0;
     }
-    for (int index = 0; index < destinationArray1.Length; ++index)
+    for (int index = 0; index < whitePos.Length; ++index)
     {
-      TESTBackgammon.UnitPlayer[destinationArray1[index]] = 0;
-      ++TESTBackgammon.UnitCount[destinationArray1[index]];
-      TESTBackgammon.ChipPos[TESTBackgammon.wc] = destinationArray1[index];
+      TESTBackgammon.UnitPlayer[whitePos[index]] = 0;
+      ++TESTBackgammon.UnitCount[whitePos[index]];
+      TESTBackgammon.ChipPos[TESTBackgammon.wc] = whitePos[index];
       // The vertical position is the stack height below this chip, so the first chip on a point
       // gets 0 and a third gets 2.
-      TESTBackgammon.ChipVertPos[TESTBackgammon.wc] = TESTBackgammon.UnitCount[destinationArray1[index]] - 1;
+      TESTBackgammon.ChipVertPos[TESTBackgammon.wc] = TESTBackgammon.UnitCount[whitePos[index]] - 1;
       ++TESTBackgammon.wc;
     }
-    for (int index = 0; index < destinationArray2.Length; ++index)
+    for (int index = 0; index < blackPos.Length; ++index)
     {
-      TESTBackgammon.UnitPlayer[destinationArray2[index]] = 1;
-      ++TESTBackgammon.UnitCount[destinationArray2[index]];
-      TESTBackgammon.ChipPos[TESTBackgammon.bc] = destinationArray2[index];
-      TESTBackgammon.ChipVertPos[TESTBackgammon.bc] = TESTBackgammon.UnitCount[destinationArray2[index]] - 1;
+      TESTBackgammon.UnitPlayer[blackPos[index]] = 1;
+      ++TESTBackgammon.UnitCount[blackPos[index]];
+      TESTBackgammon.ChipPos[TESTBackgammon.bc] = blackPos[index];
+      TESTBackgammon.ChipVertPos[TESTBackgammon.bc] = TESTBackgammon.UnitCount[blackPos[index]] - 1;
       ++TESTBackgammon.bc;
     }
   }

@@ -94,15 +94,15 @@ namespace moverules
             {
                 int newPos = posesForTest[i] + moves[i];
                 int throwMove = -1;
-                // isPoint marks a step that would leave the track: past 23 for player 0, or for
+                // offBoard marks a step that would leave the track: past 23 for player 0, or for
                 // player 1 a step that reaches or passes 12 from below, or any step starting at 12
                 // or higher. Such a step only counts if CanThrow allows bearing off.
-                bool isPoint = !(game.Player == 0 && newPos <= 23 || 
+                bool offBoard = !(game.Player == 0 && newPos <= 23 || 
 				                game.Player == 1 && ((posesForTest[i] < 12 && newPos < 12) || 
 				                                     (posesForTest[i] > 11)));
                 throwChip = false;
                 
-                if (isPoint)
+                if (offBoard)
                 {
                     //Is it possible to move the chip home ?
                     throwChip = CanThrow(chip, posesForTest[i], chip.Player, moves[i], out throwMove);
@@ -117,7 +117,7 @@ namespace moverules
 
                 // A step off the board that cannot bear off ends the chain, so no later die is
                 // tried past the edge.
-                if (isPoint && !throwChip)
+                if (offBoard && !throwChip)
                 {
                     break;
                 }
@@ -167,12 +167,12 @@ namespace moverules
                     // second step builds on whatever the first step of this pass reached.
                     int newPos = posesForTest[i * (posesForTest.Count - 1)] + moves[i];
                     int throwMove = -1;
-                    bool isPoint = !(game.Player == 0 && newPos <= 23 || 
+                    bool offBoard = !(game.Player == 0 && newPos <= 23 || 
 								game.Player == 1 && ((posesForTest[i * (posesForTest.Count - 1)] < 12 && newPos < 12) || 
 								                     (posesForTest[i * (posesForTest.Count - 1)] > 11)));
                     throwChip = false;
 
-                    if (isPoint)
+                    if (offBoard)
                     {
                         throwChip = CanThrow(chip, posesForTest[i * (posesForTest.Count - 1)], chip.Player, moves[i], out throwMove);
                     }
@@ -182,7 +182,7 @@ namespace moverules
                     }
                     newPos = throwMove > -1 ? throwMove : newPos;
 
-                    if (isPoint && !throwChip)
+                    if (offBoard && !throwChip)
                     {
                         break;
                     }

@@ -131,9 +131,9 @@ namespace moverules
                 int throwPos = -1;
                 // True when the step leaves the board; such a step is legal only as a bear-off
                 // with all 15 chips home.
-                bool cntanthrow = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[j] > 0 && movPos > 0 || cmoves[j] < 23 && !(movPos < 0)));
+                bool offBoard = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[j] > 0 && movPos > 0 || cmoves[j] < 23 && !(movPos < 0)));
                 canThrow = false;
-                if (cntanthrow)
+                if (offBoard)
                 {
                     if (CountInHomeFull(game.Player) == 15)
                     {
@@ -149,7 +149,7 @@ namespace moverules
                 }
 
                 movPos = (throwPos > -1) ? throwPos : movPos;
-                if (cntanthrow && !canThrow)
+                if (offBoard && !canThrow)
                     break;
                 bool cm = CanMove(chip, movPos);
                 if (cm)
@@ -182,9 +182,9 @@ namespace moverules
                     if (game.Player == 0) { movPos = cmoves[k * (cmoves.Count - 1)] + moves[k]; }
                     else { movPos = cmoves[k * (cmoves.Count - 1)] - moves[k]; }
                     int throwPos = -1;
-                    bool cntanthrow = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[k * (cmoves.Count - 1)] > 0 && movPos > 0 || cmoves[k * (cmoves.Count - 1)] < 23 && !(movPos < 0)));
+                    bool offBoard = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[k * (cmoves.Count - 1)] > 0 && movPos > 0 || cmoves[k * (cmoves.Count - 1)] < 23 && !(movPos < 0)));
                     canThrow = false;
-                    if (cntanthrow)
+                    if (offBoard)
                     {
                         if (CountInHomeFull(game.Player) == 15)
                         {
@@ -197,7 +197,7 @@ namespace moverules
                         movPos = (canThrow) ? movPos : LoopBoard(movPos);
                     }
                     movPos = (throwPos > -1) ? throwPos : movPos;
-                    if (cntanthrow && !canThrow)
+                    if (offBoard && !canThrow)
                         break;
                     bool cm = CanMove(chip, movPos);
                     if (cm)
@@ -249,13 +249,13 @@ namespace moverules
             bool chipFrom12 = (oldPos == 12 * game.Player);
             MoveChipCheck(chip, newPos, false);
             List<PosMoves> MovesAvailableAfterChipMoved = new List<PosMoves>();
-            List<int> CPP = GetPlayerChipsPositions(game.Player);
-            foreach (int cright in CPP)
+            List<int> poses = GetPlayerChipsPositions(game.Player);
+            foreach (int pos in poses)
             {
-                if (!chipFrom12 || cright != 12 * game.Player)
+                if (!chipFrom12 || pos != 12 * game.Player)
                 {
                     PosMoves pm = new PosMoves();
-                    ChipModel checkChip = game.Board.units[cright].Peek();
+                    ChipModel checkChip = game.Board.units[pos].Peek();
                     GetPossibleMovesForChip(checkChip, ref pm);
                     MovesAvailableAfterChipMoved.Add(pm);
                 }
@@ -285,11 +285,11 @@ namespace moverules
                 if (pm.CanMax)
                 {
                     MoveChipCheck(chip, pm.MaxMin[0], false);
-                    List<int> CPP = GetPlayerChipsPositions(game.Player);
-                    foreach (int cright in CPP)
+                    List<int> poses = GetPlayerChipsPositions(game.Player);
+                    foreach (int pos in poses)
                     {
                         PosMoves pm1 = new PosMoves();
-                        ChipModel checkChip = game.Board.units[cright].Peek();
+                        ChipModel checkChip = game.Board.units[pos].Peek();
                         GetPossibleMovesForChip(checkChip, ref pm1);
                         allMoves.Add(pm1);
                     }
@@ -298,11 +298,11 @@ namespace moverules
                 if (pm.CanMin)
                 {
                     MoveChipCheck(chip, pm.MinMax[0], false);
-                    List<int> CPP = GetPlayerChipsPositions(game.Player);
-                    foreach (int cright in CPP)
+                    List<int> poses = GetPlayerChipsPositions(game.Player);
+                    foreach (int pos in poses)
                     {
                         PosMoves pm1 = new PosMoves();
-                        ChipModel checkChip = game.Board.units[cright].Peek();
+                        ChipModel checkChip = game.Board.units[pos].Peek();
                         GetPossibleMovesForChip(checkChip, ref pm1);
                         allMoves.Add(pm1);
                     }
@@ -369,14 +369,14 @@ namespace moverules
         }
         public bool CheckPossibleMoves(int[] units)
         {
-            bool true1 = true;
+            bool moveExists = true;
             bool result = false;
             for (int i = 0; i < units.Length; i++)
             {
                 ChipModel chip = game.Board.units[units[i]].Peek();
                 if (GetPossibleMovesForChip(chip).Length > 1)
                 {
-                    result |= true1;
+                    result |= moveExists;
                 }
             }
             return result;
@@ -426,7 +426,7 @@ namespace moverules
             tempmoves.Add(movChip.Pos);
             List<int> canPlaceMoves = new List<int>();
             List<int> canHitMoves = new List<int>();
-            bool CanThrow = false;
+            bool throwChip = false;
             if (move > game.Dices.Max())
             {
 
@@ -473,7 +473,7 @@ namespace moverules
                         if (canThrowChip)
                         {
                             newPos = 12;
-                            CanThrow = true;
+                            throwChip = true;
                         }
                     }
                     List<int> dice = new List<int>(tempmoves);
@@ -504,7 +504,7 @@ namespace moverules
 
             }
 
-            tempmoves.Add((CanThrow) ? 25 : newPos);
+            tempmoves.Add((throwChip) ? 25 : newPos);
 
             return tempmoves;
         }
@@ -617,9 +617,9 @@ namespace moverules
 
             if (chip.Pos > -1)
             {
-                Unit ramka = game.Board.units[chip.Pos];
+                Unit oldLoc = game.Board.units[chip.Pos];
                 // Only the top chip of a point may move.
-                if (ramka.Count > 0 && !ramka.Peek().Equals(chip))
+                if (oldLoc.Count > 0 && !oldLoc.Peek().Equals(chip))
                 {
                     return false;
                 }
@@ -647,11 +647,11 @@ namespace moverules
             Move hitMove = null;
             if (isHit)
             {
-                ChipModel iNeedChip = game.Board.units[pos].Pop();
-                int bInd = 26 + iNeedChip.Player;
-                game.Board.units[bInd].Push(iNeedChip);
-                hitMove = new Move(iNeedChip, iNeedChip.Pos, bInd, null);
-                iNeedChip.Pos = bInd;
+                ChipModel hitChip = game.Board.units[pos].Pop();
+                int bInd = 26 + hitChip.Player;
+                game.Board.units[bInd].Push(hitChip);
+                hitMove = new Move(hitChip, hitChip.Pos, bInd, null);
+                hitChip.Pos = bInd;
             }
 
             game.Board.units[pos].Push(chip);
