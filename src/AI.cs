@@ -261,7 +261,7 @@ public class AI : IAI {
         int enemyTopPos = 0;
         bool newSix = false, noWin = false;
 
-        int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
+        int enemy = curPlayer == 0 ? 1 : 0; // Противник.
         // In the current player's frame index 0 is its own head.
         Unit bb = board.units[AILoop(curPlayer, 0)];
         if (bb.Chips > 1) {
@@ -271,8 +271,8 @@ public class AI : IAI {
         // Head size picks which danger weight is used later: more than 7 chips counts as the early
         // game.
         int headChips = bb.Chips;
-        int sumEnemyChips = 0;
-        int AIEnemyTop = AIplFirst[AIplr];
+        int sumHomeChips = 0;
+        int AIEnemyTop = AIplFirst[enemy];
 
         float[] fa = weights.Field_start, fb = weights.Field_middle;
 
@@ -283,7 +283,7 @@ public class AI : IAI {
             int P = AILoop(curPlayer, i);
             // O is the same cell seen from the opponent's side, used to compare with the
             // opponent's first occupied cell.
-            int O = AILoop(AIplr, P);
+            int O = AILoop(enemy, P);
             bb = board.units[P];
 
             if (bb.Player == curPlayer) {
@@ -335,8 +335,8 @@ public class AI : IAI {
                         }
                     }
 
-                    // The name aside, this counts the current player's chips in cells 18..23.
-                    sumEnemyChips += bb.Chips; // Запоминаем сколько наших чипов в доме.
+                    // Counts the current player's chips in cells 18..23.
+                    sumHomeChips += bb.Chips; // Запоминаем сколько наших чипов в доме.
                 }
 
                 // Вес ячейки поля.
@@ -348,7 +348,7 @@ public class AI : IAI {
 
                 // Риск для ячейки, примыкающей к цепочке ячеек противника.
                 if (AIaddWeights[i] > 0 && i != AIplFirst[curPlayer] && (O > AIEnemyTop || AIaddWeights[i] > 4)
-                    && (i != 11 || (i == 11 && board.units[AILoop(curPlayer, 10)].Player == AIplr))) {
+                    && (i != 11 || (i == 11 && board.units[AILoop(curPlayer, 10)].Player == enemy))) {
                     // Risk grows with the square of the adjacent enemy chain: a chain of 3 weighs
                     // 9 times the danger factor.
                     score += AIaddWeights[i] * AIaddWeights[i] * ((headChips > 7) ? weights.Danger_start : weights.Danger_end);
@@ -360,7 +360,7 @@ public class AI : IAI {
                         for (int j = i + 1; j <= i + 4; j++) {
                             if (j > 23) break;
 
-                            if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
+                            if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                                 basePoint += 1;
                             }
                         }
@@ -374,7 +374,7 @@ public class AI : IAI {
                         }
                     }
                 }
-            } else if (bb.Player == AIplr) {
+            } else if (bb.Player == enemy) {
                 enemyTopPos = i;
                 // Ячейка противника между нашими фишками.
                 if (firstPl != -1 && O > AIEnemyTop) {
@@ -402,7 +402,7 @@ public class AI : IAI {
                     // Chain value shrinks as more own chips reach home: 20 home chips would zero
                     // the factor. Distance from the last enemy cell, minus the chain length, is
                     // subtracted.
-                    score += pairs * pairs * weights.Pair * (20 - sumEnemyChips) * 0.05f + (i + 1) * 0.002f - ((i + 1 - enemyTopPos - basePoint) * weights.ChainDist);
+                    score += pairs * pairs * weights.Pair * (20 - sumHomeChips) * 0.05f + (i + 1) * 0.002f - ((i + 1 - enemyTopPos - basePoint) * weights.ChainDist);
                 }
                 pairs = 0;
             }
@@ -421,7 +421,7 @@ public class AI : IAI {
                 pairs -= 2;
             }
 
-            score += pairs * pairs * weights.Pair * (20 - sumEnemyChips) * 0.05f + (nextPl + 1) * 0.002f - ((nextPl + 1 - enemyTopPos - basePoint) * weights.ChainDist);
+            score += pairs * pairs * weights.Pair * (20 - sumHomeChips) * 0.05f + (nextPl + 1) * 0.002f - ((nextPl + 1 - enemyTopPos - basePoint) * weights.ChainDist);
         }
 
         // Scores the moves of the candidate sequence, stored in AImovesBuf as pairs of start and
@@ -436,7 +436,7 @@ public class AI : IAI {
             }
 
             if (P > 17 && !gameStart) {
-                if (AILoop(AIplr, nextPl) <= AIEnemyTop || board.units[nextPl].Chips != 1 || noWin) {
+                if (AILoop(enemy, nextPl) <= AIEnemyTop || board.units[nextPl].Chips != 1 || noWin) {
                     score += ((O - P) * weights.MovInHome);
                 }
             }
@@ -458,7 +458,7 @@ public class AI : IAI {
             }
 
             if (!gameStart && nextPl < 24) {
-                if (board.units[AImovesBuf[i]].Chips > 0 || AILoop(AIplr, AImovesBuf[i]) <= AIEnemyTop) {
+                if (board.units[AImovesBuf[i]].Chips > 0 || AILoop(enemy, AImovesBuf[i]) <= AIEnemyTop) {
                     if (O < 18) {
                         prevPl = 0;
                         basePoint = 0;
@@ -466,7 +466,7 @@ public class AI : IAI {
                         // weighted by Pass.
                         for (int k = P; k <= O; k++) {
                             nextPl = board.units[AILoop(curPlayer, k - 1)].Player;
-                            if (nextPl == AIplr && prevPl == nextPl) {
+                            if (nextPl == enemy && prevPl == nextPl) {
                                 basePoint++;
                             }
 
@@ -481,25 +481,25 @@ public class AI : IAI {
 
         // The spread of own chips is only measured up to cell 17, the last cell before home.
         if (lastPl > 17) lastPl = 17;
-        if (!hasInHome && sumEnemyChips < 15 && firstPl != -1 && lastPl != -1) {
+        if (!hasInHome && sumHomeChips < 15 && firstPl != -1 && lastPl != -1) {
             score += (lastPl - firstPl) * weights.Length;
         }
 
-        float money = sumEnemyChips;
+        float homeChips = sumHomeChips;
         if (newSix) {
             // With a block threat the home bonus counts at most 11 chips and then is halved: 14
             // chips give 5.5.
-            if (money > 11) money = 11;
-            money = money / 2;
+            if (homeChips > 11) homeChips = 11;
+            homeChips = homeChips / 2;
         }
 
         if (hasInHome) {
             if (gameStart) {
-                score += money * weights.Home;
+                score += homeChips * weights.Home;
             } else {
-                score += money * weights.Home_middle;
+                score += homeChips * weights.Home_middle;
             }
-        } else score += money * weights.Home_end;
+        } else score += homeChips * weights.Home_end;
 
         // Unit 24 + player holds that player's borne-off chips.
         score += board.units[24 + curPlayer].Chips * weights.Throw;
@@ -551,7 +551,7 @@ public class AI : IAI {
     /// <returns>true, если ходов больше нет.</returns>
     public bool GenerateMoves(int lvl, bool head, int takenFromHead,
         Dictionary<int, List<MovesTree>> ar, bool test = false) {
-        bool isTree = true; // Не найдено ни одного хода.
+        bool noMoves = true; // Не найдено ни одного хода.
         if (test) {
             Debug.Log("Lvl " + lvl);
         }
@@ -610,7 +610,7 @@ public class AI : IAI {
                                 ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, target, 0));
                                 AImovesBuf.Add(j);
                                 AImovesBuf.Add(target);
-                                isTree = false;
+                                noMoves = false;
 
                                 // A spent die is zeroed so deeper levels cannot reuse it; on a
                                 // double all four moves share the same value, which stays set.
@@ -643,7 +643,7 @@ public class AI : IAI {
             }
         }
 
-        return isTree;
+        return noMoves;
     }
 
     /// <summary>
@@ -661,9 +661,9 @@ public class AI : IAI {
         // Top level counts as 2 so its numbering matches GenerateMoves depth, where the first move
         // is made at level 1 and its leaf is at 2.
         if (lvl == -1) lvl = 2;
-        bool tree = true;
+        bool empty = true;
         foreach (KeyValuePair<int, List<MovesTree>> pair in ptr) {
-            tree = false;
+            empty = false;
             int i = pair.Key;
             AImovesBuf.Add(i);
             foreach (MovesTree ps in ptr[i]) {
@@ -684,7 +684,7 @@ public class AI : IAI {
             AImovesBuf.RemoveAt(AImovesBuf.Count - 1);
         }
 
-        return tree;
+        return empty;
     }
 
     /// <summary>
@@ -710,11 +710,11 @@ public class AI : IAI {
         AIEnemyTopPos = 25;
 
         int sum = 0; // Длина цепочки ячеек противника.
-        int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
-        Unit bb = board.units[AILoop(AIplr, 0)];
+        int enemy = curPlayer == 0 ? 1 : 0; // Противник.
+        Unit bb = board.units[AILoop(enemy, 0)];
 
         // Если на голове противника больше 2 фишек - игра ещё в начале.
-        gameStart = bb.Chips > 2 && bb.Player == AIplr;
+        gameStart = bb.Chips > 2 && bb.Player == enemy;
         bb = board.units[AILoop(curPlayer, 0)];
         if (bb.Player != curPlayer) gameStart = false;
 
@@ -738,11 +738,11 @@ public class AI : IAI {
             AIaddWeights[i] = 0;
 
             // Считаем длину цепочки ячеек противника впереди и позади данной ячейки.
-            if (bb.Player != AIplr) {
+            if (bb.Player != enemy) {
                 sum = 0;
                 if (i < 23) {
                     for (int j = i + 1; j <= 23; j++) {
-                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum++;
                         } else break;
                     }
@@ -750,7 +750,7 @@ public class AI : IAI {
 
                 if (i > 0) {
                     for (int j = i - 1; j >= 0; j--) {
-                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum++;
                         } else break;
                     }
@@ -767,7 +767,7 @@ public class AI : IAI {
                 AIplFirst[aa.Player] = Mathf.Min(AILoop(aa.Player, i), AIplFirst[aa.Player]);
             }
 
-            if (bb.Player == AIplr) {
+            if (bb.Player == enemy) {
                 if (i > 11 && AIEnemyTopPos > i) {
                     AIEnemyTopPos = i;
                 }

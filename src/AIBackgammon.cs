@@ -281,7 +281,7 @@ public class AIBackgammon: IAI {
     // generates all possible moves from this position to Tree recursively, ar is for alredy completed moves
     public bool GenerateMoves(int lvl, bool head, int takenFromHead, Dictionary<int, List<MovesTree>> ar, bool test = false)
     {
-        bool isTree = true; // Не найдено ни одного хода.
+        bool noMoves = true; // Не найдено ни одного хода.
         if (lvl > maxChain)
         {
             maxChain = lvl; // Запоминаем максимальную глубину цепочки ходов.
@@ -312,10 +312,10 @@ public class AIBackgammon: IAI {
 
                         isHead = false;
 
-                        bool enemyClose = false;
+                        bool canThrow = false;
                         bool hasControl = Player == curPlayer
                             && ((!head || !isHead || (allowTwoHead && takenFromHead < 2))
-                            && ((Player == game.Computer && (j > 0 && j - curMove > 0 || j < 23 && j - curMove >= 0))) || CountInHome(curPlayer) == 15 && this.CanThrow(j, Player, curMove, out thrPos, out enemyClose));
+                            && ((Player == game.Computer && (j > 0 && j - curMove > 0 || j < 23 && j - curMove >= 0))) || CountInHome(curPlayer) == 15 && this.CanThrow(j, Player, curMove, out thrPos, out canThrow));
                         if (hasControl)
                         {
                             int targetIndex = (thrPos > -1) ? thrPos : Loop(j - curMove);
@@ -328,16 +328,16 @@ public class AIBackgammon: IAI {
                                 targetIndex = 24 - curMove;
                             }
 
-                            bool needTo = game.MoveRules.MoveChipCheck(ch, targetIndex, false);
+                            bool moveAble = game.MoveRules.MoveChipCheck(ch, targetIndex, false);
                             // While a chip is on the bar, no other chip may move; the trial move
                             // is undone at once.
                             if (isBoardEntering && j != 27)
                             {
-                                needTo = false;
+                                moveAble = false;
                                 game.MoveRules.UndoMoveCheck();
                             }
 
-                            if (needTo)
+                            if (moveAble)
                             {
                                 if (!ar.ContainsKey(j)) ar.Add(j, new List<MovesTree>());
                                 int last = ar[j].Count;
@@ -345,7 +345,7 @@ public class AIBackgammon: IAI {
                                 ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, tmp, 0));
                                 AImovesBuf.Add(j);
                                 AImovesBuf.Add(tmp);
-                                isTree = false;
+                                noMoves = false;
 
                                 if (!isDouble)
                                 {
@@ -386,7 +386,7 @@ public class AIBackgammon: IAI {
                 }
             }
         }
-        return isTree;
+        return noMoves;
     }
 
     /// <summary>
@@ -404,10 +404,10 @@ public class AIBackgammon: IAI {
             UnityEngine.Debug.LogError("#AIMOVESBUF " + AImovesBuf.Count);
         }
         if (lvl == -1) lvl = 2;
-        bool tree = true;
+        bool empty = true;
         foreach (KeyValuePair<int, List<MovesTree>> pair in ptr)
         {
-            tree = false;
+            empty = false;
             int i = pair.Key;
             AImovesBuf.Add(i);
             foreach (MovesTree ps in ptr[i])
@@ -428,7 +428,7 @@ public class AIBackgammon: IAI {
 
             AImovesBuf.RemoveAt(AImovesBuf.Count - 1);
         }
-        return tree;
+        return empty;
     }
 
     public void BoardPrepass() {
@@ -441,8 +441,8 @@ public class AIBackgammon: IAI {
         AIEnemyBottomPos = 0;
         AIEnemyTopPos = 25;
         int sum = 0; // Длина цепочки ячеек противника.
-        int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
-        Unit bb = board.units[AILoop(AIplr, 0)];
+        int enemy = curPlayer == 0 ? 1 : 0; // Противник.
+        Unit bb = board.units[AILoop(enemy, 0)];
 
         AIplLast[game.Human] = 0;
         AIplLast[game.Computer] = 0;
@@ -460,12 +460,12 @@ public class AIBackgammon: IAI {
             bb = board.units[P];
             AIaddWeights[i] = 0;
 
-            if (bb.Player != AIplr)
+            if (bb.Player != enemy)
             {
                 sum = 0;
                 if (i < 23) {
                     for (int j = i + 1; j <= 23; j++) {
-                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum += 1;
                         } else break;
                     }
@@ -473,7 +473,7 @@ public class AIBackgammon: IAI {
 
                 if (i > 0) {
                     for (int j = i - 1; j >= 0; j--) {
-                        if (board.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum += 1;
                         } else break;
                     }
@@ -488,7 +488,7 @@ public class AIBackgammon: IAI {
                 AIplFirst[aa.Player] = Math.Min(AILoop(aa.Player, i), AIplFirst[aa.Player]);
             }
 
-            if (bb.Player == AIplr) {
+            if (bb.Player == enemy) {
                 if (i > 11 && AIEnemyTopPos > i) {
                     AIEnemyTopPos = i;
                 }

@@ -26,12 +26,12 @@ public class Unit : Stack<ChipModel>, IEquatable<Unit>
     /// </summary>
     public new ChipModel Pop()
     {
-        var count = base.Pop();
+        var chip = base.Pop();
         if (Count == 0)
         {
             Player = -1;
         }
-        return count;
+        return chip;
     }
     public new void Push(ChipModel c)
     {

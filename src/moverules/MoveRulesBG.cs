@@ -316,40 +316,39 @@ namespace moverules
             var pm = new PosMoves();
             maxMoveDisallowed.Clear();
             int[] availableMoves = GetPossibleMovesForChip(chip, ref pm);          
-            // Names are crossed: the "Min" flag tests CanMax and the "Max" flag tests CanMin.
-            bool existsAnyMinMoveToOpponsitePlayer = allMoves.Any(kvp => kvp.CanMax);
-            bool existsAnyMaxMoveToOpponsitePlayer = allMoves.Any(kvp => kvp.CanMin);
-            bool existsAnyMinMoveToQuarterPlayer = false;
-            bool existsAnyMaxMoveToQuarterPlayer = false;
+            bool canChipMax = allMoves.Any(kvp => kvp.CanMax);
+            bool canChipMin = allMoves.Any(kvp => kvp.CanMin);
+            bool canMin = false;
+            bool canMax = false;
             if (pm.CanMin)
             {
-                var t2 = GetMovesAvailableAfterChipMoved(chip, pm.MinMax[0]);
+                var newMoves = GetMovesAvailableAfterChipMoved(chip, pm.MinMax[0]);
 
-                var existsAnyMaxMoveToOpponentPlayer1 = t2.Any(kvp => kvp.CanMax);
-                if (existsAnyMinMoveToOpponsitePlayer)
+                var canCMax = newMoves.Any(kvp => kvp.CanMax);
+                if (canChipMax)
                 {
-                    existsAnyMaxMoveToQuarterPlayer = existsAnyMaxMoveToOpponentPlayer1;
+                    canMax = canCMax;
                 }
             }
             if (pm.CanMax)
             {
-                var t2 = GetMovesAvailableAfterChipMoved(chip, pm.MaxMin[0]);
+                var newMoves = GetMovesAvailableAfterChipMoved(chip, pm.MaxMin[0]);
 
-                var existsAnyMaxMoveToOpponentPlayer1 = t2.Any(kvp => kvp.CanMin);
-                if (existsAnyMaxMoveToOpponsitePlayer)
+                var canCMin = newMoves.Any(kvp => kvp.CanMin);
+                if (canChipMin)
                 {
-                    existsAnyMinMoveToQuarterPlayer = existsAnyMaxMoveToOpponentPlayer1;
+                    canMin = canCMin;
                 }
             }
             List<int> result = new List<int>(availableMoves);
             // An order is removed when another chip can play it but this chip's opposite order
             // leaves no follow-up, so both dice stay playable.
-            if (existsAnyMaxMoveToOpponsitePlayer && !existsAnyMinMoveToQuarterPlayer)
+            if (canChipMin && !canMin)
             {
                 result = result.Except(pm.MaxMin).ToList();
                 maxMoveDisallowed.Add(pm.MaxMin[0]);
             }
-            if (existsAnyMinMoveToOpponsitePlayer && !existsAnyMaxMoveToQuarterPlayer)
+            if (canChipMax && !canMax)
             {
                 result = result.Except(pm.MinMax).ToList();
                 maxMoveDisallowed.Add(pm.MinMax[0]);
@@ -476,10 +475,10 @@ namespace moverules
                             throwChip = true;
                         }
                     }
-                    List<int> dice = new List<int>(tempmoves);
+                    List<int> steps = new List<int>(tempmoves);
                     for (int i = 0; i < game.DoubleCntr; i++)
                     {
-                        int movePoint = PlayerOnePass(game.Player, dice[i], game.DoubleDice);
+                        int movePoint = PlayerOnePass(game.Player, steps[i], game.DoubleDice);
 
                         // When bearing off, steps past the target are clamped to it, ending the
                         // loop.
@@ -489,7 +488,7 @@ namespace moverules
                             break;
                         if (movePoint != newPos)
                         {
-                            dice.Add(movePoint);
+                            steps.Add(movePoint);
                             if (!StaticHelpers.FastMove || IsHitting(movChip, movePoint))
                             {
                                 tempmoves.Add(movePoint);
@@ -691,17 +690,17 @@ namespace moverules
         /// <returns></returns>
         public bool CanPlace(ChipModel chip, int pos)
         {
-            int opp = game.Board.units[pos].Player;
-            return (opp == -1 || opp == chip.Player);
+            int occ = game.Board.units[pos].Player;
+            return (occ == -1 || occ == chip.Player);
         }
         /// <summary>
         /// Method checks if it can Hit chip in pos
         /// </summary>
         public bool IsHitting(ChipModel chip, int pos)
         {
-            int opp = game.Board.units[pos].Player;
+            int occ = game.Board.units[pos].Player;
             // A hit needs exactly one opposing chip on the point.
-            return (opp == OppositePlayer(chip.Player) && game.Board.units[pos].Chips == 1);
+            return (occ == OppositePlayer(chip.Player) && game.Board.units[pos].Chips == 1);
         }
         /// <summary>
         /// method counts player chips in player dom plus chips out of field
