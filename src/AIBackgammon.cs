@@ -341,10 +341,9 @@ public class AIBackgammon: IAI {
                             {
                                 if (!ar.ContainsKey(j)) ar.Add(j, new List<MovesTree>());
                                 int last = ar[j].Count;
-                                int tmp = targetIndex;
-                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, tmp, 0));
+                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, targetIndex, 0));
                                 AImovesBuf.Add(j);
-                                AImovesBuf.Add(tmp);
+                                AImovesBuf.Add(targetIndex);
                                 noMoves = false;
 
                                 if (!isDouble)
@@ -352,14 +351,9 @@ public class AIBackgammon: IAI {
                                     moves[i] = 0;
                                 }
 
-                                bool newHead = false;
-                                int tmpFromHead = 0;
-
-                                var subMovesExist = GenerateMoves(lvl + 1, newHead, tmpFromHead, ar[j][last].Tree, test);
-                                if (subMovesExist)
+                                if (GenerateMoves(lvl + 1, false, 0, ar[j][last].Tree, test))
                                 {
-                                    var proceed = SixInRow();
-                                    if (proceed)
+                                    if (SixInRow())
                                     {
                                         // Leaves are scored with the pubeval evaluator, switching
                                         // to the race weights when contact is over.

@@ -167,7 +167,7 @@ public static class Dice {
             if (rnd > doubleWeight[player]) {
                 while (num[0] == num[1]) {
                     UndoWeights(player);
-                    num = GetNum(player).Select<byte, byte>(b => b).ToArray();
+                    num = GetNum(player);
                 }
             } else {
 
@@ -182,7 +182,7 @@ public static class Dice {
             // A kept double cuts the weight by 6, or by 10 once more than 40 rolls were made. For
             // example, 10 becomes 4, or 0 late in a game, and at 0 the next double is always
             // redrawn. Each non-double then raises the weight by 1, up to 10.
-            doubleWeight[player] = (int)(rollCounter[player] > 40 ? doubleWeight[player] - 10 : doubleWeight[player] - 6);
+            doubleWeight[player] = rollCounter[player] > 40 ? doubleWeight[player] - 10 : doubleWeight[player] - 6;
         } else if (doubleWeight[player] < 10) {
             doubleWeight[player]++;
         }
@@ -902,10 +902,7 @@ public static class Dice {
             }
         }
 
-        int pc = 0; //pips count
-        int dc = 0; //double count
-
-        return new DicesData() { Dices = tmpPool.ToArray(), DoubleCount = dc, Pips = pc };
+        return new DicesData() { Dices = tmpPool.ToArray(), DoubleCount = 0, Pips = 0 };
     }
 
     /// <summary>
