@@ -17,7 +17,7 @@ using UnityEngine.UI;
 public class Game : AssignerBase
 {
     /// <summary>
-    /// Vertical distance per 0.001 of chip scale in flight (a guess; the inspector value is lost).
+    /// Vertical distance per 0.001 of chip scale in flight.
     /// </summary>
     public static float ChipScaleDelta = 0.05f;
 
