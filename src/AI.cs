@@ -12,9 +12,9 @@ public class AI : IAI {
     /// </summary>
     private int curPlayer;
     private int throwMove;
-    private int AIEnemyBottmoPos;
+    private int AIEnemyBottomPos;
     private int AIEnemyTopPos;
-    public Board ba;
+    public Board board;
     private bool gameStart;
     private bool hasInHome;
     private bool allowTwoHead;
@@ -86,7 +86,7 @@ public class AI : IAI {
     public bool CanPlace(ChipModel chip, int pos) {
         // Player -1 marks an empty cell, so a cell is free if it is empty or already holds this
         // chip's owner.
-        int plr = ba.units[pos].Player;
+        int plr = board.units[pos].Player;
         return plr == -1 || plr == chip.Player;
     }
 
@@ -130,7 +130,7 @@ public class AI : IAI {
         nardi = Nardi.Instance;
 
         // Инициализиурем доску.
-        ba = nardi.Board;
+        board = nardi.Board;
 
         // Heads sit at the two ends of opposite halves, so the computer at 1 starts from 12 and
         // the human at 0 starts from 0.
@@ -201,7 +201,7 @@ public class AI : IAI {
         // continuation.
         int prev = 0;
         for (int i = AIplLast[a]; i <= 23; i++) {
-            bb = ba.units[AILoop(a, i)]; // Вычисляем индекс для захвата Unit'а (ячейки доски).
+            bb = board.units[AILoop(a, i)]; // Вычисляем индекс для захвата Unit'а (ячейки доски).
             if (bb.Player == curPlayer) {
                 // Прибавляем к цепи если предыдущая ячейка была нашей.
                 if (bb.Player == prev) {
@@ -232,7 +232,7 @@ public class AI : IAI {
         // pos.
         for (int i = 1; i <= 5; i++) {
             // Если позади есть фишка игрока, то выбрасывание с перебором невозможно.
-            if (pos - i > 0 && ba.units[pos - i].Player == pl) {
+            if (pos - i > 0 && board.units[pos - i].Player == pl) {
                 can = false;
                 break;
             }
@@ -261,18 +261,18 @@ public class AI : IAI {
         int enemyTopPos = 0;
         bool newSix = false, noWin = false;
 
-        int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
+        int enemy = curPlayer == 0 ? 1 : 0; // Противник.
         // In the current player's frame index 0 is its own head.
-        Unit bb = ba.units[AILoop(curPlayer, 0)];
+        Unit bb = board.units[AILoop(curPlayer, 0)];
         if (bb.Chips > 1) {
             // Штраф за фишки, оставшиеся на голове.
             score += weights.Head_mul * bb.Chips * bb.Chips * -1 - weights.Head * bb.Chips;
         }
         // Head size picks which danger weight is used later: more than 7 chips counts as the early
         // game.
-        int comTempH = bb.Chips;
-        int sumEnemyChips = 0;
-        int AIEnemyTop = AIplFirst[AIplr];
+        int headChips = bb.Chips;
+        int sumHomeChips = 0;
+        int AIEnemyTop = AIplFirst[enemy];
 
         float[] fa = weights.Field_start, fb = weights.Field_middle;
 
@@ -283,8 +283,8 @@ public class AI : IAI {
             int P = AILoop(curPlayer, i);
             // O is the same cell seen from the opponent's side, used to compare with the
             // opponent's first occupied cell.
-            int O = AILoop(AIplr, P);
-            bb = ba.units[P];
+            int O = AILoop(enemy, P);
+            bb = board.units[P];
 
             if (bb.Player == curPlayer) {
                 // Штраф за ячейки противника между нашими фишками.
@@ -335,8 +335,8 @@ public class AI : IAI {
                         }
                     }
 
-                    // The name aside, this counts the current player's chips in cells 18..23.
-                    sumEnemyChips += bb.Chips; // Запоминаем сколько наших чипов в доме.
+                    // Counts the current player's chips in cells 18..23.
+                    sumHomeChips += bb.Chips; // Запоминаем сколько наших чипов в доме.
                 }
 
                 // Вес ячейки поля.
@@ -348,10 +348,10 @@ public class AI : IAI {
 
                 // Риск для ячейки, примыкающей к цепочке ячеек противника.
                 if (AIaddWeights[i] > 0 && i != AIplFirst[curPlayer] && (O > AIEnemyTop || AIaddWeights[i] > 4)
-                    && (i != 11 || (i == 11 && ba.units[AILoop(curPlayer, 10)].Player == AIplr))) {
+                    && (i != 11 || (i == 11 && board.units[AILoop(curPlayer, 10)].Player == enemy))) {
                     // Risk grows with the square of the adjacent enemy chain: a chain of 3 weighs
                     // 9 times the danger factor.
-                    score += AIaddWeights[i] * AIaddWeights[i] * ((comTempH > 7) ? weights.Danger_start : weights.Danger_end);
+                    score += AIaddWeights[i] * AIaddWeights[i] * ((headChips > 7) ? weights.Danger_start : weights.Danger_end);
 
                     // Если длина цепи уже больше 3-х.
                     if (AIaddWeights[i] > 3) {
@@ -360,7 +360,7 @@ public class AI : IAI {
                         for (int j = i + 1; j <= i + 4; j++) {
                             if (j > 23) break;
 
-                            if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                            if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                                 basePoint += 1;
                             }
                         }
@@ -374,7 +374,7 @@ public class AI : IAI {
                         }
                     }
                 }
-            } else if (bb.Player == AIplr) {
+            } else if (bb.Player == enemy) {
                 enemyTopPos = i;
                 // Ячейка противника между нашими фишками.
                 if (firstPl != -1 && O > AIEnemyTop) {
@@ -402,7 +402,7 @@ public class AI : IAI {
                     // Chain value shrinks as more own chips reach home: 20 home chips would zero
                     // the factor. Distance from the last enemy cell, minus the chain length, is
                     // subtracted.
-                    score += pairs * pairs * weights.Pair * (20 - sumEnemyChips) * 0.05f + (i + 1) * 0.002f - ((i + 1 - enemyTopPos - basePoint) * weights.ChainDist);
+                    score += pairs * pairs * weights.Pair * (20 - sumHomeChips) * 0.05f + (i + 1) * 0.002f - ((i + 1 - enemyTopPos - basePoint) * weights.ChainDist);
                 }
                 pairs = 0;
             }
@@ -421,7 +421,7 @@ public class AI : IAI {
                 pairs -= 2;
             }
 
-            score += pairs * pairs * weights.Pair * (20 - sumEnemyChips) * 0.05f + (nextPl + 1) * 0.002f - ((nextPl + 1 - enemyTopPos - basePoint) * weights.ChainDist);
+            score += pairs * pairs * weights.Pair * (20 - sumHomeChips) * 0.05f + (nextPl + 1) * 0.002f - ((nextPl + 1 - enemyTopPos - basePoint) * weights.ChainDist);
         }
 
         // Scores the moves of the candidate sequence, stored in AImovesBuf as pairs of start and
@@ -436,37 +436,37 @@ public class AI : IAI {
             }
 
             if (P > 17 && !gameStart) {
-                if (AILoop(AIplr, nextPl) <= AIEnemyTop || ba.units[nextPl].Chips != 1 || noWin) {
+                if (AILoop(enemy, nextPl) <= AIEnemyTop || board.units[nextPl].Chips != 1 || noWin) {
                     score += ((O - P) * weights.MovInHome);
                 }
             }
 
             if (gameStart && P > 11) {
-                bool flag = true;
+                bool noOwnBehind = true;
                 // Early on, a move into the far half with no own chip on the four cells behind its
                 // target costs 1.5.
                 for (int k = O - 4; k <= O - 1; k++) {
-                    if (ba.units[AILoop(curPlayer, k - 1)].Player == curPlayer) {
-                        flag = false;
+                    if (board.units[AILoop(curPlayer, k - 1)].Player == curPlayer) {
+                        noOwnBehind = false;
                         break;
                     }
                 }
 
-                if (flag) {
+                if (noOwnBehind) {
                     score -= 1.5f;
                 }
             }
 
             if (!gameStart && nextPl < 24) {
-                if (ba.units[AImovesBuf[i]].Chips > 0 || AILoop(AIplr, AImovesBuf[i]) <= AIEnemyTop) {
+                if (board.units[AImovesBuf[i]].Chips > 0 || AILoop(enemy, AImovesBuf[i]) <= AIEnemyTop) {
                     if (O < 18) {
                         prevPl = 0;
                         basePoint = 0;
                         // Counts adjacent pairs of enemy cells jumped over on the way, squared and
                         // weighted by Pass.
                         for (int k = P; k <= O; k++) {
-                            nextPl = ba.units[AILoop(curPlayer, k - 1)].Player;
-                            if (nextPl == AIplr && prevPl == nextPl) {
+                            nextPl = board.units[AILoop(curPlayer, k - 1)].Player;
+                            if (nextPl == enemy && prevPl == nextPl) {
                                 basePoint++;
                             }
 
@@ -481,28 +481,28 @@ public class AI : IAI {
 
         // The spread of own chips is only measured up to cell 17, the last cell before home.
         if (lastPl > 17) lastPl = 17;
-        if (!hasInHome && sumEnemyChips < 15 && firstPl != -1 && lastPl != -1) {
+        if (!hasInHome && sumHomeChips < 15 && firstPl != -1 && lastPl != -1) {
             score += (lastPl - firstPl) * weights.Length;
         }
 
-        float money = sumEnemyChips;
+        float homeChips = sumHomeChips;
         if (newSix) {
             // With a block threat the home bonus counts at most 11 chips and then is halved: 14
             // chips give 5.5.
-            if (money > 11) money = 11;
-            money = money / 2;
+            if (homeChips > 11) homeChips = 11;
+            homeChips = homeChips / 2;
         }
 
         if (hasInHome) {
             if (gameStart) {
-                score += money * weights.Home;
+                score += homeChips * weights.Home;
             } else {
-                score += money * weights.Home_middle;
+                score += homeChips * weights.Home_middle;
             }
-        } else score += money * weights.Home_end;
+        } else score += homeChips * weights.Home_end;
 
         // Unit 24 + player holds that player's borne-off chips.
-        score += ba.units[24 + curPlayer].Chips * weights.Throw;
+        score += board.units[24 + curPlayer].Chips * weights.Throw;
         if (noWin) score += 10000;
         // Random jitter of up to weights.Rand, so equal positions are not always chosen the same
         // way.
@@ -530,13 +530,13 @@ public class AI : IAI {
 
         Unit aa;
         for (int i = start; i <= end; i++) {
-            aa = ba.units[i];
+            aa = board.units[i];
             if (aa.Player == pl) {
                 sum += aa.Chips;
             }
         }
 
-        sum += ba.units[24 + pl].Chips;
+        sum += board.units[24 + pl].Chips;
         return sum;
     }
 
@@ -551,7 +551,7 @@ public class AI : IAI {
     /// <returns>true, если ходов больше нет.</returns>
     public bool GenerateMoves(int lvl, bool head, int takenFromHead,
         Dictionary<int, List<MovesTree>> ar, bool test = false) {
-        bool isTree = true; // Не найдено ни одного хода.
+        bool noMoves = true; // Не найдено ни одного хода.
         if (test) {
             Debug.Log("Lvl " + lvl);
         }
@@ -575,7 +575,7 @@ public class AI : IAI {
             if (curMove > 0) {
                 // Перебираем все ячейки доски.
                 for (int j = 0; j <= 23; j++) {
-                    bb = ba.units[j];
+                    bb = board.units[j];
                     if (test && j == 14 && lvl == 2) {
                         Debug.Log("bb.Chips " + bb.Chips);
                     }
@@ -606,11 +606,11 @@ public class AI : IAI {
                             if (moveAble) {
                                 if (!ar.ContainsKey(j)) ar.Add(j, new List<MovesTree>());
                                 int last = ar[j].Count;
-                                int tmp = thrPos > -1 ? thrPos : Loop(j + curMove);
-                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, tmp, 0));
+                                int target = thrPos > -1 ? thrPos : Loop(j + curMove);
+                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, target, 0));
                                 AImovesBuf.Add(j);
-                                AImovesBuf.Add(tmp);
-                                isTree = false;
+                                AImovesBuf.Add(target);
+                                noMoves = false;
 
                                 // A spent die is zeroed so deeper levels cannot reuse it; on a
                                 // double all four moves share the same value, which stays set.
@@ -643,7 +643,7 @@ public class AI : IAI {
             }
         }
 
-        return isTree;
+        return noMoves;
     }
 
     /// <summary>
@@ -661,9 +661,9 @@ public class AI : IAI {
         // Top level counts as 2 so its numbering matches GenerateMoves depth, where the first move
         // is made at level 1 and its leaf is at 2.
         if (lvl == -1) lvl = 2;
-        bool tree = true;
+        bool empty = true;
         foreach (KeyValuePair<int, List<MovesTree>> pair in ptr) {
-            tree = false;
+            empty = false;
             int i = pair.Key;
             AImovesBuf.Add(i);
             foreach (MovesTree ps in ptr[i]) {
@@ -684,7 +684,7 @@ public class AI : IAI {
             AImovesBuf.RemoveAt(AImovesBuf.Count - 1);
         }
 
-        return tree;
+        return empty;
     }
 
     /// <summary>
@@ -696,7 +696,7 @@ public class AI : IAI {
         else isDouble = false;
 
         // Дубли 3, 4 и 6 при полной голове позволяют взять с головы две фишки.
-        if (ba.units[curPlayer * 12].Chips == 15 && Dice.D1 == Dice.D2) {
+        if (board.units[curPlayer * 12].Chips == 15 && Dice.D1 == Dice.D2) {
             if (Dice.D1 == 3 || Dice.D1 == 4 || Dice.D1 == 6) {
                 allowTwoHead = true;
             } else {
@@ -706,16 +706,16 @@ public class AI : IAI {
             allowTwoHead = false;
         }
 
-        AIEnemyBottmoPos = 0;
+        AIEnemyBottomPos = 0;
         AIEnemyTopPos = 25;
 
         int sum = 0; // Длина цепочки ячеек противника.
-        int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
-        Unit bb = ba.units[AILoop(AIplr, 0)];
+        int enemy = curPlayer == 0 ? 1 : 0; // Противник.
+        Unit bb = board.units[AILoop(enemy, 0)];
 
         // Если на голове противника больше 2 фишек - игра ещё в начале.
-        gameStart = bb.Chips > 2 && bb.Player == AIplr;
-        bb = ba.units[AILoop(curPlayer, 0)];
+        gameStart = bb.Chips > 2 && bb.Player == enemy;
+        bb = board.units[AILoop(curPlayer, 0)];
         if (bb.Player != curPlayer) gameStart = false;
 
         hasInHome = false;
@@ -732,17 +732,17 @@ public class AI : IAI {
         AIBestScore = -10000;
 
         for (int i = 0; i <= 23; i++) {
-            Unit aa = ba.units[i];
+            Unit aa = board.units[i];
             int P = AILoop(curPlayer, i);
-            bb = ba.units[P];
+            bb = board.units[P];
             AIaddWeights[i] = 0;
 
             // Считаем длину цепочки ячеек противника впереди и позади данной ячейки.
-            if (bb.Player != AIplr) {
+            if (bb.Player != enemy) {
                 sum = 0;
                 if (i < 23) {
                     for (int j = i + 1; j <= 23; j++) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum++;
                         } else break;
                     }
@@ -750,7 +750,7 @@ public class AI : IAI {
 
                 if (i > 0) {
                     for (int j = i - 1; j >= 0; j--) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum++;
                         } else break;
                     }
@@ -767,13 +767,13 @@ public class AI : IAI {
                 AIplFirst[aa.Player] = Mathf.Min(AILoop(aa.Player, i), AIplFirst[aa.Player]);
             }
 
-            if (bb.Player == AIplr) {
+            if (bb.Player == enemy) {
                 if (i > 11 && AIEnemyTopPos > i) {
                     AIEnemyTopPos = i;
                 }
 
-                if (i < 12 && AIEnemyBottmoPos < i) {
-                    AIEnemyBottmoPos = i;
+                if (i < 12 && AIEnemyBottomPos < i) {
+                    AIEnemyBottomPos = i;
                 }
             } else if (bb.Player == curPlayer && i < 6) {
                 // Есть наши фишки в первой четверти доски.
@@ -791,7 +791,7 @@ public class AI : IAI {
         }
 
         // Borne-off chips count as being at home.
-        AIinHome[nardi.Human] += ba.units[24].Chips;
-        AIinHome[nardi.Computer] += ba.units[25].Chips;
+        AIinHome[nardi.Human] += board.units[24].Chips;
+        AIinHome[nardi.Computer] += board.units[25].Chips;
     }
 }

@@ -12,9 +12,9 @@ public class AIBackgammon: IAI {
 
     private int curPlayer;
     private int throwMove;
-    private int AIEnemyBottmoPos;
+    private int AIEnemyBottomPos;
     private int AIEnemyTopPos;
-    public BGBoard ba;
+    public BGBoard board;
     private bool allowTwoHead;
     private bool isDouble;
     private bool isContact = true;
@@ -43,13 +43,13 @@ public class AIBackgammon: IAI {
 
     public void Init() {
         game = Nardi.Instance;
-        ba = game.Board as BGBoard;
+        board = game.Board as BGBoard;
 
         isDoubleContact = true;
     }
 
     public bool CanPlace(ChipModel chip, int pos) {
-        int plr = ba.units[pos].Player;
+        int plr = board.units[pos].Player;
         return plr == -1 || plr == chip.Player;
     }
 
@@ -62,18 +62,18 @@ public class AIBackgammon: IAI {
         int secondPlayerPos = 23;
         var isFirstPos = false;
 
-        if (ba.units[26].Chips > 0) {
+        if (board.units[26].Chips > 0) {
 
             return true;
 
         }
         // The last unit is skipped and only cells 0..23 are inspected.
-        for (int i = 0; i < ba.units.Length - 1; i++) {
+        for (int i = 0; i < board.units.Length - 1; i++) {
             if (i < 24) {
-                if (ba.units[i].Player == 1) {
+                if (board.units[i].Player == 1) {
                     secondPlayerPos = i;
                 }
-                else if (ba.units[i].Player == 0 && !isFirstPos) {
+                else if (board.units[i].Player == 0 && !isFirstPos) {
                     firstPlayerPos = i;
                     isFirstPos = true;
                 }
@@ -110,7 +110,7 @@ public class AIBackgammon: IAI {
         }
         game.IsDoubleCubeMine = isBeaver;
 
-        int wEval = this.EvaluateDouble(ba);
+        int wEval = this.EvaluateDouble(board);
         if (isDoubleContact) {
 
             // Answers 2 for a redouble when the lead beats the threshold for twice the offered
@@ -134,7 +134,7 @@ public class AIBackgammon: IAI {
         // The computer may double when it does not own the cube or the cube is still at 1.
         if (!game.IsDoubleCubeMine || (game.IsDoubleCubeMine && game.DoubleMulti == 1)) {
             if (doubleMulti < 64 && isDoubleContact) {
-                int wEval = this.EvaluateDouble(ba);
+                int wEval = this.EvaluateDouble(board);
                 if (wEval >= doubleValues[doubleMulti]) {
                     return true;
                 }
@@ -147,16 +147,16 @@ public class AIBackgammon: IAI {
     /// <summary>
     /// Проверка выгоды удвоения ставки.
     /// </summary>
-    /// <param name="ba">Board for work.</param>
+    /// <param name="board">Board for work.</param>
     /// <returns>Выгода удвоения.</returns>
-    int EvaluateDouble(Board ba) {
+    int EvaluateDouble(Board board) {
         // Pip lead of player 0 over player 1, plus closed home points, plus a bonus of 20 per
         // closed enemy point for each chip on the bar.
         int leadPipCount =  game.MoveRules.GetPlayerPipsCount(0) - game.MoveRules.GetPlayerPipsCount(1);
         int myClosedUnits = this.UnitsClosedInHome(0);
         int enemyClosedUnits = this.UnitsClosedInHome(1);
         int leadClosedUnits = enemyClosedUnits - myClosedUnits;
-        int homeLead = ba.units[26].Chips* ( enemyClosedUnits * 20) - ba.units[27].Chips * (myClosedUnits * 20);
+        int homeLead = board.units[26].Chips* ( enemyClosedUnits * 20) - board.units[27].Chips * (myClosedUnits * 20);
         return leadPipCount + leadClosedUnits + homeLead;
     }
 
@@ -186,7 +186,7 @@ public class AIBackgammon: IAI {
         if (pl == 0) {
             for (int i = 1; i <= 5; i++) {
                 // Если позади есть фишка игрока, то выбрасывание с перебором невозможно.
-                if (pos - i > 0 && ba.units[pos - i].Player == pl) {
+                if (pos - i > 0 && board.units[pos - i].Player == pl) {
                     newCan = false;
                     break;
                 }
@@ -201,7 +201,7 @@ public class AIBackgammon: IAI {
         } else {
             for (int i = 1; i <= 5; i++) {
                 // Если позади есть фишка игрока, то выбрасывание с перебором невозможно.
-                if (pos + i > 0 && ba.units[pos + i].Player == pl) {
+                if (pos + i > 0 && board.units[pos + i].Player == pl) {
                     newCan = false;
 
                     break;
@@ -241,13 +241,13 @@ public class AIBackgammon: IAI {
 
         Unit aa;
         for (int i = start; i <= end; i++) {
-            aa = ba.units[i];
+            aa = board.units[i];
             if (aa.Player == pl) {
                 sum += aa.Chips;
             }
         }
 
-        sum += ba.units[24 + pl].Chips;
+        sum += board.units[24 + pl].Chips;
         return sum;
     }
 
@@ -269,7 +269,7 @@ public class AIBackgammon: IAI {
 
         Unit aa;
         for (int i = start; i <= end; i++) {
-            aa = ba.units[i];
+            aa = board.units[i];
             if (aa.Player == pl) {
                 sum += 1;
             }
@@ -281,7 +281,7 @@ public class AIBackgammon: IAI {
     // generates all possible moves from this position to Tree recursively, ar is for alredy completed moves
     public bool GenerateMoves(int lvl, bool head, int takenFromHead, Dictionary<int, List<MovesTree>> ar, bool test = false)
     {
-        bool isTree = true; // Не найдено ни одного хода.
+        bool noMoves = true; // Не найдено ни одного хода.
         if (lvl > maxChain)
         {
             maxChain = lvl; // Запоминаем максимальную глубину цепочки ходов.
@@ -303,7 +303,7 @@ public class AIBackgammon: IAI {
                 // and 25 hold borne-off chips and are skipped.
                 for (int j = 27; j >= 0; j--)
                 {
-                    bb = ba.units[j];
+                    bb = board.units[j];
                     if (j != 24 && j != 25 && bb.Chips > 0)
                     {
                         ch = bb.Peek();
@@ -312,15 +312,15 @@ public class AIBackgammon: IAI {
 
                         isHead = false;
 
-                        bool enemyClose = false;
+                        bool canThrow = false;
                         bool hasControl = Player == curPlayer
                             && ((!head || !isHead || (allowTwoHead && takenFromHead < 2))
-                            && ((Player == game.Computer && (j > 0 && j - curMove > 0 || j < 23 && j - curMove >= 0))) || CountInHome(curPlayer) == 15 && this.CanThrow(j, Player, curMove, out thrPos, out enemyClose));
+                            && ((Player == game.Computer && (j > 0 && j - curMove > 0 || j < 23 && j - curMove >= 0))) || CountInHome(curPlayer) == 15 && this.CanThrow(j, Player, curMove, out thrPos, out canThrow));
                         if (hasControl)
                         {
                             int targetIndex = (thrPos > -1) ? thrPos : Loop(j - curMove);
 
-                            bool isBoardEntering = ba.units[27].Chips > 0;
+                            bool isBoardEntering = board.units[27].Chips > 0;
                             if (isBoardEntering && j == 27)
                             {
                                 // A chip from bar unit 27 enters at 24 minus the die: a 3 enters
@@ -328,42 +328,36 @@ public class AIBackgammon: IAI {
                                 targetIndex = 24 - curMove;
                             }
 
-                            bool needTo = game.MoveRules.MoveChipCheck(ch, targetIndex, false);
+                            bool moveAble = game.MoveRules.MoveChipCheck(ch, targetIndex, false);
                             // While a chip is on the bar, no other chip may move; the trial move
                             // is undone at once.
                             if (isBoardEntering && j != 27)
                             {
-                                needTo = false;
+                                moveAble = false;
                                 game.MoveRules.UndoMoveCheck();
                             }
 
-                            if (needTo)
+                            if (moveAble)
                             {
                                 if (!ar.ContainsKey(j)) ar.Add(j, new List<MovesTree>());
                                 int last = ar[j].Count;
-                                int tmp = targetIndex;
-                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, tmp, 0));
+                                ar[j].Add(new MovesTree(new Dictionary<int, List<MovesTree>>(), curMove, targetIndex, 0));
                                 AImovesBuf.Add(j);
-                                AImovesBuf.Add(tmp);
-                                isTree = false;
+                                AImovesBuf.Add(targetIndex);
+                                noMoves = false;
 
                                 if (!isDouble)
                                 {
                                     moves[i] = 0;
                                 }
 
-                                bool newHead = false;
-                                int tmpFromHead = 0;
-
-                                var subMovesExist = GenerateMoves(lvl + 1, newHead, tmpFromHead, ar[j][last].Tree, test);
-                                if (subMovesExist)
+                                if (GenerateMoves(lvl + 1, false, 0, ar[j][last].Tree, test))
                                 {
-                                    var proceed = SixInRow();
-                                    if (proceed)
+                                    if (SixInRow())
                                     {
                                         // Leaves are scored with the pubeval evaluator, switching
                                         // to the race weights when contact is over.
-                                        weight = BackgammonWeightFunc.PubEval(isContact ? 0 : 1, ba.ToGNUFormat());
+                                        weight = BackgammonWeightFunc.PubEval(isContact ? 0 : 1, board.ToGNUFormat());
 
                                         ar[j][last].Score = weight;
                                     }
@@ -386,7 +380,7 @@ public class AIBackgammon: IAI {
                 }
             }
         }
-        return isTree;
+        return noMoves;
     }
 
     /// <summary>
@@ -404,10 +398,10 @@ public class AIBackgammon: IAI {
             UnityEngine.Debug.LogError("#AIMOVESBUF " + AImovesBuf.Count);
         }
         if (lvl == -1) lvl = 2;
-        bool tree = true;
+        bool empty = true;
         foreach (KeyValuePair<int, List<MovesTree>> pair in ptr)
         {
-            tree = false;
+            empty = false;
             int i = pair.Key;
             AImovesBuf.Add(i);
             foreach (MovesTree ps in ptr[i])
@@ -428,7 +422,7 @@ public class AIBackgammon: IAI {
 
             AImovesBuf.RemoveAt(AImovesBuf.Count - 1);
         }
-        return tree;
+        return empty;
     }
 
     public void BoardPrepass() {
@@ -438,11 +432,11 @@ public class AIBackgammon: IAI {
         if (Dice.D1 == Dice.D2) isDouble = true;
         else isDouble = false;
 
-        AIEnemyBottmoPos = 0;
+        AIEnemyBottomPos = 0;
         AIEnemyTopPos = 25;
         int sum = 0; // Длина цепочки ячеек противника.
-        int AIplr = curPlayer == 0 ? 1 : 0; // Противник.
-        Unit bb = ba.units[AILoop(AIplr, 0)];
+        int enemy = curPlayer == 0 ? 1 : 0; // Противник.
+        Unit bb = board.units[AILoop(enemy, 0)];
 
         AIplLast[game.Human] = 0;
         AIplLast[game.Computer] = 0;
@@ -455,17 +449,17 @@ public class AIBackgammon: IAI {
 
         for (int i = 0; i <= 23; i++)
         {
-            Unit aa = ba.units[i];
+            Unit aa = board.units[i];
             int P = AILoop(curPlayer, i);
-            bb = ba.units[P];
+            bb = board.units[P];
             AIaddWeights[i] = 0;
 
-            if (bb.Player != AIplr)
+            if (bb.Player != enemy)
             {
                 sum = 0;
                 if (i < 23) {
                     for (int j = i + 1; j <= 23; j++) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum += 1;
                         } else break;
                     }
@@ -473,7 +467,7 @@ public class AIBackgammon: IAI {
 
                 if (i > 0) {
                     for (int j = i - 1; j >= 0; j--) {
-                        if (ba.units[AILoop(curPlayer, j)].Player == AIplr) {
+                        if (board.units[AILoop(curPlayer, j)].Player == enemy) {
                             sum += 1;
                         } else break;
                     }
@@ -488,13 +482,13 @@ public class AIBackgammon: IAI {
                 AIplFirst[aa.Player] = Math.Min(AILoop(aa.Player, i), AIplFirst[aa.Player]);
             }
 
-            if (bb.Player == AIplr) {
+            if (bb.Player == enemy) {
                 if (i > 11 && AIEnemyTopPos > i) {
                     AIEnemyTopPos = i;
                 }
 
-                if (i < 12 && AIEnemyBottmoPos < i) {
-                    AIEnemyBottmoPos = i;
+                if (i < 12 && AIEnemyBottomPos < i) {
+                    AIEnemyBottomPos = i;
                 }
             }
 
@@ -507,7 +501,7 @@ public class AIBackgammon: IAI {
             }
         }
 
-        AIinHome[game.Human] += ba.units[24].Chips;
-        AIinHome[game.Computer] += ba.units[25].Chips;
+        AIinHome[game.Human] += board.units[24].Chips;
+        AIinHome[game.Computer] += board.units[25].Chips;
     }
 }

@@ -46,7 +46,7 @@ public static class Dice {
 
     static int[] rollCounter = new int[2];
 
-    static bool isAfterFirts = false;
+    static bool isAfterFirst = false;
 
 
 
@@ -167,7 +167,7 @@ public static class Dice {
             if (rnd > doubleWeight[player]) {
                 while (num[0] == num[1]) {
                     UndoWeights(player);
-                    num = GetNum(player).Select<byte, byte>(b => b).ToArray();
+                    num = GetNum(player);
                 }
             } else {
 
@@ -182,7 +182,7 @@ public static class Dice {
             // A kept double cuts the weight by 6, or by 10 once more than 40 rolls were made. For
             // example, 10 becomes 4, or 0 late in a game, and at 0 the next double is always
             // redrawn. Each non-double then raises the weight by 1, up to 10.
-            doubleWeight[player] = (int)(rollCounter[player] > 40 ? doubleWeight[player] - 10 : doubleWeight[player] - 6);
+            doubleWeight[player] = rollCounter[player] > 40 ? doubleWeight[player] - 10 : doubleWeight[player] - 6;
         } else if (doubleWeight[player] < 10) {
             doubleWeight[player]++;
         }
@@ -607,7 +607,7 @@ public static class Dice {
     /// drawn from player 1's weights, and their pip sum (0-based faces) is pulled to match the
     /// original non-doubles. The original doubles are then placed back.
     /// </summary>
-    static byte[][] EqualePoolOfDices(byte[][] firstPool) {
+    static byte[][] EqualPoolOfDices(byte[][] firstPool) {
         List<byte[]> doubles = new List<byte[]>();
         int pips = 0;
         foreach (byte[] d in firstPool) {
@@ -696,21 +696,21 @@ public static class Dice {
             int mutableCounter = 0;
             int mCounter = 0;
             int boxCount = 5;
-            int asd = 0;
+            int blockIndex = 0;
             for (int i = 0; i < poolOfDices.Length; i++) {
                 if (doubleCounter == 0) {
                     // doubleCounter counts 4 down to 0, so a new block of 5 starts every fifth
-                    // index, at positions 5 * asd to 5 * asd + 4.
+                    // index, at positions 5 * blockIndex to 5 * blockIndex + 4.
                     doubleCounter = 4;
-                    if(isDouble[asd]) {
+                    if(isDouble[blockIndex]) {
                         rndInt = UnityEngine.Random.Range(0, boxCount);
-                        pos = rndInt + (boxCount * asd);
+                        pos = rndInt + (boxCount * blockIndex);
                         poolOfDices[pos] = doubles[mCounter];
                         insPos.Add(pos);
 
                         mCounter++;
                     }
-                    asd++;
+                    blockIndex++;
                 } else {
                     doubleCounter--;
                 }
@@ -733,16 +733,16 @@ public static class Dice {
 
     /// <summary>
     /// This returns two sequences: the raw pool followed by mini pools, and the same layout run
-    /// through EqualePoolOfDices. For example, with 75, 40 and 5 it makes (75 - 40) / 5 = 7 mini
+    /// through EqualPoolOfDices. For example, with 75, 40 and 5 it makes (75 - 40) / 5 = 7 mini
     /// pools.
     /// </summary>
     public static byte[][][] PregenerateDices(int numOfPair, int initPoolAmount, int miniPoolAmount) {
         byte[][] dicesPool = new byte[initPoolAmount][];
         byte[][] dicesPoolMutated;
 
-        int numOfMIniPools = numOfPair > initPoolAmount ? ((numOfPair - initPoolAmount) / miniPoolAmount) : 0;
-        List<byte[][]> miniPools = new List<byte[][]>(numOfMIniPools);
-        List<byte[][]> miniPoolsMutated = new List<byte[][]>(numOfMIniPools);
+        int numOfMiniPools = numOfPair > initPoolAmount ? ((numOfPair - initPoolAmount) / miniPoolAmount) : 0;
+        List<byte[][]> miniPools = new List<byte[][]>(numOfMiniPools);
+        List<byte[][]> miniPoolsMutated = new List<byte[][]>(numOfMiniPools);
         for (short i = 0; i < dicesPool.Length; i++) {
 
             dicesPool[i] = GetNum(0);
@@ -770,7 +770,7 @@ public static class Dice {
         byte[] d = new byte[2];
 
         for (short i = 0; i < miniPools.Capacity; i++) {
-            bool doubleFisrt = false;
+            bool doubleFirst = false;
             miniPools.Add(new byte[miniPoolAmount][]);
             for (short j = 0; j < miniPools[i].Length; j++) {
 
@@ -779,8 +779,8 @@ public static class Dice {
                 // Within one mini pool, only the first double is kept. Any later double is
                 // redrawn.
                 if (d[0] == d[1]) {
-                    if (!doubleFisrt) {
-                        doubleFisrt = true;
+                    if (!doubleFirst) {
+                        doubleFirst = true;
                     } else {
                         while (d[0] == d[1]) {
                             UndoWeights(0);
@@ -808,10 +808,10 @@ public static class Dice {
 
         // The number of doubles in the initial pool is forced into the range 4 to 8.
         if (doubleCounter < minInitDoubles) {
-            int difDDD = minInitDoubles - doubleCounter;
-            int[] doublesRND = new int[difDDD];
+            int difDoubles = minInitDoubles - doubleCounter;
+            int[] doublesRND = new int[difDoubles];
             int c = 0;
-            while (c < difDDD) {
+            while (c < difDoubles) {
                 // Range(0, 40) matches an initial pool of 40. The index limits 2..37 keep rnd +/-
                 // 2 in range, and a new double is made only where no double lies within two rolls.
                 int rnd = UnityEngine.Random.Range(0, 40);
@@ -826,10 +826,10 @@ public static class Dice {
                 }
             }
         } else if (doubleCounter > maxInitDoubles) {
-            int difDDD = doubleCounter - maxInitDoubles;
-            int[] doublesRND = new int[difDDD];
+            int difDoubles = doubleCounter - maxInitDoubles;
+            int[] doublesRND = new int[difDoubles];
             int c = 0;
-            while (c < difDDD) {
+            while (c < difDoubles) {
                 int rnd = UnityEngine.Random.Range(0, doublePos.Count);
                 if (dicesPool[doublePos[rnd]][0] == dicesPool[doublePos[rnd]][1] && !doublesRND.Contains(rnd)) {
                     // An excess double is broken by moving its first face one step, down unless it
@@ -846,13 +846,13 @@ public static class Dice {
             }
         }
 
-        dicesPoolMutated = EqualePoolOfDices(dicesPool);
+        dicesPoolMutated = EqualPoolOfDices(dicesPool);
 
         List<byte[]> combo = new List<byte[]>(dicesPool);
         List<byte[]> comboMutated = new List<byte[]>(dicesPoolMutated);
 
         for (short i = 0; i < miniPools.Count; i++) {
-            miniPoolsMutated.Add(EqualePoolOfDices(miniPools[i]));
+            miniPoolsMutated.Add(EqualPoolOfDices(miniPools[i]));
 
             combo.AddRange(miniPools[i]);
             comboMutated.AddRange(miniPoolsMutated[i]);
@@ -902,10 +902,7 @@ public static class Dice {
             }
         }
 
-        int pc = 0; //pips count
-        int dc = 0; //double count
-
-        return new DicesData() { Dices = tmpPool.ToArray(), DoubleCount = dc, Pips = pc };
+        return new DicesData() { Dices = tmpPool.ToArray(), DoubleCount = 0, Pips = 0 };
     }
 
     /// <summary>

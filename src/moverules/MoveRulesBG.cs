@@ -120,7 +120,7 @@ namespace moverules
             }
 
 
-            bool canThrowa = false;
+            bool canThrow = false;
             int index = 0;
             for (int j = 0; j < moves.Count; j++)
             {
@@ -131,13 +131,13 @@ namespace moverules
                 int throwPos = -1;
                 // True when the step leaves the board; such a step is legal only as a bear-off
                 // with all 15 chips home.
-                bool cntanthrow = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[j] > 0 && movPos > 0 || cmoves[j] < 23 && !(movPos < 0)));
-                canThrowa = false;
-                if (cntanthrow)
+                bool offBoard = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[j] > 0 && movPos > 0 || cmoves[j] < 23 && !(movPos < 0)));
+                canThrow = false;
+                if (offBoard)
                 {
                     if (CountInHomeFull(game.Player) == 15)
                     {
-                        canThrowa = CanThrow(chip, cmoves[j], chip.Player, moves[j], out throwPos);
+                        canThrow = CanThrow(chip, cmoves[j], chip.Player, moves[j], out throwPos);
                     }
                 }
 
@@ -145,11 +145,11 @@ namespace moverules
                 {
                     // Player 1 wraps below zero with LoopBoard, unless bearing off, where the raw
                     // position is kept.
-                    movPos = (canThrowa) ? movPos : LoopBoard(movPos);
+                    movPos = (canThrow) ? movPos : LoopBoard(movPos);
                 }
 
                 movPos = (throwPos > -1) ? throwPos : movPos;
-                if (cntanthrow && !canThrowa)
+                if (offBoard && !canThrow)
                     break;
                 bool cm = CanMove(chip, movPos);
                 if (cm)
@@ -163,7 +163,7 @@ namespace moverules
                     }
                 }
                 else break;
-                if (movPos == throwPos && canThrowa)
+                if (movPos == throwPos && canThrow)
                     break;
                 // A chip entering from a bar with other chips still there may take only one step,
                 // since the rest must enter too.
@@ -182,22 +182,22 @@ namespace moverules
                     if (game.Player == 0) { movPos = cmoves[k * (cmoves.Count - 1)] + moves[k]; }
                     else { movPos = cmoves[k * (cmoves.Count - 1)] - moves[k]; }
                     int throwPos = -1;
-                    bool cntanthrow = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[k * (cmoves.Count - 1)] > 0 && movPos > 0 || cmoves[k * (cmoves.Count - 1)] < 23 && !(movPos < 0)));
-                    canThrowa = false;
-                    if (cntanthrow)
+                    bool offBoard = !(game.Player == 0 && movPos <= 23 || game.Player == 1 && (cmoves[k * (cmoves.Count - 1)] > 0 && movPos > 0 || cmoves[k * (cmoves.Count - 1)] < 23 && !(movPos < 0)));
+                    canThrow = false;
+                    if (offBoard)
                     {
                         if (CountInHomeFull(game.Player) == 15)
                         {
-                            canThrowa = CanThrow(chip, cmoves[k * (cmoves.Count - 1)], chip.Player, moves[k], out throwPos);
+                            canThrow = CanThrow(chip, cmoves[k * (cmoves.Count - 1)], chip.Player, moves[k], out throwPos);
                         }
                     }
 
                     if (game.Player == 1)
                     {
-                        movPos = (canThrowa) ? movPos : LoopBoard(movPos);
+                        movPos = (canThrow) ? movPos : LoopBoard(movPos);
                     }
                     movPos = (throwPos > -1) ? throwPos : movPos;
-                    if (cntanthrow && !canThrowa)
+                    if (offBoard && !canThrow)
                         break;
                     bool cm = CanMove(chip, movPos);
                     if (cm)
@@ -209,7 +209,7 @@ namespace moverules
 
                     }
                     else break;
-                    if (movPos == throwPos && canThrowa)
+                    if (movPos == throwPos && canThrow)
                         break;
                     if (chip.Pos == (26 + game.Player) && game.Board.units[chip.Pos].Chips > 1)
                         break;
@@ -249,13 +249,13 @@ namespace moverules
             bool chipFrom12 = (oldPos == 12 * game.Player);
             MoveChipCheck(chip, newPos, false);
             List<PosMoves> MovesAvailableAfterChipMoved = new List<PosMoves>();
-            List<int> CPP = GetPlayerChipsPositions(game.Player);
-            foreach (int cright in CPP)
+            List<int> poses = GetPlayerChipsPositions(game.Player);
+            foreach (int pos in poses)
             {
-                if (!chipFrom12 || cright != 12 * game.Player)
+                if (!chipFrom12 || pos != 12 * game.Player)
                 {
                     PosMoves pm = new PosMoves();
-                    ChipModel checkChip = game.Board.units[cright].Peek();
+                    ChipModel checkChip = game.Board.units[pos].Peek();
                     GetPossibleMovesForChip(checkChip, ref pm);
                     MovesAvailableAfterChipMoved.Add(pm);
                 }
@@ -285,11 +285,11 @@ namespace moverules
                 if (pm.CanMax)
                 {
                     MoveChipCheck(chip, pm.MaxMin[0], false);
-                    List<int> CPP = GetPlayerChipsPositions(game.Player);
-                    foreach (int cright in CPP)
+                    List<int> poses = GetPlayerChipsPositions(game.Player);
+                    foreach (int pos in poses)
                     {
                         PosMoves pm1 = new PosMoves();
-                        ChipModel checkChip = game.Board.units[cright].Peek();
+                        ChipModel checkChip = game.Board.units[pos].Peek();
                         GetPossibleMovesForChip(checkChip, ref pm1);
                         allMoves.Add(pm1);
                     }
@@ -298,11 +298,11 @@ namespace moverules
                 if (pm.CanMin)
                 {
                     MoveChipCheck(chip, pm.MinMax[0], false);
-                    List<int> CPP = GetPlayerChipsPositions(game.Player);
-                    foreach (int cright in CPP)
+                    List<int> poses = GetPlayerChipsPositions(game.Player);
+                    foreach (int pos in poses)
                     {
                         PosMoves pm1 = new PosMoves();
-                        ChipModel checkChip = game.Board.units[cright].Peek();
+                        ChipModel checkChip = game.Board.units[pos].Peek();
                         GetPossibleMovesForChip(checkChip, ref pm1);
                         allMoves.Add(pm1);
                     }
@@ -316,40 +316,39 @@ namespace moverules
             var pm = new PosMoves();
             maxMoveDisallowed.Clear();
             int[] availableMoves = GetPossibleMovesForChip(chip, ref pm);          
-            // Names are crossed: the "Min" flag tests CanMax and the "Max" flag tests CanMin.
-            bool existsAnyMinMoveToOpponsitePlayer = allMoves.Any(kvp => kvp.CanMax);
-            bool existsAnyMaxMoveToOpponsitePlayer = allMoves.Any(kvp => kvp.CanMin);
-            bool existsAnyMinMoveToQuarterPlayer = false;
-            bool existsAnyMaxMoveToQuarterPlayer = false;
+            bool canChipMax = allMoves.Any(kvp => kvp.CanMax);
+            bool canChipMin = allMoves.Any(kvp => kvp.CanMin);
+            bool canMin = false;
+            bool canMax = false;
             if (pm.CanMin)
             {
-                var t2 = GetMovesAvailableAfterChipMoved(chip, pm.MinMax[0]);
+                var newMoves = GetMovesAvailableAfterChipMoved(chip, pm.MinMax[0]);
 
-                var existsAnyMaxMoveToOpponentPlayer1 = t2.Any(kvp => kvp.CanMax);
-                if (existsAnyMinMoveToOpponsitePlayer)
+                var canCMax = newMoves.Any(kvp => kvp.CanMax);
+                if (canChipMax)
                 {
-                    existsAnyMaxMoveToQuarterPlayer = existsAnyMaxMoveToOpponentPlayer1;
+                    canMax = canCMax;
                 }
             }
             if (pm.CanMax)
             {
-                var t2 = GetMovesAvailableAfterChipMoved(chip, pm.MaxMin[0]);
+                var newMoves = GetMovesAvailableAfterChipMoved(chip, pm.MaxMin[0]);
 
-                var existsAnyMaxMoveToOpponentPlayer1 = t2.Any(kvp => kvp.CanMin);
-                if (existsAnyMaxMoveToOpponsitePlayer)
+                var canCMin = newMoves.Any(kvp => kvp.CanMin);
+                if (canChipMin)
                 {
-                    existsAnyMinMoveToQuarterPlayer = existsAnyMaxMoveToOpponentPlayer1;
+                    canMin = canCMin;
                 }
             }
             List<int> result = new List<int>(availableMoves);
             // An order is removed when another chip can play it but this chip's opposite order
             // leaves no follow-up, so both dice stay playable.
-            if (existsAnyMaxMoveToOpponsitePlayer && !existsAnyMinMoveToQuarterPlayer)
+            if (canChipMin && !canMin)
             {
                 result = result.Except(pm.MaxMin).ToList();
                 maxMoveDisallowed.Add(pm.MaxMin[0]);
             }
-            if (existsAnyMinMoveToOpponsitePlayer && !existsAnyMaxMoveToQuarterPlayer)
+            if (canChipMax && !canMax)
             {
                 result = result.Except(pm.MinMax).ToList();
                 maxMoveDisallowed.Add(pm.MinMax[0]);
@@ -369,14 +368,14 @@ namespace moverules
         }
         public bool CheckPossibleMoves(int[] units)
         {
-            bool true1 = true;
+            bool moveExists = true;
             bool result = false;
             for (int i = 0; i < units.Length; i++)
             {
                 ChipModel chip = game.Board.units[units[i]].Peek();
                 if (GetPossibleMovesForChip(chip).Length > 1)
                 {
-                    result |= true1;
+                    result |= moveExists;
                 }
             }
             return result;
@@ -426,7 +425,7 @@ namespace moverules
             tempmoves.Add(movChip.Pos);
             List<int> canPlaceMoves = new List<int>();
             List<int> canHitMoves = new List<int>();
-            bool CanThrow = false;
+            bool throwChip = false;
             if (move > game.Dices.Max())
             {
 
@@ -473,13 +472,13 @@ namespace moverules
                         if (canThrowChip)
                         {
                             newPos = 12;
-                            CanThrow = true;
+                            throwChip = true;
                         }
                     }
-                    List<int> dice = new List<int>(tempmoves);
+                    List<int> steps = new List<int>(tempmoves);
                     for (int i = 0; i < game.DoubleCntr; i++)
                     {
-                        int movePoint = PlayerOnePass(game.Player, dice[i], game.DoubleDice);
+                        int movePoint = PlayerOnePass(game.Player, steps[i], game.DoubleDice);
 
                         // When bearing off, steps past the target are clamped to it, ending the
                         // loop.
@@ -489,7 +488,7 @@ namespace moverules
                             break;
                         if (movePoint != newPos)
                         {
-                            dice.Add(movePoint);
+                            steps.Add(movePoint);
                             if (!StaticHelpers.FastMove || IsHitting(movChip, movePoint))
                             {
                                 tempmoves.Add(movePoint);
@@ -504,7 +503,7 @@ namespace moverules
 
             }
 
-            tempmoves.Add((CanThrow) ? 25 : newPos);
+            tempmoves.Add((throwChip) ? 25 : newPos);
 
             return tempmoves;
         }
@@ -617,9 +616,9 @@ namespace moverules
 
             if (chip.Pos > -1)
             {
-                Unit ramka = game.Board.units[chip.Pos];
+                Unit oldLoc = game.Board.units[chip.Pos];
                 // Only the top chip of a point may move.
-                if (ramka.Count > 0 && !ramka.Peek().Equals(chip))
+                if (oldLoc.Count > 0 && !oldLoc.Peek().Equals(chip))
                 {
                     return false;
                 }
@@ -640,18 +639,18 @@ namespace moverules
 
             // Tested before the moving chip is pushed, while the target still holds only the
             // opponent chip.
-            bool isHitted = IsHitting(chip, pos);
+            bool isHit = IsHitting(chip, pos);
             //цепляем фишку с клетки и добавляем в конечную
             game.Board.units[chip.Pos].Pop();
 
             Move hitMove = null;
-            if (isHitted)
+            if (isHit)
             {
-                ChipModel iNeedChip = game.Board.units[pos].Pop();
-                int bInd = 26 + iNeedChip.Player;
-                game.Board.units[bInd].Push(iNeedChip);
-                hitMove = new Move(iNeedChip, iNeedChip.Pos, bInd, null);
-                iNeedChip.Pos = bInd;
+                ChipModel hitChip = game.Board.units[pos].Pop();
+                int bInd = 26 + hitChip.Player;
+                game.Board.units[bInd].Push(hitChip);
+                hitMove = new Move(hitChip, hitChip.Pos, bInd, null);
+                hitChip.Pos = bInd;
             }
 
             game.Board.units[pos].Push(chip);
@@ -691,17 +690,17 @@ namespace moverules
         /// <returns></returns>
         public bool CanPlace(ChipModel chip, int pos)
         {
-            int opp = game.Board.units[pos].Player;
-            return (opp == -1 || opp == chip.Player);
+            int occ = game.Board.units[pos].Player;
+            return (occ == -1 || occ == chip.Player);
         }
         /// <summary>
         /// Method checks if it can Hit chip in pos
         /// </summary>
         public bool IsHitting(ChipModel chip, int pos)
         {
-            int opp = game.Board.units[pos].Player;
+            int occ = game.Board.units[pos].Player;
             // A hit needs exactly one opposing chip on the point.
-            return (opp == OppositePlayer(chip.Player) && game.Board.units[pos].Chips == 1);
+            return (occ == OppositePlayer(chip.Player) && game.Board.units[pos].Chips == 1);
         }
         /// <summary>
         /// method counts player chips in player dom plus chips out of field
