@@ -227,23 +227,23 @@ public class OnlineView : AssignerBase, IAssigner
     /// Only items whose state changes are moved. Shown items go under Content, and hidden ones go
     /// under this transform so they take no space in the scroll layout.
     /// </summary>
-    void SetMonyeGamesOnly(params object[] args)
+    void SetMoneyGamesOnly(params object[] args)
     {
         var newArgs = (bool[])args[0];
 
-        bool berore;
+        bool show;
         for (int i = 0; i < collection.Count; i++)
         {
-            berore = newArgs[collection[i].model.Id];
-            if (berore != collection[i].enabled)
+            show = newArgs[collection[i].model.Id];
+            if (show != collection[i].enabled)
             {
-                if (berore)
+                if (show)
                     collection[i].gameObject.transform.SetParent(Content.transform, false);
                 else
                     collection[i].gameObject.transform.SetParent(transform, false);
 
-                collection[i].gameObject.SetActive(berore);
-                collection[i].enabled = berore;
+                collection[i].gameObject.SetActive(show);
+                collection[i].enabled = show;
             }
         }
     }
@@ -420,7 +420,7 @@ public class OnlineView : AssignerBase, IAssigner
                     ScrollTransition.SetDefault();
                 break;
             case "on_set_money_games_enabled_only":
-                SetMonyeGamesOnly(args.Args);
+                SetMoneyGamesOnly(args.Args);
                 break;
         }
     }
