@@ -112,10 +112,10 @@ public class MoneyGamesView : GameComponentBase, IGameComponent
     {
         // The prefab is loaded from Resources by name on every add, and its root has to carry an
         // ItemMoneyGameView.
-        GameObject func = (GameObject)Instantiate(Resources.Load("ItemMoneyGame"));
+        GameObject item = (GameObject)Instantiate(Resources.Load("ItemMoneyGame"));
         // worldPositionStays false makes the tile take the layout of the content parent.
-        func.transform.SetParent(content.transform, false);
-        func.GetComponent<ItemMoneyGameView>().Init(im.Name, im.Cost, im.CountPlayers, im);
+        item.transform.SetParent(content.transform, false);
+        item.GetComponent<ItemMoneyGameView>().Init(im.Name, im.Cost, im.CountPlayers, im);
     }
 
     public void OnItemClickBtn(IMoneyGame im)

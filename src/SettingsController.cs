@@ -29,25 +29,25 @@ public class SettingsController : UIComponent {
 			SoundText.text = TextManager.GetString ("Sound Off");
 		}
 		//method to check if help is on or off
-		bool b = PlayerPrefs.GetInt ("help", 1) == 1;
-		HintsSlider.SetOn (b);
-		if (b) {
+		bool hints = PlayerPrefs.GetInt ("help", 1) == 1;
+		HintsSlider.SetOn (hints);
+		if (hints) {
 			HintsText.text = TextManager.GetString ("Hints On");
 		} else {
 			HintsText.text = TextManager.GetString ("Hints Off");
 		}
 		//method to check which move is on (1 := fast)
-		bool b1 = PlayerPrefs.GetInt ("move", 0) == 1;
-		MoveSlider.SetOn (b1);
-		if (b1) {
+		bool fastMove = PlayerPrefs.GetInt ("move", 0) == 1;
+		MoveSlider.SetOn (fastMove);
+		if (fastMove) {
 			MoveText.text = TextManager.GetString ("Fast move");
 		} else {
 			MoveText.text = TextManager.GetString ("Full move");
 		}
 		//method to check which color to use (0 := white)
-		bool b2 = PlayerPrefs.GetInt ("side", 0) == 0; 
-		ColorSlider.SetOn (b2);
-		if (b2) {
+		bool white = PlayerPrefs.GetInt ("side", 0) == 0; 
+		ColorSlider.SetOn (white);
+		if (white) {
 			ColorText.text = TextManager.GetString ("White");
 		} else {
 			ColorText.text = TextManager.GetString ("Black");
