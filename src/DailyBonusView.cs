@@ -50,7 +50,7 @@ public class DailyBonusView : GameComponentBase, IGameComponent {
 		// args[0] wraps an array whose first item is the index of the item to unlock; it must be a
 		// valid index in items.
 		args = (object[])args [0];
-		SetActiveItem ((int)args[0], false);//включаем 
+		SetItemLocked ((int)args[0], false);//включаем 
 
 		//set active collect btn
 		collectBtn.interactable = true;
@@ -60,7 +60,7 @@ public class DailyBonusView : GameComponentBase, IGameComponent {
 	override public void Hide(params object[] args){
 		ThisUIObject.SetActive (false);
 		for (int i = 0; i < items.Length; ++i) {
-			SetActiveItem (i, true);
+			SetItemLocked (i, true);
 		}
 	}
 
@@ -84,13 +84,13 @@ public class DailyBonusView : GameComponentBase, IGameComponent {
 	}
 
 
-	void SetActiveItem(int ind, bool active){
+	void SetItemLocked(int ind, bool locked){
 		//берем все графические элементы, находящиеся в иерархии ind-ого элемента
 		foreach (Image i in items[ind].GetComponentsInChildren<Image>()) {
 			//находим дочерний элемент - замочек
 			if (i.name == "ShadowLocked") {
 				//включаем/выключаем его в зависимости от нормального функционирования списка пунктов
-				i.enabled = active;
+				i.enabled = locked;
 			}
 		}
 	}

@@ -35,15 +35,15 @@ public class InAppCoinsView: MonoBehaviour, IScrollableElement
 	
 	public Canvas Canvas {get; private set;}
 	
-	public void SetData(string headerText, int profitText, string paidText, ItemModel im, int index)
+	public void SetData(string headerText, int reward, string paidText, ItemModel im, int index)
 	{
 		header.text = string.Empty;
 		// Integer division truncates: 10000 shows as "10 K", 1500 would show as "1 K".
-		profitAmount.text = (profitText/1000)+" K";
+		profitAmount.text = (reward/1000)+" K";
 		
 		// Throws KeyNotFoundException unless the reward is exactly one of the six keys, so a new
 		// pack size needs a new entry and sprite.
-		CoinsImage.sprite = CoinsImages[coinsToSprite[profitText]];
+		CoinsImage.sprite = CoinsImages[coinsToSprite[reward]];
 		
 		// Save badge shows only for a positive percent; zero or negative hides it and clears the
 		// text.

@@ -84,8 +84,8 @@ public class SettingsController : UIComponent {
 			return;
 		}
 
-		float volume = PlayerPrefs.GetInt ("help", 1);
-		PlayerPrefs.SetInt ("help", volume == 1 ? 0 : 1);
+		float help = PlayerPrefs.GetInt ("help", 1);
+		PlayerPrefs.SetInt ("help", help == 1 ? 0 : 1);
 		PlayerPrefs.Save();
 		if (PlayerPrefs.GetInt ("help", 1) == 1) {
 			HintsSlider.SetOn (true);
@@ -126,8 +126,8 @@ public class SettingsController : UIComponent {
 			return;
 		}
 
-		int volume = PlayerPrefs.GetInt ("side", 0);
-		PlayerPrefs.SetInt ("side", volume == 1 ? 0 : 1);
+		int side = PlayerPrefs.GetInt ("side", 0);
+		PlayerPrefs.SetInt ("side", side == 1 ? 0 : 1);
 		PlayerPrefs.Save();
 		if (PlayerPrefs.GetInt ("side", 0) == 0) {
 			ColorSlider.SetOn (true);
