@@ -208,6 +208,6 @@ public class MoneyGameCollection
 
     public IEnumerator GetEnumerator()
     {
-        return (IEnumerator)this.games.GetEnumerator();
+        return this.games.GetEnumerator();
     }
 }

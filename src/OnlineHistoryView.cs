@@ -18,7 +18,7 @@ public class OnlineHistoryView : UITransitionComponent
         {
             if (i >= items.Count)
             {
-                var obj = Instantiate(ItemPrefab) as GameObject;
+                var obj = Instantiate(ItemPrefab);
                 obj.name = ItemPrefab.name;
                 obj.transform.SetParent(Content.transform, false);
                 items.Add(obj.GetComponent<OnlineHistoryItemView>());

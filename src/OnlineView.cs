@@ -327,7 +327,7 @@ public class OnlineView : AssignerBase, IAssigner
 
     private ItemMoneyGameView InitContentElement(GameObject proto, GameObject content, IMoneyGame im)
     {
-        var obj = GameObject.Instantiate(proto) as GameObject;
+        var obj = GameObject.Instantiate(proto);
         // Keeps the prefab's name instead of the "(Clone)" name Unity gives instantiated copies.
         obj.name = proto.name;
         obj.transform.SetParent(content.transform, false);
@@ -397,11 +397,11 @@ public class OnlineView : AssignerBase, IAssigner
                 // Invites are populated or shown only while the lobby canvas is enabled. Hiding is
                 // always allowed.
                 if (Invites != null && Online.enabled)
-                    Invites.PopulateInvites((FriendModel[])(object)args.Args, true, true);
+                    Invites.PopulateInvites((FriendModel[])args.Args, true, true);
                 break;
             case "on_populate_invite":
                 if (Invites != null && Online.enabled)
-                    Invites.PopulateInvites((FriendModel[])(object)args.Args, false, true);
+                    Invites.PopulateInvites((FriendModel[])args.Args, false, true);
                 break;
             case "on_show_invite":
                 if (Invites != null && Online.enabled)

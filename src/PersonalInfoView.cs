@@ -138,7 +138,7 @@ public class PersonalInfoView : UIComponent
                 break;
             case "on_set_hist":
                 // Succeeds only if the sender passed an actual HistoryModel[] as the args array.
-                OnlineStat.Populate((HistoryModel[])(object)args.Args);
+                OnlineStat.Populate((HistoryModel[])args.Args);
                 break;
             case "on_close_menus":
                 SocialPanel.Hide(false);

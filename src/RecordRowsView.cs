@@ -41,7 +41,7 @@ public abstract class RecordRowsView<TRow> : UITransitionComponent where TRow : 
     {
         if (shown >= rows.Count)
         {
-            var obj = Instantiate(RecordPrefab) as GameObject;
+            var obj = Instantiate(RecordPrefab);
             obj.name = RecordPrefab.name;
             obj.transform.SetParent(Content.transform, false);
             rows.Add(obj.GetComponent<TRow>());
