@@ -227,23 +227,23 @@ public class OnlineView : AssignerBase, IAssigner
     /// Only items whose state changes are moved. Shown items go under Content, and hidden ones go
     /// under this transform so they take no space in the scroll layout.
     /// </summary>
-    void SetMonyeGamesOnly(params object[] args)
+    void SetMoneyGamesOnly(params object[] args)
     {
         var newArgs = (bool[])args[0];
 
-        bool berore;
+        bool show;
         for (int i = 0; i < collection.Count; i++)
         {
-            berore = newArgs[collection[i].model.Id];
-            if (berore != collection[i].enabled)
+            show = newArgs[collection[i].model.Id];
+            if (show != collection[i].enabled)
             {
-                if (berore)
+                if (show)
                     collection[i].gameObject.transform.SetParent(Content.transform, false);
                 else
                     collection[i].gameObject.transform.SetParent(transform, false);
 
-                collection[i].gameObject.SetActive(berore);
-                collection[i].enabled = berore;
+                collection[i].gameObject.SetActive(show);
+                collection[i].enabled = show;
             }
         }
     }
@@ -327,7 +327,7 @@ public class OnlineView : AssignerBase, IAssigner
 
     private ItemMoneyGameView InitContentElement(GameObject proto, GameObject content, IMoneyGame im)
     {
-        var obj = GameObject.Instantiate(proto) as GameObject;
+        var obj = GameObject.Instantiate(proto);
         // Keeps the prefab's name instead of the "(Clone)" name Unity gives instantiated copies.
         obj.name = proto.name;
         obj.transform.SetParent(content.transform, false);
@@ -397,11 +397,11 @@ public class OnlineView : AssignerBase, IAssigner
                 // Invites are populated or shown only while the lobby canvas is enabled. Hiding is
                 // always allowed.
                 if (Invites != null && Online.enabled)
-                    Invites.PopulateInvites((FriendModel[])(object)args.Args, true, true);
+                    Invites.PopulateInvites((FriendModel[])args.Args, true, true);
                 break;
             case "on_populate_invite":
                 if (Invites != null && Online.enabled)
-                    Invites.PopulateInvites((FriendModel[])(object)args.Args, false, true);
+                    Invites.PopulateInvites((FriendModel[])args.Args, false, true);
                 break;
             case "on_show_invite":
                 if (Invites != null && Online.enabled)
@@ -420,7 +420,7 @@ public class OnlineView : AssignerBase, IAssigner
                     ScrollTransition.SetDefault();
                 break;
             case "on_set_money_games_enabled_only":
-                SetMonyeGamesOnly(args.Args);
+                SetMoneyGamesOnly(args.Args);
                 break;
         }
     }
