@@ -93,7 +93,7 @@ public class UIBotPanel : UIComponent
     bool isMenu;
     bool unrdMsg;
     Dictionary<string, bool> menuBtnsState = new Dictionary<string, bool>();
-    Button restatrtBtn, chatBtn;
+    Button restartBtn, chatBtn;
 
     /// <summary>
     /// Finds the chat and restart buttons by GameObject name, so renaming them in the scene leaves
@@ -106,7 +106,7 @@ public class UIBotPanel : UIComponent
             if (b.name == "ChatBtn")
                 chatBtn = b;
             if (b.name == "Restart")
-                restatrtBtn = b;
+                restartBtn = b;
         }
         canSendStat = true;
         MyName.text = StaticHelpers.MyName;
@@ -384,12 +384,12 @@ public class UIBotPanel : UIComponent
         if (IsOffline)
         {
             chatBtn.gameObject.SetActive(false);
-            restatrtBtn.interactable = status;
+            restartBtn.interactable = status;
         }
 
         if (!IsOffline)
         {
-            restatrtBtn.gameObject.SetActive(false);
+            restartBtn.gameObject.SetActive(false);
         }
 
 
@@ -435,9 +435,9 @@ public class UIBotPanel : UIComponent
             OppAva.sprite = StaticHelpers.OppAvatar;
         }
         chatBtn.interactable = !IsOffline;
-        restatrtBtn.interactable = IsOffline;
+        restartBtn.interactable = IsOffline;
         chatBtn.gameObject.SetActive(!IsOffline);
-        restatrtBtn.gameObject.SetActive(IsOffline);
+        restartBtn.gameObject.SetActive(IsOffline);
         if (Bank != null && BankAmount != null && BankText != null)
         {
             Bank.GetComponent<Renderer>().enabled = !IsOffline;
