@@ -36,7 +36,7 @@ public class UIScrollTransitionComponent : MonoBehaviour
     public float Pos;
 
     private Vector2 ZeroPos = new Vector2 (-359.5f, 0f);
-    private float hideYPos = 20f;
+    private float hideXPos = 20f;
 
     List<IScrollableElement> oldElements = new List<IScrollableElement>();
     public List<IScrollableElement> newElements = new List<IScrollableElement>();
@@ -102,8 +102,8 @@ public class UIScrollTransitionComponent : MonoBehaviour
             this.newElements[i].Canvas.enabled = true;
         }
 
-        // Old panels already left of hideYPos (x below 20) are sent back to oldParent at once.
-        while (oldElements.Count > 0 && oldElements[0].GameObject.transform.position.x < hideYPos)
+        // Old panels already left of hideXPos (x below 20) are sent back to oldParent at once.
+        while (oldElements.Count > 0 && oldElements[0].GameObject.transform.position.x < hideXPos)
         {
             oldElements[0].GameObject.transform.SetParent(oldParent, false);
             oldElements[0].Canvas.enabled = false;
@@ -232,7 +232,7 @@ public class UIScrollTransitionComponent : MonoBehaviour
                 {
                     // At most one old panel is removed per frame. After each removal the scroll is
                     // reset to 0.
-                    if (oldElements[0].GameObject.transform.position.x < hideYPos)
+                    if (oldElements[0].GameObject.transform.position.x < hideXPos)
                     {
                         oldElements[0].GameObject.transform.SetParent(oldParent, false);
                         oldElements[0].Canvas.enabled = false;
