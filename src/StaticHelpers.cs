@@ -56,7 +56,7 @@ public static class StaticHelpers
     public static string Last13Delivered = string.Empty;
     public static long TimeDeltaWithServer;
     public static float StartGameTimerDelay;
-    public static float TimeoutBetweenConnectAttemp = 2f;
+    public static float TimeoutBetweenConnectAttempt = 2f;
     public static float OvertimeGameTimer = 60f;
     public static float OvertimeGameCurrentTimer = 60f;
     public static float TournamentTimer = 90f;

@@ -285,7 +285,7 @@ namespace ru.galnenex.narde
 									{
 										ParentAdvanced.DoGlobalEvent(this, "on_message_show", new object[] { TextManager.GetString("CONNECTING. PLEASE WAIT.") });
 									}
-									ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", new object[] { StaticHelpers.TimeoutBetweenConnectAttemp });
+									ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", new object[] { StaticHelpers.TimeoutBetweenConnectAttempt });
 								}
 								else
 								{

@@ -28,7 +28,7 @@ namespace ru.galnenex.narde
 			ParentAdvanced.DoGlobalEvent(this, "on_message_show", TextManager.GetString("THERE WAS A PROBLEM WITH YOUR CONNECTION. TRYING TO RECONNECT."), true);
 			// Starts the retry loop; every failed connect below schedules another attempt with the
 			// same timeout.
-			ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+			ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
 			
 			base.OnEnter(args);
 		}
@@ -91,7 +91,7 @@ namespace ru.galnenex.narde
 					}
 					else
 					{
-						ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+						ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
 					}
 					break;
 				case "end_room_connect":
@@ -186,7 +186,7 @@ namespace ru.galnenex.narde
 				case "end_internet_status_changed":
 					if (!(bool)result[0])
 					{
-						ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+						ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
 					}
 					break;
 				case "end_kicked_from_room":

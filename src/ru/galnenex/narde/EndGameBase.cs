@@ -85,7 +85,7 @@ namespace ru.galnenex.narde
 					}
 					else
 					{
-						ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+						ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
 					}
 					break;
 				case "end_rematch_response":

@@ -331,7 +331,7 @@ namespace ru.galnenex.narde
                     // delayed by the configured timeout between attempts.
                     if (NardiUnityLogicAdvanced.cmds.Count > 0)
                     {
-                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", new object[] { StaticHelpers.TimeoutBetweenConnectAttemp });
+                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", new object[] { StaticHelpers.TimeoutBetweenConnectAttempt });
                     }
                     break;
 

@@ -202,7 +202,7 @@ namespace ru.galnenex.narde
                     {
                         // If the connection fails, it retries after the configured delay. That
                         // retry comes back as "end_late_reconnect".
-                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
                     }
                     break;
                 case "end_chat_main_connect":
@@ -498,7 +498,7 @@ namespace ru.galnenex.narde
                         // tell the match lost connection before it started.
                         StaticHelpers.WasDCAtStart = true;
                         ParentAdvanced.DoGlobalEvent(this, "on_message_show", TextManager.GetString("CONNECTING. PLEASE WAIT."));
-                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
                     }
                     else
                     {

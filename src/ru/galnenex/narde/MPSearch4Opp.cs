@@ -571,7 +571,7 @@ namespace ru.galnenex.narde {
                                     } else {
                                         DoGlobalEvent("on_message_show", TextManager.GetString("CONNECTING. PLEASE WAIT."));
                                     }
-                                    DoGlobalEvent("on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+                                    DoGlobalEvent("on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
                                 } else {
                                     DoGlobalEvent("on_s4op_hide");
                                     DoGlobalEvent("on_message_show", TextManager.GetString("CONNECTING TO LOBBY"));

@@ -119,7 +119,7 @@ namespace ru.galnenex.narde
                     // empty queue nothing happens.
                     if (NardiUnityLogicAdvanced.cmds.Count > 0)
                     {
-                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttemp);
+                        ParentAdvanced.DoGlobalEvent(this, "on_late_reconnect", StaticHelpers.TimeoutBetweenConnectAttempt);
                     }
                     break;
                 case "end_late_reconnect":
