@@ -17,14 +17,14 @@ public class UIRuleSelectorView : UITransitionComponent
         {
             for (int i = 0; i < sections.Length; i++)
             {
-                GameObject obj = CreateItem(RuleElement, sections[i], i + 1);
-                obj.transform.SetParent (Content.transform, false);
+                GameObject item = CreateItem(RuleElement, sections[i], i + 1);
+                item.transform.SetParent (Content.transform, false);
 
-                elements.Add(obj);
+                elements.Add(item);
                 // The object name is the zero-based index, while the label shows index + 1.
-                obj.name = i.ToString();
+                item.name = i.ToString();
 
-                StaticHelpers.AddListenerToButton(obj.GetComponent<Button>(), OnBtnClick);
+                StaticHelpers.AddListenerToButton(item.GetComponent<Button>(), OnBtnClick);
             }
         }
     }
