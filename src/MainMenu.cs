@@ -386,7 +386,7 @@ public class MainMenu : GameComponentBase, IGameComponent
     {
         // Clearing the shared list stops "Buttons" from keeping references to this menu's
         // destroyed buttons.
-        if ((bool)buttons)
+        if (buttons)
         {
             buttons.buttons.Clear();
         }

@@ -155,7 +155,7 @@ public class NardiMain : GameComponentBase, IGameComponent
         go = null;
 
         Resources.UnloadUnusedAssets();
-        GameObject g = Instantiate(proto) as GameObject;
+        GameObject g = Instantiate(proto);
         g.name = proto.name;
         g.transform.parent = transform;
 

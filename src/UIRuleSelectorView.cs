@@ -37,7 +37,7 @@ public class UIRuleSelectorView : UITransitionComponent
 
     GameObject CreateItem (GameObject prefab, string sectionName, int index)
     {
-        GameObject temp = (GameObject)Instantiate (prefab);
+        GameObject temp = Instantiate (prefab);
         temp.GetComponentInChildren<Text>().text = string.Format("{0}. {1}", index, sectionName);
 
         return temp;
