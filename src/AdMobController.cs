@@ -108,9 +108,9 @@ public class AdMobController : AssignerBase, IAssigner
 				// keywords.
 				string[] items = StaticHelpers.User.Interests.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				print(items.Length);
-				foreach (string keyvord in items)
+				foreach (string keyword in items)
 				{
-					request.AddKeyword(keyvord);
+					request.AddKeyword(keyword);
 				}
 
 				// True when any targeting value was set; it only selects the analytics action

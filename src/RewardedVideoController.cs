@@ -24,9 +24,9 @@ public class RewardedVideoController : AssignerBase, IAssigner
         Initialize();
     }
 
-    private void isIncetivizedAdRdy(bool obj)
+    private void isIncentivizedAdRdy(bool obj)
     {
-        Debug.Log("isIncetivizedAdRdy: " + obj);
+        Debug.Log("isIncentivizedAdRdy: " + obj);
         if (obj)
         {
             SendActiveLogic("end_get_adcolony_state", true);
@@ -46,7 +46,7 @@ public class RewardedVideoController : AssignerBase, IAssigner
                 PlayIncentivized();
                 break;
             case "on_get_adcolony_state":
-                isIncetivizedAdRdy(Advertisement.IsReady(zoneId));
+                isIncentivizedAdRdy(Advertisement.IsReady(zoneId));
                 break;
         }
     }

@@ -235,7 +235,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		// Posts to the user's own wall with the current token, attaching a photo and the link.
 		VKRequest request = new VKRequest {
 			url = "wall.post?owner_id=" + VkApi.CurrentToken.user_id + "&message=" + vkMsg + "&attachments=photo-100000001_100000003," + vkLink + "&v=5.50&access_token=" + VkApi.CurrentToken.access_token,
-			CallBackFunction = this.HandleVKSHare
+			CallBackFunction = this.HandleVKShare
 		};
 
 		vkapi.Call(request);
@@ -297,13 +297,13 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 
 		VKRequest request = new VKRequest {
 			url = "users.get?user_id=" + VkApi.CurrentToken.user_id + "&fields=photo_200",
-			CallBackFunction = this.HandleVkResponseRecieved
+			CallBackFunction = this.HandleVkResponseReceived
 		};
 
 		vkapi.Call(request);
 	}
 
-	private void HandleVkResponseRecieved(VKRequest arg1) {
+	private void HandleVkResponseReceived(VKRequest arg1) {
 		if(null != arg1.error) {
 			Debug.LogError("VK >> GET USER DATA FAILED");
 
@@ -417,7 +417,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 	}
 
 
-	private void HandleVKSHare(VKRequest arg1) {
+	private void HandleVKShare(VKRequest arg1) {
 		if(null != arg1.error) {
 			if(arg1.error.error_code == "5" || arg1.error.error_code == "15") {
 				vkapi.LoggedIn += OnAuthStateChanged;

@@ -377,7 +377,7 @@ namespace CustomServer
             // reported to analytics unless the flag is set again.
             switchServer = false;
 
-            var subParames = ExtClass.GetValue<Hashtable>(param, (byte)TypeQuery_X.DATA);
+            var subParams = ExtClass.GetValue<Hashtable>(param, (byte)TypeQuery_X.DATA);
             switch ((TypeQuery)ExtClass.GetValue<byte>(param, 0))
             {
                 case TypeQuery.CREATE_GAME:
@@ -396,7 +396,7 @@ namespace CustomServer
                     // Field 4 of the query data is the game type. Friend games skip random
                     // matchmaking and report FRIEND_GAME with a last value of "0", meaning no room
                     // was joined.
-                    if (subParames.Count > 4 && (TypeGameType)int.Parse(ExtClass.GetValue<string>(subParames, 4)) == TypeGameType.FRIENDS)
+                    if (subParams.Count > 4 && (TypeGameType)int.Parse(ExtClass.GetValue<string>(subParams, 4)) == TypeGameType.FRIENDS)
                     {
                         playWithFriends = 1;
                         OnDataReceived(new PhotonDataStructure((short)TypeAnswer.FRIEND_GAME, "1", new string[] { string.Empty, string.Empty, string.Empty, "0" }));
@@ -465,20 +465,20 @@ namespace CustomServer
                     break;
 
                 case TypeQuery.OPPONENT_CONNECT:
-                    Debug.Log("222: " + subParames.ToStringFull());
+                    Debug.Log("222: " + subParams.ToStringFull());
                     Status = "Connected";
                     MainSettings.MPState = State.Connected;
                     OnDataReceived(new PhotonDataStructure((int)TypeAnswer.B2PLAY, "1", new string[] { "1" }));
                     break;
 
                 case TypeQuery.JOIN_GAME_LOCATION:
-                    Debug.Log("242: " + subParames.ToStringFull());
+                    Debug.Log("242: " + subParams.ToStringFull());
                     isJoining = true;
                     isCreate = false;
                     // Field 0 is the room to rejoin and field 1 the zero-based player index. When
                     // authentication succeeds, JoinRoom sends the index plus one.
-                    roomId = ExtClass.GetValue<string>(subParames, 0);
-                    humanMultiplayerIndex = int.Parse(ExtClass.GetValue<string>(subParames, 1));
+                    roomId = ExtClass.GetValue<string>(subParams, 0);
+                    humanMultiplayerIndex = int.Parse(ExtClass.GetValue<string>(subParams, 1));
                     break;
 
                 default:
