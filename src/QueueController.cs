@@ -24,8 +24,8 @@ public class QueueController : GameComponentBase, IGameComponent
         {
             // Commands are pipe-separated. Only the first field picks the action, and unknown
             // codes are ignored.
-            string[] array = strMessage.Split('|');
-            switch (array[0].ToString())
+            string[] fields = strMessage.Split('|');
+            switch (fields[0].ToString())
             {
                 default:
                     return;

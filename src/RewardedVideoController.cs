@@ -24,10 +24,10 @@ public class RewardedVideoController : AssignerBase, IAssigner
         Initialize();
     }
 
-    private void isIncentivizedAdRdy(bool obj)
+    private void isIncentivizedAdRdy(bool ready)
     {
-        Debug.Log("isIncentivizedAdRdy: " + obj);
-        if (obj)
+        Debug.Log("isIncentivizedAdRdy: " + ready);
+        if (ready)
         {
             SendActiveLogic("end_get_adcolony_state", true);
         }

@@ -303,13 +303,13 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		vkapi.Call(request);
 	}
 
-	private void HandleVkResponseReceived(VKRequest arg1) {
-		if(null != arg1.error) {
+	private void HandleVkResponseReceived(VKRequest result) {
+		if(null != result.error) {
 			Debug.LogError("VK >> GET USER DATA FAILED");
 
 			// Error code 5 starts a new login, after which the data is requested again, instead of
 			// reporting failure. GlobalErrorHandler is notified in both branches.
-			if(arg1.error.error_code == "5") {
+			if(result.error.error_code == "5") {
 				this.vkapi.LoggedIn += this.OnAuthStateChanged;
 				vkapi.Login();
 				onVkLoginAction = new OnVKLogin {
@@ -323,13 +323,13 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 				OnResult.Invoke(this, new LogicEventArgs("EventGetDataFAILED"));
 			}
 
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
 			return;
 		}
 
-		Debug.LogError(arg1.response);
+		Debug.LogError(result.response);
 		// Only the first element of response is used, since the request names one user_id.
-		VKUserDataModel modelUser = JsonConvert.DeserializeObject<VKUserDataResponse>(arg1.response, new JsonSerializerSettings {
+		VKUserDataModel modelUser = JsonConvert.DeserializeObject<VKUserDataResponse>(result.response, new JsonSerializerSettings {
 			DefaultValueHandling = DefaultValueHandling.Populate
 		}).response[0];
 
@@ -382,12 +382,12 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		vkapi.Call(request);
 	}
 
-	private void HandleVkJoinGroup(VKRequest arg1) {
-		Debug.LogError("VK ERROR: " + arg1.error);
-		if(null != arg1.error) {
+	private void HandleVkJoinGroup(VKRequest result) {
+		Debug.LogError("VK ERROR: " + result.error);
+		if(null != result.error) {
 			// Codes 5 and 15 start a re-login. On success the stored join is resent, and on
 			// failure EventJoinVkGroup is reported as false.
-			if(arg1.error.error_code == "5" || arg1.error.error_code == "15") {
+			if(result.error.error_code == "5" || result.error.error_code == "15") {
 				vkapi.LoggedIn += OnAuthStateChanged;
 				vkapi.Login();
 				onVkLoginAction = new OnVKLogin {
@@ -406,7 +406,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 				OnResult.Invoke(this, new LogicEventArgs("EventJoinVkGroup", false));
 			}
 
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
 			return;
 		}
 
@@ -417,9 +417,9 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 	}
 
 
-	private void HandleVKShare(VKRequest arg1) {
-		if(null != arg1.error) {
-			if(arg1.error.error_code == "5" || arg1.error.error_code == "15") {
+	private void HandleVKShare(VKRequest result) {
+		if(null != result.error) {
+			if(result.error.error_code == "5" || result.error.error_code == "15") {
 				vkapi.LoggedIn += OnAuthStateChanged;
 				vkapi.Login();
 				onVkLoginAction = new OnVKLogin {
@@ -433,7 +433,7 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 				OnResult.Invoke(this, new LogicEventArgs("EventVKShare", false));
 			}
 
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
 			return;
 		}
 
@@ -477,11 +477,11 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		vkapi.Call(request);
 	}
 
-	private void HandleVkImportFriends(VKRequest arg1) {
-		if(null != arg1.error) {
-			Debug.Log("+++ HandleVkImportFriends " + arg1.error.error_code);
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
-			if(arg1.error.error_code == "5" || arg1.error.error_code == "15") {
+	private void HandleVkImportFriends(VKRequest result) {
+		if(null != result.error) {
+			Debug.Log("+++ HandleVkImportFriends " + result.error.error_code);
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
+			if(result.error.error_code == "5" || result.error.error_code == "15") {
 				vkapi.LoggedIn      += this.OnAuthStateChanged;
 				vkapi.Login();
 				onVkLoginAction      = new OnVKLogin {
@@ -498,8 +498,8 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 			return;
 		}
 
-		Debug.LogError(arg1.response);
-		VKUsersInAppModel modelUsers    = JsonConvert.DeserializeObject<VKUsersInAppModel>(arg1.response);
+		Debug.LogError(result.response);
+		VKUsersInAppModel modelUsers    = JsonConvert.DeserializeObject<VKUsersInAppModel>(result.response);
 		
 		// Ids come back as int and are widened to long, the same type the FB import sends with
 		// EventImportFriends.
@@ -508,25 +508,25 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 		OnResult.Invoke(this, new LogicEventArgs("EventImportFriends", true, usersId));
 	}
 
-	private void HandleVkAppGetFriendsList(VKRequest arg1) {
-		if(null != arg1.error) {
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+	private void HandleVkAppGetFriendsList(VKRequest result) {
+		if(null != result.error) {
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
 			OnResult.Invoke(this, new LogicEventArgs("EventGetVkAppFriendsList", false));
 			return;
 		}
 
-		Debug.LogError(arg1.response);
-		VKGetFriendsListResponseModel friendsListResponse = JsonConvert.DeserializeObject<VKGetFriendsListModel>(arg1.response).response;
+		Debug.LogError(result.response);
+		VKGetFriendsListResponseModel friendsListResponse = JsonConvert.DeserializeObject<VKGetFriendsListModel>(result.response).response;
 		// Accounts with a non-empty deactivated field are dropped from the list.
 		VKFriendsResponseUserModel[] data                 = friendsListResponse.items.Where(f => string.IsNullOrEmpty(f.deactivated)).ToArray(); 
 
 		OnResult.Invoke(this, new LogicEventArgs("EventGetVkAppFriendsList", true, data));
 	}
 
-	private void HandleVkGetFriends(VKRequest arg1) {
-		if(null != arg1.error) {
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
-			if(arg1.error.error_code == "5" || arg1.error.error_code == "15") {
+	private void HandleVkGetFriends(VKRequest result) {
+		if(null != result.error) {
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
+			if(result.error.error_code == "5" || result.error.error_code == "15") {
 				vkapi.LoggedIn += OnAuthStateChanged;
 				vkapi.Login();
 				onVkLoginAction = new OnVKLogin {
@@ -544,8 +544,8 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 			return;
 		}
 
-		Debug.LogError(arg1.response);
-		VKGetFriendsListResponseModel friendsListResponse = JsonConvert.DeserializeObject<VKGetFriendsListModel>(arg1.response).response;
+		Debug.LogError(result.response);
+		VKGetFriendsListResponseModel friendsListResponse = JsonConvert.DeserializeObject<VKGetFriendsListModel>(result.response).response;
 		Debug.Log("Vk Friends count: " + friendsListResponse.items.Length);
 		OnResult.Invoke(this, new LogicEventArgs("EventGetVkFriends", true, friendsListResponse.items));
 	}
@@ -553,16 +553,16 @@ public class SocialAuthController : GameComponentBase, IGameComponent {
 	/// <summary>
 	/// Invite results never raise OnResult. Errors go only to the log and GlobalErrorHandler.
 	/// </summary>
-	private void HandleVkInviteFriend(VKRequest arg1) {
-		if(null != arg1.error) {
+	private void HandleVkInviteFriend(VKRequest result) {
+		if(null != result.error) {
 			Debug.Log("HandleVkInviteFriend ERROR");
-			Debug.LogError(arg1.error.error_code);
-			Debug.LogError(arg1.error.error_msg);
-			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(arg1);
+			Debug.LogError(result.error.error_code);
+			Debug.LogError(result.error.error_msg);
+			FindObjectOfType<GlobalErrorHandler>().Notification.Notify(result);
 			return;
 		}
 
-		Debug.LogError(arg1.response);
+		Debug.LogError(result.response);
 	}
 
 	#endregion

@@ -450,11 +450,11 @@ namespace CustomServer
                         // A ping reports B2PLAY only when the client is on a game server, ready,
                         // not offline, and the app also sees the network as up. Otherwise nothing
                         // is reported.
-                        bool a = PhotonNetwork.connected;
-                        bool b = PhotonNetwork.connectedAndReady;
-                        bool c = PhotonNetwork.Server == ServerConnection.GameServer;
+                        bool connected = PhotonNetwork.connected;
+                        bool ready = PhotonNetwork.connectedAndReady;
+                        bool onGameServer = PhotonNetwork.Server == ServerConnection.GameServer;
 
-                        var isconnected = a && !PhotonNetwork.offlineMode && b && c;
+                        var isconnected = connected && !PhotonNetwork.offlineMode && ready && onGameServer;
 
                         if (isconnected && StaticHelpers.NetworkIsConnected)
                         {
@@ -751,19 +751,19 @@ namespace CustomServer
 
         private void CreateRoom(string roomName, Dictionary<byte, object> param)
         {
-            Dictionary<byte, object> param2 = new Dictionary<byte, object>();
+            Dictionary<byte, object> opParams = new Dictionary<byte, object>();
             // Key 255 holds the room name and 248 the room properties. Field 3 of the query data
             // is the stake and field 2 the player count, which is stored as a byte under key 255.
-            param2[(byte)255] = roomName;
+            opParams[(byte)255] = roomName;
             Hashtable roomProps = new Hashtable();
             Debug.Log(U.ToString((string[])param[(byte)202]));
             roomProps.Add("bet", ((string[])param[(byte)202])[3]);
             roomProps.Add("friend_game", playWithFriends);
             roomProps.Add("logicId", 5);
             roomProps.Add((byte)255, Convert.ToByte(((string[])param[(byte)202])[2]));
-            param2[(byte)248] = roomProps;
+            opParams[(byte)248] = roomProps;
 
-            peer.OpCustom(OperationCode.CreateGame, param2, true);
+            peer.OpCustom(OperationCode.CreateGame, opParams, true);
         }
 
         private void JoinRoom(string roomName, int humanIndex)
