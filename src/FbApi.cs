@@ -76,10 +76,9 @@ public class FbApi : MonoBehaviour
 		if (FB.IsLoggedIn)
 		{
 			Debug.Log("IS LOGGED IN");
-			string text = "auth|ok";
 			// Listeners read the text before the '|' as the operation and the rest as its outcome
 			// or payload.
-			FbAuthStateChanged(this, text);
+			FbAuthStateChanged(this, "auth|ok");
 		}
 	}
 
@@ -146,14 +145,12 @@ public class FbApi : MonoBehaviour
 		if (FB.IsLoggedIn)
 		{
 			Debug.Log("Loggin OK");
-			string text = "auth|ok";
-			FbAuthStateChanged(this, text);
+			FbAuthStateChanged(this, "auth|ok");
 		}
 		else
 		{
 			Debug.Log("Loggin FAIL");
-			string text = "auth|fail";
-			FbAuthStateChanged(this, text);
+			FbAuthStateChanged(this, "auth|fail");
 		}
 	}
 
@@ -221,8 +218,7 @@ public class FbApi : MonoBehaviour
 
 		// Sent even when result.Error is set, so listeners receive the raw text with no separate
 		// error status.
-		string text = "import|" + result.RawResult;
-		FbAuthStateChanged(this, text);
+		FbAuthStateChanged(this, "import|" + result.RawResult);
 	}
 
 	// GET FRIENDS

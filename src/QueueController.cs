@@ -25,7 +25,7 @@ public class QueueController : GameComponentBase, IGameComponent
             // Commands are pipe-separated. Only the first field picks the action, and unknown
             // codes are ignored.
             string[] fields = strMessage.Split('|');
-            switch (fields[0].ToString())
+            switch (fields[0])
             {
                 default:
                     return;

@@ -329,15 +329,13 @@ public class GetServersRequest : RequestParams
     /// </summary>
     public override Dictionary<string, object> ToDictionary()
     {
-        var res = new Dictionary<string, object>
+        return new Dictionary<string, object>
                     {
                         {"cmd", cmd},
                         {"game", game},
                         {"platform", os},
                         {"version", ver}
                     };
-
-        return res;
     }
 }
 
