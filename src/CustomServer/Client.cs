@@ -378,7 +378,7 @@ namespace CustomServer
             switchServer = false;
 
             var subParams = ExtClass.GetValue<Hashtable>(param, (byte)TypeQuery_X.DATA);
-            switch ((TypeQuery)ExtClass.GetValue<byte>(param, 0))
+            switch ((TypeQuery)ExtClass.GetValue<byte>(param, (byte)TypeQuery_X.CMD))
             {
                 case TypeQuery.CREATE_GAME:
                     createParams = new Hashtable();
@@ -756,11 +756,11 @@ namespace CustomServer
             // is the stake and field 2 the player count, which is stored as a byte under key 255.
             opParams[(byte)255] = roomName;
             Hashtable roomProps = new Hashtable();
-            Debug.Log(U.ToString((string[])param[(byte)202]));
-            roomProps.Add("bet", ((string[])param[(byte)202])[3]);
+            Debug.Log(U.ToString((string[])param[(byte)PhotonDataCode.PHOTON_DATA]));
+            roomProps.Add("bet", ((string[])param[(byte)PhotonDataCode.PHOTON_DATA])[3]);
             roomProps.Add("friend_game", playWithFriends);
             roomProps.Add("logicId", 5);
-            roomProps.Add((byte)255, Convert.ToByte(((string[])param[(byte)202])[2]));
+            roomProps.Add((byte)255, Convert.ToByte(((string[])param[(byte)PhotonDataCode.PHOTON_DATA])[2]));
             opParams[(byte)248] = roomProps;
 
             peer.OpCustom(OperationCode.CreateGame, opParams, true);
@@ -787,9 +787,9 @@ namespace CustomServer
             var param = new Dictionary<byte, object>();
             // The first '|'-separated token is the command. The remaining tokens go under key 202
             // in their original order.
-            param[(byte)201] = Convert.ToInt16(args[0]);
+            param[(byte)PhotonDataCode.PHOTON_TYPE_NUMBER] = Convert.ToInt16(args[0]);
             args.RemoveAt(0);
-            param[(byte)202] = args.ToArray();
+            param[(byte)PhotonDataCode.PHOTON_DATA] = args.ToArray();
             return param;
         }
 
