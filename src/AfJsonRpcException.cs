@@ -3,7 +3,7 @@ using System;
 public class AfJsonRpcException : Exception
 {
     /// <summary>
-    /// Never assigned by the shown constructor, so JsonData stays null.
+    /// Never assigned by the constructor, so JsonData stays null.
     /// </summary>
     private string data;
 
