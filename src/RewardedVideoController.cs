@@ -24,10 +24,10 @@ public class RewardedVideoController : AssignerBase, IAssigner
         Initialize();
     }
 
-    private void isIncetivizedAdRdy(bool obj)
+    private void isIncentivizedAdRdy(bool ready)
     {
-        Debug.Log("isIncetivizedAdRdy: " + obj);
-        if (obj)
+        Debug.Log("isIncentivizedAdRdy: " + ready);
+        if (ready)
         {
             SendActiveLogic("end_get_adcolony_state", true);
         }
@@ -46,7 +46,7 @@ public class RewardedVideoController : AssignerBase, IAssigner
                 PlayIncentivized();
                 break;
             case "on_get_adcolony_state":
-                isIncetivizedAdRdy(Advertisement.IsReady(zoneId));
+                isIncentivizedAdRdy(Advertisement.IsReady(zoneId));
                 break;
         }
     }

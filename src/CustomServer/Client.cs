@@ -377,8 +377,8 @@ namespace CustomServer
             // reported to analytics unless the flag is set again.
             switchServer = false;
 
-            var subParames = ExtClass.GetValue<Hashtable>(param, (byte)TypeQuery_X.DATA);
-            switch ((TypeQuery)ExtClass.GetValue<byte>(param, 0))
+            var subParams = ExtClass.GetValue<Hashtable>(param, (byte)TypeQuery_X.DATA);
+            switch ((TypeQuery)ExtClass.GetValue<byte>(param, (byte)TypeQuery_X.CMD))
             {
                 case TypeQuery.CREATE_GAME:
                     createParams = new Hashtable();
@@ -396,7 +396,7 @@ namespace CustomServer
                     // Field 4 of the query data is the game type. Friend games skip random
                     // matchmaking and report FRIEND_GAME with a last value of "0", meaning no room
                     // was joined.
-                    if (subParames.Count > 4 && (TypeGameType)int.Parse(ExtClass.GetValue<string>(subParames, 4)) == TypeGameType.FRIENDS)
+                    if (subParams.Count > 4 && (TypeGameType)int.Parse(ExtClass.GetValue<string>(subParams, 4)) == TypeGameType.FRIENDS)
                     {
                         playWithFriends = 1;
                         OnDataReceived(new PhotonDataStructure((short)TypeAnswer.FRIEND_GAME, "1", new string[] { string.Empty, string.Empty, string.Empty, "0" }));
@@ -450,11 +450,11 @@ namespace CustomServer
                         // A ping reports B2PLAY only when the client is on a game server, ready,
                         // not offline, and the app also sees the network as up. Otherwise nothing
                         // is reported.
-                        bool a = PhotonNetwork.connected;
-                        bool b = PhotonNetwork.connectedAndReady;
-                        bool c = PhotonNetwork.Server == ServerConnection.GameServer;
+                        bool connected = PhotonNetwork.connected;
+                        bool ready = PhotonNetwork.connectedAndReady;
+                        bool onGameServer = PhotonNetwork.Server == ServerConnection.GameServer;
 
-                        var isconnected = a && !PhotonNetwork.offlineMode && b && c;
+                        var isconnected = connected && !PhotonNetwork.offlineMode && ready && onGameServer;
 
                         if (isconnected && StaticHelpers.NetworkIsConnected)
                         {
@@ -465,20 +465,20 @@ namespace CustomServer
                     break;
 
                 case TypeQuery.OPPONENT_CONNECT:
-                    Debug.Log("222: " + subParames.ToStringFull());
+                    Debug.Log("222: " + subParams.ToStringFull());
                     Status = "Connected";
                     MainSettings.MPState = State.Connected;
                     OnDataReceived(new PhotonDataStructure((int)TypeAnswer.B2PLAY, "1", new string[] { "1" }));
                     break;
 
                 case TypeQuery.JOIN_GAME_LOCATION:
-                    Debug.Log("242: " + subParames.ToStringFull());
+                    Debug.Log("242: " + subParams.ToStringFull());
                     isJoining = true;
                     isCreate = false;
                     // Field 0 is the room to rejoin and field 1 the zero-based player index. When
                     // authentication succeeds, JoinRoom sends the index plus one.
-                    roomId = ExtClass.GetValue<string>(subParames, 0);
-                    humanMultiplayerIndex = int.Parse(ExtClass.GetValue<string>(subParames, 1));
+                    roomId = ExtClass.GetValue<string>(subParams, 0);
+                    humanMultiplayerIndex = int.Parse(ExtClass.GetValue<string>(subParams, 1));
                     break;
 
                 default:
@@ -751,19 +751,19 @@ namespace CustomServer
 
         private void CreateRoom(string roomName, Dictionary<byte, object> param)
         {
-            Dictionary<byte, object> param2 = new Dictionary<byte, object>();
+            Dictionary<byte, object> opParams = new Dictionary<byte, object>();
             // Key 255 holds the room name and 248 the room properties. Field 3 of the query data
             // is the stake and field 2 the player count, which is stored as a byte under key 255.
-            param2[(byte)255] = roomName;
+            opParams[(byte)255] = roomName;
             Hashtable roomProps = new Hashtable();
-            Debug.Log(U.ToString((string[])param[(byte)202]));
-            roomProps.Add("bet", ((string[])param[(byte)202])[3]);
+            Debug.Log(U.ToString((string[])param[(byte)PhotonDataCode.PHOTON_DATA]));
+            roomProps.Add("bet", ((string[])param[(byte)PhotonDataCode.PHOTON_DATA])[3]);
             roomProps.Add("friend_game", playWithFriends);
             roomProps.Add("logicId", 5);
-            roomProps.Add((byte)255, Convert.ToByte(((string[])param[(byte)202])[2]));
-            param2[(byte)248] = roomProps;
+            roomProps.Add((byte)255, Convert.ToByte(((string[])param[(byte)PhotonDataCode.PHOTON_DATA])[2]));
+            opParams[(byte)248] = roomProps;
 
-            peer.OpCustom(OperationCode.CreateGame, param2, true);
+            peer.OpCustom(OperationCode.CreateGame, opParams, true);
         }
 
         private void JoinRoom(string roomName, int humanIndex)
@@ -787,9 +787,9 @@ namespace CustomServer
             var param = new Dictionary<byte, object>();
             // The first '|'-separated token is the command. The remaining tokens go under key 202
             // in their original order.
-            param[(byte)201] = Convert.ToInt16(args[0]);
+            param[(byte)PhotonDataCode.PHOTON_TYPE_NUMBER] = Convert.ToInt16(args[0]);
             args.RemoveAt(0);
-            param[(byte)202] = args.ToArray();
+            param[(byte)PhotonDataCode.PHOTON_DATA] = args.ToArray();
             return param;
         }
 
