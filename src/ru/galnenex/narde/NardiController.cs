@@ -129,7 +129,7 @@ namespace ru.galnenex.narde
         /// strings to PlayerPrefs, and setting AuthType stores Unknown. Setting an empty avatar URL
         /// raises the default-avatar event.
         /// </summary>
-        public void CleareUserData()
+        public void ClearUserData()
         {
             this.UserName = string.Empty;
             this.UserInterests = string.Empty;
@@ -152,7 +152,7 @@ namespace ru.galnenex.narde
         /// True only when the stored win count equals the current threshold exactly and prompting
         /// has not been turned off.
         /// </summary>
-        public bool ShouldPromtByWin
+        public bool ShouldPromptByWin
         {
             get { return WinsBe4Rate == countWinBe4Rate[CountWinsctr] && ShouldShowPrompt; }
         }

@@ -158,7 +158,7 @@ namespace ru.galnenex.narde
                 // is sent under the same device uid.
                 if (d.status.Equals("OK"))
                 {
-                    Controller.CleareUserData();
+                    Controller.ClearUserData();
                     StaticHelpers.MyAvatar = StaticHelpers.DefaultAvatar;
                     SendInit();
                     AdditionalUnbindFunction();

@@ -113,7 +113,7 @@ namespace ru.galnenex.narde
                         SendUnbind();
                         gotUnbindResp = false;
                         unbindRetry = 3;
-                        Controller.CleareUserData();
+                        Controller.ClearUserData();
                         Controller.AuthType = AuthType.Unknown;
                     }
                     else
