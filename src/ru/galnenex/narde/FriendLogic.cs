@@ -89,12 +89,12 @@ namespace ru.galnenex.narde
                                     Array.Copy(this.VKInvites.ToArray(), 0, this.top20, 0, this.top20.Length);
                                     this.top20IsDirty = false;
                                 }
-                                FriendModel[] models2 = new FriendModel[this.top20.Length];
-                                for (int i = 0; i < models2.Length; i++)
+                                FriendModel[] invites = new FriendModel[this.top20.Length];
+                                for (int i = 0; i < invites.Length; i++)
                                 {
-                                    models2[i] = this.top20[i].ToFriendModel();
+                                    invites[i] = this.top20[i].ToFriendModel();
                                 }
-                                ParentAdvanced.DoGlobalEvent(this, "on_populate_invite", models2);
+                                ParentAdvanced.DoGlobalEvent(this, "on_populate_invite", invites);
                                 break;
                             }
                     }
@@ -162,16 +162,16 @@ namespace ru.galnenex.narde
                     // network.
                     if ((bool)data[0] && (this.Controller.AuthType != AuthType.None))
                     {
-                        long[] first = (long[])data[1];
+                        long[] imported = (long[])data[1];
                         // Except yields each id of the new import that was not in the last import,
                         // without duplicates. For example, friendIds {1,2} and an import of
                         // {2,3,3} give {3}.
-                        long[] second = Enumerable.ToArray<long>(Enumerable.Except<long>(first, this.friendIds));
-                        if (second.Length > 0)
+                        long[] newIds = Enumerable.ToArray<long>(Enumerable.Except<long>(imported, this.friendIds));
+                        if (newIds.Length > 0)
                         {
                             // The stored list moves to the full import only when something new
                             // appeared, so a repeat import with no new ids sends nothing.
-                            this.friendIds = first;
+                            this.friendIds = imported;
                             ParentAdvanced.DoGlobalEvent(this, "on_afapi_request", new object[] { "import", new Dictionary<string, object> { 
                                 { "cmd", "invite" },
                                 { 
@@ -179,7 +179,7 @@ namespace ru.galnenex.narde
                                     AfApi.UUID
                                 },
                                 { "type", (int)this.Controller.AuthType },
-                                { "ids", Enumerable.ToArray<string>(Enumerable.Select<long, string>(second, delegate (long x) {
+                                { "ids", Enumerable.ToArray<string>(Enumerable.Select<long, string>(newIds, delegate (long x) {
                                     return x.ToString();
                                 })) }
                             }, "POST" });
@@ -201,30 +201,30 @@ namespace ru.galnenex.narde
                         // These match the action codes handled in end_friend_action, where 2 takes
                         // the id off the ignore list and 0 drops it from the online and offline
                         // lists.
-                        int id = Enumerable.Contains<FriendModel>(this.Controller.Friends.ignore, model) ? 2 : 0;
-                        this.TrySendCmd(0x88, new object[] { model.id, id });
+                        int code = Enumerable.Contains<FriendModel>(this.Controller.Friends.ignore, model) ? 2 : 0;
+                        this.TrySendCmd(0x88, new object[] { model.id, code });
                         break;
                     }
 
                 case "end_friend_action":
                     if ((bool)data[0])
                     {
-                        string[] strArray = (string[])data[1];
+                        string[] reply = (string[])data[1];
                         // The reply carries the action at index 0 and the friend id at index 1,
                         // both as text. int.Parse throws if either is not a whole number.
-                        int num3 = int.Parse(strArray[1]);
-                        int action = int.Parse(strArray[0]);
+                        int friendId = int.Parse(reply[1]);
+                        int action = int.Parse(reply[0]);
                         // The row is removed from the visible list whatever the action is; the
                         // switch only updates the cached model.
-                        ParentAdvanced.DoGlobalEvent(this, "on_remove_friend_from_list", new object[] { num3 });
+                        ParentAdvanced.DoGlobalEvent(this, "on_remove_friend_from_list", new object[] { friendId });
                         switch (action)
                         {
                             case 0:
                                 this.Controller.Friends.friends_online = Enumerable.Where<FriendModel>(this.Controller.Friends.friends_online, delegate (FriendModel f) {
-                                    return !f.id.Equals(num3);
+                                    return !f.id.Equals(friendId);
                                 }).ToArray<FriendModel>();
                                 this.Controller.Friends.friends_offline = Enumerable.Where<FriendModel>(this.Controller.Friends.friends_offline, delegate (FriendModel f) {
-                                    return !f.id.Equals(num3);
+                                    return !f.id.Equals(friendId);
                                 }).ToArray<FriendModel>();
                                 break;
 
@@ -232,21 +232,21 @@ namespace ru.galnenex.narde
                                 {
                                     // Only online friends are looked up here, and SingleOrDefault
                                     // throws if two online entries share the id.
-                                    FriendModel model2 = Enumerable.SingleOrDefault<FriendModel>(this.Controller.Friends.friends_online, delegate (FriendModel f) {
-                                        return f.id.Equals(num3);
+                                    FriendModel blocked = Enumerable.SingleOrDefault<FriendModel>(this.Controller.Friends.friends_online, delegate (FriendModel f) {
+                                        return f.id.Equals(friendId);
                                     });
                                     this.Controller.Friends.friends_online = Enumerable.Where<FriendModel>(this.Controller.Friends.friends_online, delegate (FriendModel f) {
-                                        return !f.id.Equals(num3);
+                                        return !f.id.Equals(friendId);
                                     }).ToArray<FriendModel>();
                                     this.Controller.Friends.friends_offline = Enumerable.Where<FriendModel>(this.Controller.Friends.friends_offline, delegate (FriendModel f) {
-                                        return !f.id.Equals(num3);
+                                        return !f.id.Equals(friendId);
                                     }).ToArray<FriendModel>();
-                                    if (model2 != null)
+                                    if (blocked != null)
                                     {
                                         // The blocked friend goes to the end of the ignore list;
                                         // the array is replaced rather than resized.
                                         List<FriendModel> list = new List<FriendModel>(this.Controller.Friends.ignore);
-                                        list.Add(model2);
+                                        list.Add(blocked);
                                         this.Controller.Friends.ignore = list.ToArray();
                                     }
                                     else
@@ -261,7 +261,7 @@ namespace ru.galnenex.narde
 
                             case 2:
                                 this.Controller.Friends.ignore = Enumerable.Where<FriendModel>(this.Controller.Friends.ignore, delegate (FriendModel f) {
-                                    return !f.id.Equals(num3);
+                                    return !f.id.Equals(friendId);
                                 }).ToArray<FriendModel>();
                                 break;
                         }
@@ -272,16 +272,16 @@ namespace ru.galnenex.narde
                     {
                         FriendModel inviteModel = ((FriendViewItem)data[0]).Model;
                         // Single throws unless exactly one invite candidate has this id.
-                        VKFriendsResponseUserModel model4 = Enumerable.Single<VKFriendsResponseUserModel>(this.VKInvites, delegate (VKFriendsResponseUserModel m) {
+                        VKFriendsResponseUserModel candidate = Enumerable.Single<VKFriendsResponseUserModel>(this.VKInvites, delegate (VKFriendsResponseUserModel m) {
                             return m.id == inviteModel.id;
                         });
-                        int num2 = this.VKInvites.IndexOf(model4);
-                        if (num2 > -1)
+                        int index = this.VKInvites.IndexOf(candidate);
+                        if (index > -1)
                         {
-                            this.VKInvites.RemoveAt(num2);
+                            this.VKInvites.RemoveAt(index);
                             // A removal from the cached array, which holds every candidate,
                             // marks the invite list dirty.
-                            if (num2 < this.top20.Length)
+                            if (index < this.top20.Length)
                             {
                                 this.top20IsDirty = true;
                             }
@@ -306,9 +306,9 @@ namespace ru.galnenex.narde
                             if (models.Length > 0)
                             {
                                 modelArray = new FriendModel[models.Length];
-                                for (int num2 = 0; num2 < models.Length; num2++)
+                                for (int i = 0; i < models.Length; i++)
                                 {
-                                    modelArray[num2] = models[num2].ToFriendModel();
+                                    modelArray[i] = models[i].ToFriendModel();
                                 }
                             }
                             else
@@ -355,7 +355,7 @@ namespace ru.galnenex.narde
             {
                 // Order is lobby friends, then in-game friends, then offline friends, each sorted
                 // by username. Online friends with any other status are left out.
-                FriendModel[] oarray = Enumerable.ToArray<FriendModel>(Enumerable.Concat<FriendModel>(Enumerable.Concat<FriendModel>(Enumerable.OrderBy<FriendModel, string>(Enumerable.Where<FriendModel>(this.Controller.Friends.friends_online, delegate (FriendModel s) {
+                FriendModel[] friends = Enumerable.ToArray<FriendModel>(Enumerable.Concat<FriendModel>(Enumerable.Concat<FriendModel>(Enumerable.OrderBy<FriendModel, string>(Enumerable.Where<FriendModel>(this.Controller.Friends.friends_online, delegate (FriendModel s) {
                     return s.status == FriendOnlineStatus.Lobby;
                 }), delegate (FriendModel f) {
                     return f.username;
@@ -366,7 +366,7 @@ namespace ru.galnenex.narde
                 })), Enumerable.OrderBy<FriendModel, string>(this.Controller.Friends.friends_offline, delegate (FriendModel f) {
                     return f.username;
                 })));
-                ParentAdvanced.DoGlobalEvent(this, "on_populate_list", oarray);
+                ParentAdvanced.DoGlobalEvent(this, "on_populate_list", friends);
             }
         }
     }
