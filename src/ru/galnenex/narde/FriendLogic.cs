@@ -37,7 +37,7 @@ namespace ru.galnenex.narde
                     break;
             }
             ParentAdvanced.DoGlobalEvent(this, "on_show_friends");
-            this.TrySendCmd(0x8c, new object[] { 0 });
+            this.TrySendCmd(140, new object[] { 0 });
             ParentAdvanced.DoGlobalEvent(this, "on_select", new object[] { "friends" });
             ParentAdvanced.DoGlobalEvent(this, "on_show_list_first");
             // This shows the cached friends at once, if any; the request sent above refreshes them
@@ -202,7 +202,7 @@ namespace ru.galnenex.narde
                         // the id off the ignore list and 0 drops it from the online and offline
                         // lists.
                         int code = Enumerable.Contains<FriendModel>(this.Controller.Friends.ignore, model) ? 2 : 0;
-                        this.TrySendCmd(0x88, new object[] { model.id, code });
+                        this.TrySendCmd(136, new object[] { model.id, code });
                         break;
                     }
 
@@ -254,7 +254,7 @@ namespace ru.galnenex.narde
                                         // The blocked friend was not in the online list, so the
                                         // whole friend list is requested again with the same
                                         // command used on entry instead of being built locally.
-                                        this.TrySendCmd(0x8c, new object[] { 0 });
+                                        this.TrySendCmd(140, new object[] { 0 });
                                     }
                                     break;
                                 }
