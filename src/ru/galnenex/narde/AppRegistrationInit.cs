@@ -17,7 +17,6 @@ namespace ru.galnenex.narde
 
         public override void OnEnter(params object[] args)
         {
-            args = args;
             if (args.Length > 0)
                 nameBlock = (string)args[0];
             else
