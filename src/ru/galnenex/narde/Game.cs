@@ -15,7 +15,7 @@ namespace ru.galnenex.narde
 		protected bool EndOfTurn;
 		private bool isWin = false;
 		protected IAI ai = null;
-		private bool[] hsirstRoll;
+		private bool[] hsFirstRoll;
 		protected Dictionary<int, List<MovesTree>> movesTree;
 
 		protected bool isPause = false;
@@ -75,7 +75,7 @@ namespace ru.galnenex.narde
 			nardi.Init ();
 
 			moveCtr = 0;
-			hsirstRoll = new bool[2] { true, true };
+			hsFirstRoll = new bool[2] { true, true };
 
 			doubleState = DoubleState.None;
 			isBeaver = false;
@@ -833,8 +833,8 @@ namespace ru.galnenex.narde
 			if (!nardi.IsHotseat) {
 				nardi.FirstRoll = false;
 			} else if (nardi.FirstRoll) {
-				hsirstRoll [nardi.Player] = false;
-				if (hsirstRoll.All (f => !f)) {
+				hsFirstRoll [nardi.Player] = false;
+				if (hsFirstRoll.All (f => !f)) {
 					nardi.FirstRoll = false;
 				}
 			}
@@ -1020,7 +1020,7 @@ namespace ru.galnenex.narde
 			}
 		}
 
-		public virtual bool MoveChip (ChipModel chip, int pos, bool isUndo = false, int num = 0, bool isUnodHit = false)
+		public virtual bool MoveChip (ChipModel chip, int pos, bool isUndo = false, int num = 0, bool isUndoHit = false)
 		{
 			if (chip == null) {
 				return false;
@@ -1050,7 +1050,7 @@ namespace ru.galnenex.narde
 			ParentAdvanced.DoGlobalEvent (this, "on_hide_roll_btn");
 			Move hitMove_ = null;
 
-			ParentAdvanced.DoGlobalEvent (this, "on_mv_ch", chip, pos, nardi.Board.units [pos].Count, hitMove || isUnodHit);
+			ParentAdvanced.DoGlobalEvent (this, "on_mv_ch", chip, pos, nardi.Board.units [pos].Count, hitMove || isUndoHit);
 			nardi.Board.units [pos].Push (chip);
 			chip.CPos = nardi.Board.units [pos].Count - 1;
 			Debug.LogError (new Move (chip, chip.Pos, pos, hitMove_));

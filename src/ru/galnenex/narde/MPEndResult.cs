@@ -11,7 +11,7 @@ namespace ru.galnenex.narde
         private bool           isLeaving;
         private String[]       mpParams;
         private bool           isInitedGame;
-        private bool           requestReamtch;
+        private bool           requestRematch;
 
         private Queue<Object[]> storedCmdsForMp = new Queue<object[]>();
 
@@ -37,7 +37,7 @@ namespace ru.galnenex.narde
                 isAd = false;
                 isLeaving = false;
                 afterAd = false;
-                requestReamtch = false;
+                requestRematch = false;
                 isInitedGame = false;
                 storedCmdsForMp = new Queue<object[]>();
 
@@ -84,9 +84,9 @@ namespace ru.galnenex.narde
                 case "btn_Rematch":
                     ParentAdvanced.DoGlobalEvent(this, "on_btn_sound");
                     ParentAdvanced.DoGlobalEvent(this,"on_send_cmd_event","6");
-                    requestReamtch = true;                                    
+                    requestRematch = true;                                    
                     // If no rematch answer arrives within 5 seconds, "end_late_rematch" closes the
-                    // connection. A response or invite clears requestReamtch first, which cancels
+                    // connection. A response or invite clears requestRematch first, which cancels
                     // that.
                     ParentAdvanced.DoGlobalEvent(this, "on_wait_pause", 5f, "end_late_rematch");
                     ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", (Object[])new String[] { "MainMenu", "Rematch", "ChatBtn" });
@@ -140,7 +140,7 @@ namespace ru.galnenex.narde
                     break;
 
                 case "end_late_rematch":
-                    if (requestReamtch) {
+                    if (requestRematch) {
                         ParentAdvanced.DoGlobalEvent(this, "CloseConnection");
                   }
                     break;
@@ -148,7 +148,7 @@ namespace ru.galnenex.narde
                     // A rematch answer invalidates any earlier initialization, so later end-turn
                     // commands are not queued until "end_game_initialization" arrives again.
                     isInitedGame = false;
-                    requestReamtch = false;
+                    requestRematch = false;
                     if ((bool)objs[0]) {
                         isRematch = true;
                         ParentAdvanced.DoGlobalEvent(this, "on_gameresult_rematch_wait");
@@ -160,7 +160,7 @@ namespace ru.galnenex.narde
 
                 case "end_rematch_invite":
                     isInitedGame = false;
-                    requestReamtch = false;
+                    requestRematch = false;
                     if ((bool)objs[0]) {
                         ParentAdvanced.DoGlobalEvent(this, "on_gameresult_rematch_invite");
                     } else {

@@ -35,7 +35,7 @@ namespace ru.galnenex.narde {
         private bool meRdy;
         private bool opprdy;
         private bool inviteFriend;
-        private bool notEnoughtMoney;
+        private bool notEnoughMoney;
         #endregion
 
         #region METHODS
@@ -60,7 +60,7 @@ namespace ru.galnenex.narde {
             prevleavingTimer = 0;
             isDcedExitTimer = 0;
             previsDcedExitTimer = 0;
-            notEnoughtMoney = false;
+            notEnoughMoney = false;
             inviteFriend = false;
             isLeaving = false;
             gotOpp = false;
@@ -139,7 +139,7 @@ namespace ru.galnenex.narde {
                 case "btn_InviteFriendBtn":
                     FriendModel[] friends = Controller.Friends.friends_online.Concat(Controller.Friends.friends_offline).ToArray();
                     // Nothing happens without coins or without friends.
-                    if (notEnoughtMoney || friends.Length == 0) {
+                    if (notEnoughMoney || friends.Length == 0) {
                         return;
                     }
                     allFriends = friends.ToList();
@@ -223,7 +223,7 @@ namespace ru.galnenex.narde {
                         Debug.Log(U.ToString(rlargs));
                         // The lobby is reconnected only after a master-server connect and only
                         // while the player has enough coins.
-                        if ((string)rlargs[1] == ServerConnection.MasterServer.ToString() && !notEnoughtMoney) {
+                        if ((string)rlargs[1] == ServerConnection.MasterServer.ToString() && !notEnoughMoney) {
                             MainSettings.MPState = State.Connecting;
                             DoGlobalEvent("on_wait_pause", 0f, "end_late_main_connect");
                         }
@@ -636,7 +636,7 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_invite_friend": {
-                        if (notEnoughtMoney) {
+                        if (notEnoughMoney) {
                             return;
                         }
                         FriendViewItem friend = (FriendViewItem)rlargs[0];
@@ -657,9 +657,9 @@ namespace ru.galnenex.narde {
                             DoGlobalEvent("on_hide_invite");
                             DoGlobalEvent("on_message_show", TextManager.GetString("Not enough coins").ToUpper());
                             DoGlobalEvent("on_wait_pause", 3f, "end_late_no_money");
-                            // notEnoughtMoney blocks invites and the lobby reconnect. After 3
+                            // notEnoughMoney blocks invites and the lobby reconnect. After 3
                             // seconds the room is cleared and control returns to "init".
-                            notEnoughtMoney = true;
+                            notEnoughMoney = true;
                         }
                         break;
                     }

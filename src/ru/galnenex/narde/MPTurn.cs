@@ -390,7 +390,7 @@ namespace ru.galnenex.narde
                 nardi.FirstRoll = false;
             }
         }
-        public virtual bool MoveChip(ChipModel chip, int pos, bool isUndo = false, bool isUnodHit = false)
+        public virtual bool MoveChip(ChipModel chip, int pos, bool isUndo = false, bool isUndoHit = false)
         {
             if (chip.Equals(null))
                 return false;
@@ -412,7 +412,7 @@ namespace ru.galnenex.narde
             }
             ParentAdvanced.DoGlobalEvent(this, "on_hide_roll_btn");
             Move hitMove = null;
-            ParentAdvanced.DoGlobalEvent(this, "on_mv_ch", chip, pos, nardi.Board.units[pos].Count, isHit || isUnodHit);
+            ParentAdvanced.DoGlobalEvent(this, "on_mv_ch", chip, pos, nardi.Board.units[pos].Count, isHit || isUndoHit);
             nardi.Board.units[pos].Push(chip);
             // CPos is the chip's height in the stack, 0 for the bottom checker.
             chip.CPos = nardi.Board.units[pos].Count - 1;
@@ -480,26 +480,26 @@ namespace ru.galnenex.narde
         }
         protected virtual int[] ActivatePlayer(int pl, bool check = false)
         {
-            List<int> posss = new List<int>();
-            posss = nardi.MoveRules.GetPlayerChipsPositions(pl);
+            List<int> positions = new List<int>();
+            positions = nardi.MoveRules.GetPlayerChipsPositions(pl);
             // With two dice left, the active chips are narrowed to those with a legal full play. A
             // check pass, or a single die, uses every chip of the player.
             if (!check && nardi.Dices.Count > 1)
             {
-                playersActiveChips = nardi.MoveRules.GenerateAllAvailableMoves(posss);
+                playersActiveChips = nardi.MoveRules.GenerateAllAvailableMoves(positions);
             }
             else
             {
-                playersActiveChips = posss;
+                playersActiveChips = positions;
             }
             // The highlight is skipped while info panels or reactions are on screen, and during a
             // check pass.
             if (!StaticHelpers.InfoMyPanelShown && !StaticHelpers.InfoOppPanelShown && !StaticHelpers.ReactMessageShow && !check)
             {
-                ParentAdvanced.DoGlobalEvent(this, "on_active_player", posss.ToArray());
+                ParentAdvanced.DoGlobalEvent(this, "on_active_player", positions.ToArray());
             }
             ParentAdvanced.DoGlobalEvent(this, "on_message_hide");
-            return posss.ToArray();
+            return positions.ToArray();
         }
     }
 }
