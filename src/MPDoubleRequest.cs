@@ -96,16 +96,16 @@ public class MPDoubleRequest : GamePlayBaseLogic
 	{
 		Debug.Log("[" + DateTime.Now.TimeOfDay + "]DReq------------------------ " + args[0].ToString());
 		// args[1] holds the payload: [0] is a success flag and [1] holds the split reply fields.
-		object[] otargs = args[1] as object[];
+		object[] payload = args[1] as object[];
 		switch((string)args[0])
 		{
 			case "end_double_response":
-				if((bool)otargs[0])
+				if((bool)payload[0])
 				{
 					try
 					{
 					this.HideWaitOpp();
-					string[] inp = (string[])otargs[1];
+					string[] inp = (string[])payload[1];
 					//14|DoubleMulti|IsDoubleCubeMine|Balance1:Balance2|Bank
 					Debug.Log(ru.galnenex.utils.U.ToString(inp));
 					int state = int.Parse(inp[0]);

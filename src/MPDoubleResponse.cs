@@ -80,16 +80,16 @@ public class MPDoubleResponse : GamePlayBaseLogic
 	public override void End (params object[] args)
 	{
 		Debug.Log("[" + DateTime.Now.TimeOfDay + "]DResp------------------------ " + args[0].ToString());
-		object[] otargs = args[1] as object[];
+		object[] payload = args[1] as object[];
 		switch((string)args[0])
 		{
 			case "end_double_response":
-				if((bool)otargs[0])
+				if((bool)payload[0])
 				{
 					try
 					{
 					this.HideWaitOpp();
-					string[] inp = (string[])otargs[1];
+					string[] inp = (string[])payload[1];
 					//14|DoubleMulti|IsDoubleCubeMine|Balance1:Balance2|Bank
 					Debug.Log(ru.galnenex.utils.U.ToString(inp));
 					int state = int.Parse(inp[0]);

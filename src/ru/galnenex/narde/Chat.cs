@@ -33,10 +33,10 @@ namespace ru.galnenex.narde
 		{
 			// args[0] is cast straight to string, so a non-string first argument throws here
 			// rather than falling through to the base handler.
-			string str = (string)args[0];
-			if (str != null)
+			string button = (string)args[0];
+			if (button != null)
 			{
-				if (str == "btn_CloseChat")
+				if (button == "btn_CloseChat")
 				{
 					ParentAdvanced.DoGlobalEvent(this, "on_btn_sound");
 					this.CallbackLogic();
@@ -53,21 +53,21 @@ namespace ru.galnenex.narde
 		public override void End(params object[] args)
 		{
 			Debug.Log(string.Concat("[", DateTime.Now.TimeOfDay, "]CHAT------------------------ ", args[0]));
-			object[] objArray = args[1] as object[];
-			string str = (string)args[0];
-			if (str != null)
+			object[] payload = args[1] as object[];
+			string eventName = (string)args[0];
+			if (eventName != null)
 			{
 				// Only a lost connection (flag false) matters here; chat hands off to "dc" and
 				// passes callbackLogic so the disconnect screen knows where to return.
-				if (str == "end_game_background" || str == "end_internet_status_changed")
+				if (eventName == "end_game_background" || eventName == "end_internet_status_changed")
 				{
-					if (!(bool)objArray[0])
+					if (!(bool)payload[0])
 					{
 						ParentAdvanced.SetActiveLogic("dc", new object[] { this.callbackLogic });
 					}
 					return;
 				}
-				if (str == "end_opponent_connect_err")
+				if (eventName == "end_opponent_connect_err")
 				{
 					base.End(args);
 					// Chat closes itself after the base handler has dealt with the opponent
@@ -75,7 +75,7 @@ namespace ru.galnenex.narde
 					this.Btn(new object[] { "btn_CloseChat" });
 					return;
 				}
-				if (str == "end_dice_rolled")
+				if (eventName == "end_dice_rolled")
 				{
 					// The two checks run in order, so "mp_start_game" on my turn becomes
 					// "mp_turn", but "mp_turn" becomes "mp_start_turn" and stops there within one
@@ -98,7 +98,7 @@ namespace ru.galnenex.narde
 				}
 				else
 				{
-					if (str != "end_chip_moved")
+					if (eventName != "end_chip_moved")
 					{
 						base.End(args);
 						return;
@@ -115,14 +115,14 @@ namespace ru.galnenex.narde
 					// on my turn is the turn treated as finished.
 					GamePlayBaseLogic.moveCtr = GamePlayBaseLogic.moveCtr - 1;
 					Debug.Log(string.Concat("isMyTurn: ", this.nardi.IsMyTurn, "  moveCtr: ", GamePlayBaseLogic.moveCtr));
-					// objArray[0] is the player index of the moved chip, used for both the
+					// payload[0] is the player index of the moved chip, used for both the
 					// ownership check and the pip count.
-					int num = (int)objArray[0];
+					int player = (int)payload[0];
 					if (this.nardi.IsMyTurn && GamePlayBaseLogic.moveCtr == 0)
 					{
-						this.PlayerChipMoved(num == this.nardi.Player);
+						this.PlayerChipMoved(player == this.nardi.Player);
 					}
-					ParentAdvanced.DoGlobalEvent(this, "on_set_pl_pips", new object[] { num, this.nardi.MoveRules.GetPlayerPipsCount(num) });
+					ParentAdvanced.DoGlobalEvent(this, "on_set_pl_pips", new object[] { player, this.nardi.MoveRules.GetPlayerPipsCount(player) });
 					return;
 				}
 			}

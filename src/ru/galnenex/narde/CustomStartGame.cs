@@ -62,10 +62,10 @@ namespace ru.galnenex.narde
 		{
 			Debug.Log(string.Concat("[", DateTime.Now.TimeOfDay, "] -------======= ", args[0], "=======--------"));
 			ParentAdvanced.DoGlobalEvent(this, "on_btn_sound");
-			string str = (string)args[0];
-			if (str != null)
+			string button = (string)args[0];
+			if (button != null)
 			{
-				if (str == "btn_Rdy")
+				if (button == "btn_Rdy")
 				{
 					// The 3 second pause raises "end_late_can_leave" later, giving the ready
 					// command time to reach the server before leaving becomes possible again.
@@ -75,7 +75,7 @@ namespace ru.galnenex.narde
 					ParentAdvanced.DoGlobalEvent(this, "on_block_search_back");
 					return;
 				}
-				if (str == "btn_MainMenuBtn")
+				if (button == "btn_MainMenuBtn")
 				{
 					// Once the disconnect countdown has started the player cannot leave by hand;
 					// the countdown ends the game itself.
@@ -112,19 +112,19 @@ namespace ru.galnenex.narde
 			CustomStartGame.CustomGameParams customGameParam = new CustomStartGame.CustomGameParams();
 			// "h" holds "host:port:game"; the first two parts become the server address. For
 			// "a:b:c", GameServer is "a:b" and GAME is "c".
-			string[] str = param["h"].ToString().Split(new char[] { ':' });
+			string[] hostParts = param["h"].ToString().Split(new char[] { ':' });
 			// "p" is "maxPlayers:bet:playersInRoom:opponentName:boardIndex"; fewer than five parts
 			// or non-numeric numbers throw.
-			string[] strArrays = param["p"].ToString().Split(new char[] { ':' });
+			string[] gameParts = param["p"].ToString().Split(new char[] { ':' });
 			customGameParam.RoomUUID = param["r"].ToString();
-			MainSettings.GameServer = string.Concat(str[0], ":", str[1]);
-			MainSettings.GAME = str[2];
+			MainSettings.GameServer = string.Concat(hostParts[0], ":", hostParts[1]);
+			MainSettings.GAME = hostParts[2];
 			customGameParam.OpponentAvatarUrl = param["a"].ToString();
-			customGameParam.MaxPlayer = int.Parse(strArrays[0]);
-			customGameParam.Bet = int.Parse(strArrays[1]);
-			customGameParam.BoardIndex = int.Parse(strArrays[4]);
-			customGameParam.PlayersInRoom = int.Parse(strArrays[2]);
-			customGameParam.OpponentName = strArrays[3];
+			customGameParam.MaxPlayer = int.Parse(gameParts[0]);
+			customGameParam.Bet = int.Parse(gameParts[1]);
+			customGameParam.BoardIndex = int.Parse(gameParts[4]);
+			customGameParam.PlayersInRoom = int.Parse(gameParts[2]);
+			customGameParam.OpponentName = gameParts[3];
 			string modeKey = param["md"].ToString();
 			// Any mode other than "invite" or "trn" leaves GameType as it was.
 			if (modeKey != null && modeKey == "invite")
@@ -150,17 +150,17 @@ namespace ru.galnenex.narde
 		public override void End(params object[] args)
 		{
 			Debug.Log(string.Concat("-------------------------- ", args[0]));
-			string str = (string)args[0];
-			object[] objArray = args[1] as object[];
+			string eventName = (string)args[0];
+			object[] payload = args[1] as object[];
 			// Because of the parentheses, double requests and responses are stored even before the
 			// game is initialised; end-turn and game-over are stored only after it.
-			if (this.isInitedGame && ("end_end_turn" == str || "end_game_over" == str) || ("end_request_double" == str || "end_double_response" == str))
+			if (this.isInitedGame && ("end_end_turn" == eventName || "end_game_over" == eventName) || ("end_request_double" == eventName || "end_double_response" == eventName))
 			{
 				// Commands arriving before play begins are kept and passed on to "mp_start_game",
 				// so they are replayed rather than lost.
 				this.storedCmdsForMp.Enqueue(args);
 			}
-			string str1 = str;
+			string str1 = eventName;
 			if (str1 != null)
 			{
 				switch (str1)
@@ -198,18 +198,18 @@ namespace ru.galnenex.narde
 					}
 					case "end_main_connect":
 					{
-						Debug.LogFormat("Server: {0}, Status: {1}, GotOpp: {2}", new object[] { objArray[1], objArray[0], this.gotOpp });
+						Debug.LogFormat("Server: {0}, Status: {1}, GotOpp: {2}", new object[] { payload[1], payload[0], this.gotOpp });
 						Debug.LogError(ServerConnection.GameServer);
 						ParentAdvanced.DoGlobalEvent(this, "on_set_online");
-						Debug.LogError((bool)objArray[0] && !this.gotOpp);
+						Debug.LogError((bool)payload[0] && !this.gotOpp);
 						// With an opponent already found this is a reconnect to the known room;
 						// otherwise the first successful connect creates the game once, and gotOpp
 						// guards against a second creation.
-						if ((bool)objArray[0] && !this.isLeaving && this.gotOpp)
+						if ((bool)payload[0] && !this.isLeaving && this.gotOpp)
 						{
 							ParentAdvanced.DoGlobalEvent(this, "on_room_reconnect", new object[] { string.Concat("4|", this.nardi.RoomUUID) });
 						}
-						else if ((bool)objArray[0] && !this.gotOpp)
+						else if ((bool)payload[0] && !this.gotOpp)
 						{
 							this.gotOpp = true;
 							string bG = this.nardi.MoneyGame.Name;
@@ -244,7 +244,7 @@ namespace ru.galnenex.narde
 					}
 					case "end_room_reconnect":
 					{
-						if (!(bool)objArray[0])
+						if (!(bool)payload[0])
 						{
 							this.nardi.RoomUUID = string.Empty;
 							ParentAdvanced.SetActiveLogic("init", new object[0]);
@@ -253,16 +253,16 @@ namespace ru.galnenex.narde
 					}
 					case "end_internet_status_changed":
 					{
-						Debug.Log(string.Format("Status: {0}, Server: {1}, gameNotFound: {2}, isLeaving: {3}, isDced: {4}", new object[] { objArray[0], objArray[1], this.gameNotFound, this.isLeaving, this.isDced }));
+						Debug.Log(string.Format("Status: {0}, Server: {1}, gameNotFound: {2}, isLeaving: {3}, isDced: {4}", new object[] { payload[0], payload[1], this.gameNotFound, this.isLeaving, this.isDced }));
 						// A status change for the game server while gameNotFound is set triggers a
 						// fresh connect instead of disconnect handling.
-						if ((string)objArray[1] == ServerConnection.GameServer.ToString() && this.gameNotFound)
+						if ((string)payload[1] == ServerConnection.GameServer.ToString() && this.gameNotFound)
 						{
 							ParentAdvanced.DoGlobalEvent(this, "on_main_connect", new object[] { MainSettings.GameServer, MainSettings.GAME });
 						}
 						else
 						{
-							if (!(bool)objArray[0])
+							if (!(bool)payload[0])
 							{
 								if (!this.isLeaving)
 								{
@@ -330,9 +330,9 @@ namespace ru.galnenex.narde
 					}
 					case "end_stat_set":
 					{
-						if ((bool)objArray[0])
+						if ((bool)payload[0])
 						{
-							string[] stats = (string[])objArray[1];
+							string[] stats = (string[])payload[1];
 							this.mystats = new string[5];
 							this.oppstats = new string[5];
 							// Each stats row is "value0,value1", indexed by MultiplayerID; entry 0
@@ -352,36 +352,36 @@ namespace ru.galnenex.narde
 					}
 					case "end_opponent_name_set":
 					{
-						if ((bool)objArray[0] && (int)objArray.Length > 1)
+						if ((bool)payload[0] && (int)payload.Length > 1)
 						{
-							string[] strArrays = (string[])objArray[1];
-							string[] strArrays1 = strArrays[0].Split(new char[] { ',' });
-							string[] strArrays2 = strArrays[1].Split(new char[] { ',' });
+							string[] prms = (string[])payload[1];
+							string[] names = prms[0].Split(new char[] { ',' });
+							string[] urls = prms[1].Split(new char[] { ',' });
 							ParentAdvanced.DoGlobalEvent(this, "on_s4op_show", new object[] { this.nardi.MoneyGame.Cost, true });
 							ParentAdvanced.DoGlobalEvent(this, "on_hide_add_friend");
 							StaticHelpers.OpponentIndex = 1 - this.nardi.MultiplayerID;
 							StaticHelpers.OppAvatar = StaticHelpers.DefaultAvatar;
-							// strArrays2 holds avatar URLs per seat; an empty entry keeps the
+							// urls holds avatar URLs per seat; an empty entry keeps the
 							// default avatar.
-							if ((int)strArrays2.Length > 0 && strArrays2[1 - this.nardi.MultiplayerID].Length > 0)
+							if ((int)urls.Length > 0 && urls[1 - this.nardi.MultiplayerID].Length > 0)
 							{
-								ParentAdvanced.DoGlobalEvent(this, "on_download_opp_avatar", new object[] { strArrays2[1 - this.nardi.MultiplayerID] });
+								ParentAdvanced.DoGlobalEvent(this, "on_download_opp_avatar", new object[] { urls[1 - this.nardi.MultiplayerID] });
 							}
 							ParentAdvanced.DoGlobalEvent(this, "on_set_myname", new object[] { StaticHelpers.MyName });
-							if ((int)strArrays1.Length == 2)
+							if ((int)names.Length == 2)
 							{
-								string item1 = strArrays1[StaticHelpers.OpponentIndex];
-								if (StaticHelpers.NameMaxLength < item1.Length)
+								string oppName = names[StaticHelpers.OpponentIndex];
+								if (StaticHelpers.NameMaxLength < oppName.Length)
 								{
-									item1 = string.Concat(item1.Substring(0, StaticHelpers.NameMaxLength), "...");
+									oppName = string.Concat(oppName.Substring(0, StaticHelpers.NameMaxLength), "...");
 								}
-								StaticHelpers.OpponentName = item1;
-								ParentAdvanced.DoGlobalEvent(this, "on_set_name", new object[] { item1 });
+								StaticHelpers.OpponentName = oppName;
+								ParentAdvanced.DoGlobalEvent(this, "on_set_name", new object[] { oppName });
 								// With no stored user name, the server's name for my seat is taken
 								// as mine.
 								if (this.Controller.UserName.Length == 0)
 								{
-									this.Controller.UserName = strArrays1[this.nardi.MultiplayerID];
+									this.Controller.UserName = names[this.nardi.MultiplayerID];
 									StaticHelpers.MyName = this.Controller.UserName;
 									if (StaticHelpers.NameMaxLength < StaticHelpers.MyName.Length)
 									{
@@ -399,9 +399,9 @@ namespace ru.galnenex.narde
 					}
 					case "end_player_ready":
 					{
-						if ((bool)objArray[0])
+						if ((bool)payload[0])
 						{
-							string[] readyFlags = (string[])objArray[1];
+							string[] readyFlags = (string[])payload[1];
 							// readyFlags[0] holds one digit per seat, e.g. "10" means seat 0 is
 							// ready and seat 1 is not.
 							this.meRdy = int.Parse(readyFlags[0].Substring(this.nardi.MultiplayerID, 1)) == 1;
@@ -418,7 +418,7 @@ namespace ru.galnenex.narde
 					}
 					case "end_game_initialization":
 					{
-						if ((bool)objArray[0])
+						if ((bool)payload[0])
 						{
 							if (this.isLeaving)
 							{
@@ -426,10 +426,10 @@ namespace ru.galnenex.narde
 								ParentAdvanced.DoGlobalEvent(this, "on_s4op_show", new object[] { this.nardi.MoneyGame.Cost });
 							}
 							this.isInitedGame = true;
-							string[] strArrays3 = (string[])objArray[1];
+							string[] prms = (string[])payload[1];
 							// The parameters are copied so later use is independent of the
 							// incoming array.
-							this.mpParams = U.Copy<string>(strArrays3, new int?(0), new int?((int)strArrays3.Length));
+							this.mpParams = U.Copy<string>(prms, new int?(0), new int?((int)prms.Length));
 							ParentAdvanced.DoGlobalEvent(this, "on_set_bank", new object[] { TextManager.GetString("Bank"), this.Controller.CurrentMoneyGame.Cost * 2 });
 							// After a reconnect the game starts at once; otherwise a 2 second
 							// pause is taken before "end_late_gameinit".
@@ -468,7 +468,7 @@ namespace ru.galnenex.narde
 					}
 					case "end_opponent_left":
 					{
-						if ((bool)objArray[0])
+						if ((bool)payload[0])
 						{
 							this.Exit();
 						}

@@ -316,7 +316,7 @@ namespace ru.galnenex.narde
 		public override void End (params System.Object[] args)
 		{
 			Debug.Log ("-------------------" + args [0].ToString ());
-			object[] cam = args [1] as object[];
+			object[] payload = args [1] as object[];
 			switch ((string)args [0]) {
 			case "end_game_created":
 				ParentAdvanced.DoGlobalEvent (this, "on_reset_dices");
@@ -364,7 +364,7 @@ namespace ru.galnenex.narde
 				DiceFirstRoll ();
 				break;
 			case "end_game_background":
-				isPauseGame = (bool)cam [0];
+				isPauseGame = (bool)payload [0];
 				break;
 			case "end_created_game":
 				break;
@@ -375,12 +375,12 @@ namespace ru.galnenex.narde
 				break;
 			case "end_position_clicked":
 				ParentAdvanced.DoGlobalEvent (this, "on_ui_message_hide", string.Empty);
-				PositionClick ((int)cam [0]);
+				PositionClick ((int)payload [0]);
 				break;
 			case "end_disable_position_clicked":
 				if ((!nardi.IsHotseat && nardi.Player == nardi.Human) || nardi.IsHotseat) {
 					if (nardi.MovingChip != null) {
-						int clickPosition = (int)cam [0];
+						int clickPosition = (int)payload [0];
 						if (nardi.MoveRules.MaxMoveDisallowed.Contains (clickPosition)) {
 							ParentAdvanced.DoGlobalEvent (this, "on_ui_message_show", TextManager.GetString ("Higher dice must be played, or you can move two checkers instead of one."), string.Empty);
 							ParentAdvanced.DoGlobalEvent (this, "on_wait_pause", 2.0f, "end_late_hide_message");
@@ -404,8 +404,8 @@ namespace ru.galnenex.narde
 				SaveGame ();
 				break;
 			case "end_end_turn":
-				if ((bool)cam [0]) {
-					string[] answ_str = (string[])cam [1];
+				if ((bool)payload [0]) {
+					string[] answ_str = (string[])payload [1];
 					// moveCtr is reset before the chips move because every successful MoveChip
 					// increments it and each "end_chip_moved" decrements it. The turn is only
 					// treated as finished once it falls back to zero.

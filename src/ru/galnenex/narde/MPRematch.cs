@@ -139,14 +139,14 @@ namespace ru.galnenex.narde
         }
 
         /// <summary>
-        /// Event dispatcher. args[1] must be an object[] or null. Handlers that read args2 would
+        /// Event dispatcher. args[1] must be an object[] or null. Handlers that read payload would
         /// throw on a null payload. Only "end_late_exit" is sent with null here, and its handler
         /// does not read the payload.
         /// </summary>
         public override void End(params System.Object[] args)
         {
             Debug.Log("-------------------------- " + args[0].ToString());
-            object[] args2 = args[1] as object[];
+            object[] payload = args[1] as object[];
             // && binds tighter than ||. So turn-end and game-over events are queued only after
             // initialization, while double request and double response events are queued at any
             // time. Queued events still reach the switch below.
@@ -167,11 +167,11 @@ namespace ru.galnenex.narde
             switch ((String)args[0])
             {
                 case "end_get_count_players":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         // The balance is the third '|'-separated field of the data. For example,
                         // "a|b|250" gives 250. A missing or non-numeric field throws.
-                        Controller.Balance = int.Parse(((String)args2[1]).Split(new[] { '|' })[2]);
+                        Controller.Balance = int.Parse(((String)payload[1]).Split(new[] { '|' })[2]);
                     }
                     break;
                 case "end_late_exit":
@@ -182,7 +182,7 @@ namespace ru.galnenex.narde
                     ParentAdvanced.DoGlobalEvent(this, "on_main_connect", MainSettings.GameServer, MainSettings.GAME);
                     break;
                 case "end_main_connect":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         isDced = false;
                         // After the main connection succeeds, this rejoins the current room with
@@ -206,17 +206,17 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_chat_main_connect":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                     }
                     break;
                 case "end_chat_room_connect":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                     }
                     break;
                 case "end_server_connect":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         // A known public room is rejoined with request 242. A private game that
                         // already has a room id sends nothing here. With no room id, a new game is
@@ -239,11 +239,11 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_opponent_name_set":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         // A success flag alone, with no further data, does not count as an
                         // opponent found.
-                        if (args2.Length > 1)
+                        if (payload.Length > 1)
                         {
                             ParentAdvanced.DoGlobalEvent(this, "on_s4op_show", nardi.MoneyGame.Cost);
                             ParentAdvanced.DoGlobalEvent(this, "on_set_name", StaticHelpers.OpponentName);
@@ -252,9 +252,9 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_stat_set":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
-                        var playerstat = (String[])args2[1];
+                        var playerstat = (String[])payload[1];
 
                         // Five stats are kept: a level worked out from XP at index 0, then four
                         // raw values. Each field is a comma pair where this player's entry is at
@@ -273,9 +273,9 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_game_select":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
-                        String[] tempData = (String[])args2[1];
+                        String[] tempData = (String[])payload[1];
                         nardi.RoomUUID = tempData[0];
                         // The seat is unknown until the room assigns one, so -1 is sent in the
                         // connect request.
@@ -301,14 +301,14 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_status_ready":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                     }
                     break;
                 case "end_player_ready":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
-                        String[] tmp = (String[])args2[1];
+                        String[] tmp = (String[])payload[1];
 
                         // tmp[0] holds one readiness digit per seat. For example, "10" with
                         // MultiplayerID 0 means this player is ready and the opponent is not.
@@ -319,7 +319,7 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_opponent_left":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         // If the opponent leaves before both players are ready, this player leaves
                         // too. Once both are ready, the state waits instead of leaving.
@@ -332,9 +332,9 @@ namespace ru.galnenex.narde
                     break;
 
                 case "end_opponent_connect_err":
-                    if (!(bool)args2[0])
+                    if (!(bool)payload[0])
                     {
-                        String[] times = (String[])args2[1];
+                        String[] times = (String[])payload[1];
                         // The warning is shown only when the two time values differ. When they are
                         // equal, only readiness is reset.
                         if (Int32.Parse(times[0]) != Int32.Parse(times[1]))
@@ -360,12 +360,12 @@ namespace ru.galnenex.narde
                     ParentAdvanced.DoGlobalEvent(this, "on_s4op_show", nardi.MoneyGame.Cost);
                     break;
                 case "end_player_set_md5":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         StaticHelpers.MyHash = string.Empty;
                         StaticHelpers.OppHash = string.Empty;
 
-                        String[] tmp = (String[])args2[1];
+                        String[] tmp = (String[])payload[1];
                         // The seat index is taken from the payload here, not from
                         // nardi.MultiplayerID.
                         Int32 multiplayerId = Int32.Parse(tmp[0]);
@@ -377,12 +377,12 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_room_connect":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", new String[] { "Undo", "ChatBtn", "Restart" });
-                        if (args2.Length > 1)
+                        if (payload.Length > 1)
                         {
-                            StaticHelpers.GameChatRoom = args2[1] as String;
+                            StaticHelpers.GameChatRoom = payload[1] as String;
                         }
                         else
                         {
@@ -410,7 +410,7 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_room_reconnect":
-                    if (!(bool)args2[0])
+                    if (!(bool)payload[0])
                     {
                         nardi.RoomUUID = string.Empty;
                         Exit();
@@ -418,10 +418,10 @@ namespace ru.galnenex.narde
                     }
                     break;
                 case "end_game_initialization":
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         isInitedGame = true;
-                        String[] arr = (String[])args2[1];
+                        String[] arr = (String[])payload[1];
                         // The parameters are copied so the array handed to the next state does not
                         // change if the caller reuses its own array.
                         mpParams = U.Copy<String>(arr, 0, arr.Length);
@@ -491,7 +491,7 @@ namespace ru.galnenex.narde
 
                     break;
                 case "end_internet_status_changed":
-                    if (!(bool)args2[0])
+                    if (!(bool)payload[0])
                     {
                         isDced = true;
                         // This global flag stays set after this state exits, so later states can
@@ -528,7 +528,7 @@ namespace ru.galnenex.narde
                     break;
                 case "end_joined_room":
                     this.CallInterstitial();
-                    if ((bool)args2[0])
+                    if ((bool)payload[0])
                     {
                         ParentAdvanced.DoGlobalEvent(this, "on_s4op_show", nardi.MoneyGame.Cost);
                     }

@@ -159,7 +159,7 @@ namespace ru.galnenex.narde {
 
         public override void End(params object[] args) {
             Debug.Log("-------------------------- " + args[0]);
-            object[] rlargs = args[1] as object[];
+            object[] payload = args[1] as object[];
             // Stores results that reach this screen before the game scene takes over;
             // end_game_created hands the queue to "mp_start_game". Because && binds tighter than
             // ||, end_end_turn and end_game_over are queued only after isInitedGame is set.
@@ -220,18 +220,18 @@ namespace ru.galnenex.narde {
                 case "end_main_connect": {
                         DoGlobalEvent("on_set_online");
                         DoGlobalEvent("on_message_hide");
-                        Debug.Log(U.ToString(rlargs));
+                        Debug.Log(U.ToString(payload));
                         // The lobby is reconnected only after a master-server connect and only
                         // while the player has enough coins.
-                        if ((string)rlargs[1] == ServerConnection.MasterServer.ToString() && !notEnoughMoney) {
+                        if ((string)payload[1] == ServerConnection.MasterServer.ToString() && !notEnoughMoney) {
                             MainSettings.MPState = State.Connecting;
                             DoGlobalEvent("on_wait_pause", 0f, "end_late_main_connect");
                         }
                         break;
                     }
                 case "end_opponent_name_set": {
-                        if ((bool)rlargs[0] && rlargs.Length > 1) {
-                            string[] prms = rlargs[1] as string[];
+                        if ((bool)payload[0] && payload.Length > 1) {
+                            string[] prms = payload[1] as string[];
                             string[] result = prms[0].Split(',');
                             string[] urls = prms[1].Split(',');
                             // There are two seats, so the opponent's index is the other one:
@@ -269,8 +269,8 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_stat_set": {
-                        if ((bool)rlargs[0]) {
-                            string[] prms = rlargs[1] as string[];
+                        if ((bool)payload[0]) {
+                            string[] prms = payload[1] as string[];
                             // Stats arrive as comma-separated pairs with one value per seat.
                             // Element 0 is XP, converted to a level; elements 1 to 4 are copied as
                             // text. The arrays are sized 5 here, so prms needs at least five
@@ -288,8 +288,8 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_game_select": {
-                        if ((bool)rlargs[0]) {
-                            string[] prms = rlargs[1] as string[];
+                        if ((bool)payload[0]) {
+                            string[] prms = payload[1] as string[];
                             Debug.LogError(U.ToString(prms));
                             nardi.RoomUUID = prms[0];
                             nardi.MultiplayerID = -1;
@@ -309,15 +309,15 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_status_ready": {
-                        if (!(bool)rlargs[0]) {
+                        if (!(bool)payload[0]) {
                             gameNotFound = true;
                             Exit();
                         }
                         break;
                     }
                 case "end_opponent_joined": {
-                        if ((bool)rlargs[0]) {
-                            var prms = rlargs[1] as string[];
+                        if ((bool)payload[0]) {
+                            var prms = payload[1] as string[];
                             // When the two ids match, the names and avatars in prms[3] and prms[4]
                             // are shown and the disconnect timer is cleared. Otherwise the screen
                             // goes back to the searching state with both ready flags cleared.
@@ -363,8 +363,8 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_opponent_left": {
-                        if ((bool)rlargs[0]) {
-                            string[] prms = rlargs[1] as string[];
+                        if ((bool)payload[0]) {
+                            string[] prms = payload[1] as string[];
                             // Only a mismatch between the two ids resets the screen to searching.
                             // In a private game the invite list is then reopened.
                             if (int.Parse(prms[0]) != int.Parse(prms[1])) {
@@ -402,8 +402,8 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_player_ready": {
-                        if ((bool)rlargs[0]) {
-                            var prms = rlargs[1] as string[];
+                        if ((bool)payload[0]) {
+                            var prms = payload[1] as string[];
                             meRdy = int.Parse(prms[0].Substring(nardi.MultiplayerID, 1)) == 1;
                             opprdy = int.Parse(prms[0].Substring(1 - nardi.MultiplayerID, 1)) == 1;
                             DoGlobalEvent("on_set_players_rdy", meRdy, opprdy);
@@ -414,7 +414,7 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_room_connect": {
-                        if ((bool)rlargs[0]) {
+                        if ((bool)payload[0]) {
                             DoGlobalEvent("on_btn_disable_only", "Undo", "ChatBtn", "Restart");
                             isSearchingOpp = true;
                             isDcedExit = false;
@@ -438,8 +438,8 @@ namespace ru.galnenex.narde {
                 case "end_friend_game_invite_response": {
                         inviteFriend = false;
                         DoGlobalEvent("on_hide_invite");
-                        if ((bool)rlargs[0]) {
-                            string[] prms = rlargs[1] as string[];
+                        if ((bool)payload[0]) {
+                            string[] prms = payload[1] as string[];
                             if (!gotOpp) {
                                 DoGlobalEvent("on_btn_disable_only", "Rdy");
                             }
@@ -451,7 +451,7 @@ namespace ru.galnenex.narde {
                             Controller.CurrentMoneyGame = Controller.MoneyGames.games.SingleOrDefault(m => m.Value.Cost == int.Parse(prms[1])).Value;
                             nardi.MoneyGame = Controller.CurrentMoneyGame;
                         } else {
-                            string[] prms = rlargs[1] as string[];
+                            string[] prms = payload[1] as string[];
                             // Status "2" means the friend cannot cover the stake. Other failures
                             // show no message.
                             if (prms[0] == "2") {
@@ -462,7 +462,7 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_room_reconnect": {
-                        if (!(bool)rlargs[0]) {
+                        if (!(bool)payload[0]) {
                             gameNotFound = true;
                             // After a failed reconnect the room is forgotten, so
                             // end_late_reconnect exits.
@@ -475,14 +475,14 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_game_initialization": {
-                        if ((bool)rlargs[0]) {
+                        if ((bool)payload[0]) {
                             if (isLeaving) {
                                 DoGlobalEvent("on_message_hide");
                                 DoGlobalEvent("on_s4op_show", nardi.MoneyGame.Cost, isPrivateGame);
                             }
 
                             isInitedGame = true;
-                            string[] prms = rlargs[1] as string[];
+                            string[] prms = payload[1] as string[];
                             mpParams = U.Copy<string>(prms, 0, prms.Length);
 
                             if (Controller.GameType != GameType.SimpleGame) {
@@ -545,14 +545,14 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_internet_status_changed": {
-                        Debug.Log(string.Format("Status: {0}, Server: {1}, gameNotFound: {2}, isLeaving: {3}, isDced: {4}", rlargs[0], rlargs[1], gameNotFound, isLeaving, isDced));
+                        Debug.Log(string.Format("Status: {0}, Server: {1}, gameNotFound: {2}, isLeaving: {3}, isDced: {4}", payload[0], payload[1], gameNotFound, isLeaving, isDced));
                         // If the game server drops after the room was reported missing, the player
                         // is sent back to the master server instead of reconnecting to the room.
-                        if ((string)rlargs[1] == ServerConnection.GameServer.ToString() && gameNotFound) {
+                        if ((string)payload[1] == ServerConnection.GameServer.ToString() && gameNotFound) {
                             DoGlobalEvent("on_main_connect", MainSettings.MasterServer, MainSettings.MASTER);
                         } else {
-                            string server = (string)rlargs[1];
-                            if (!(bool)rlargs[0]) {
+                            string server = (string)payload[1];
+                            if (!(bool)payload[0]) {
                                 if (!isLeaving) {
                                     isDced = true;
                                     StaticHelpers.WasDCAtStart = true;
@@ -612,7 +612,7 @@ namespace ru.galnenex.narde {
                     }
                 case "end_joined_room": {
                         CallInterstitial();
-                        if ((bool)rlargs[0]) {
+                        if ((bool)payload[0]) {
                             isSearchingOpp = true;
                             DoGlobalEvent("on_s4op_show", nardi.MoneyGame.Cost, isPrivateGame);
                         } else {
@@ -623,7 +623,7 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_entered_search": {
-                        string searchName = rlargs[0] as string;
+                        string searchName = payload[0] as string;
                         if (!string.IsNullOrEmpty(searchName)) {
                             // Matching ignores case and follows the current culture. An empty
                             // search shows the full invite list.
@@ -639,7 +639,7 @@ namespace ru.galnenex.narde {
                         if (notEnoughMoney) {
                             return;
                         }
-                        FriendViewItem friend = (FriendViewItem)rlargs[0];
+                        FriendViewItem friend = (FriendViewItem)payload[0];
                         DoGlobalEvent("on_send_opcustom", (int)OpCodeCustom.PRESENT, friend.Model.id, 1);
                         inviteFriend = false;
                         DoGlobalEvent("on_hide_invite");
@@ -653,7 +653,7 @@ namespace ru.galnenex.narde {
                         break;
                     }
                 case "end_rematch_response": {
-                        if (!(bool)rlargs[0]) {
+                        if (!(bool)payload[0]) {
                             DoGlobalEvent("on_hide_invite");
                             DoGlobalEvent("on_message_show", TextManager.GetString("Not enough coins").ToUpper());
                             DoGlobalEvent("on_wait_pause", 3f, "end_late_no_money");
