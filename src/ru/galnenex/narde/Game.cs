@@ -805,13 +805,13 @@ namespace ru.galnenex.narde
 
 		protected virtual void PlayerChipMoved ()
 		{
-			bool playerOfferAvailable = false;
+			bool isEnd = false;
 			if (nardi.Dices.Count > 0) {
 				int[] playerChips = ActivatePlayer (nardi.Player);
 				// If no chip can move with the dice left, the rest of the roll is given up and the
 				// turn ends.
-				playerOfferAvailable = !nardi.MoveRules.CheckPossibleMoves (playerChips);
-				if (playerOfferAvailable) {
+				isEnd = !nardi.MoveRules.CheckPossibleMoves (playerChips);
+				if (isEnd) {
 					SetEndTurn ();
 				} else {
 					if (!nardi.IsHotseat) {
