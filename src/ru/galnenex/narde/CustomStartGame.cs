@@ -160,10 +160,9 @@ namespace ru.galnenex.narde
 				// so they are replayed rather than lost.
 				this.storedCmdsForMp.Enqueue(args);
 			}
-			string str1 = eventName;
-			if (str1 != null)
+			if (eventName != null)
 			{
-				switch (str1)
+				switch (eventName)
 				{
 					case "end_game_created":
 					{
@@ -342,7 +341,7 @@ namespace ru.galnenex.narde
 							// 1 - MultiplayerID picks the opponent's column, which holds only
 							// while MultiplayerID is 0 or 1.
 							this.oppstats[0] = new MyXpController().XpToLvl(int.Parse(stats[0].Split(new char[] { ',' })[1 - this.nardi.MultiplayerID])).ToString();
-							for (int i = 1; i < (int)this.mystats.Length; i++)
+							for (int i = 1; i < this.mystats.Length; i++)
 							{
 								this.mystats[i] = stats[i].Split(new char[] { ',' })[this.nardi.MultiplayerID];
 								this.oppstats[i] = stats[i].Split(new char[] { ',' })[1 - this.nardi.MultiplayerID];
@@ -352,7 +351,7 @@ namespace ru.galnenex.narde
 					}
 					case "end_opponent_name_set":
 					{
-						if ((bool)payload[0] && (int)payload.Length > 1)
+						if ((bool)payload[0] && payload.Length > 1)
 						{
 							string[] prms = (string[])payload[1];
 							string[] names = prms[0].Split(new char[] { ',' });
@@ -363,12 +362,12 @@ namespace ru.galnenex.narde
 							StaticHelpers.OppAvatar = StaticHelpers.DefaultAvatar;
 							// urls holds avatar URLs per seat; an empty entry keeps the
 							// default avatar.
-							if ((int)urls.Length > 0 && urls[1 - this.nardi.MultiplayerID].Length > 0)
+							if (urls.Length > 0 && urls[1 - this.nardi.MultiplayerID].Length > 0)
 							{
 								ParentAdvanced.DoGlobalEvent(this, "on_download_opp_avatar", new object[] { urls[1 - this.nardi.MultiplayerID] });
 							}
 							ParentAdvanced.DoGlobalEvent(this, "on_set_myname", new object[] { StaticHelpers.MyName });
-							if ((int)names.Length == 2)
+							if (names.Length == 2)
 							{
 								string oppName = names[StaticHelpers.OpponentIndex];
 								if (StaticHelpers.NameMaxLength < oppName.Length)
@@ -429,7 +428,7 @@ namespace ru.galnenex.narde
 							string[] prms = (string[])payload[1];
 							// The parameters are copied so later use is independent of the
 							// incoming array.
-							this.mpParams = U.Copy<string>(prms, new int?(0), new int?((int)prms.Length));
+							this.mpParams = U.Copy<string>(prms, new int?(0), new int?(prms.Length));
 							ParentAdvanced.DoGlobalEvent(this, "on_set_bank", new object[] { TextManager.GetString("Bank"), this.Controller.CurrentMoneyGame.Cost * 2 });
 							// After a reconnect the game starts at once; otherwise a 2 second
 							// pause is taken before "end_late_gameinit".
@@ -450,7 +449,7 @@ namespace ru.galnenex.narde
 						this.CallInterstitial();
 						MainSettings.MPState = State.Playing;
 						this.isSearchingOpp = false;
-						MainSettings.GA.LogEvent(new EventHitBuilder().SetEventCategory("Sink").SetEventAction("Enter Game").SetEventLabel("Friend Game").SetEventValue((long)this.Controller.CurrentMoneyGame.Cost));
+						MainSettings.GA.LogEvent(new EventHitBuilder().SetEventCategory("Sink").SetEventAction("Enter Game").SetEventLabel("Friend Game").SetEventValue(this.Controller.CurrentMoneyGame.Cost));
 						MainSettings.GA.LogScreen(string.Concat("multiplayer_", this.Controller.CurrentMoneyGame.Cost));
 						ParentAdvanced.SetActiveLogic("mp_start_game", new object[] { this.mpParams, this.storedCmdsForMp });
 						break;

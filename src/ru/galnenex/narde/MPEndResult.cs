@@ -89,7 +89,7 @@ namespace ru.galnenex.narde
                     // connection. A response or invite clears requestRematch first, which cancels
                     // that.
                     ParentAdvanced.DoGlobalEvent(this, "on_wait_pause", 5f, "end_late_rematch");
-                    ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", (Object[])new String[] { "MainMenu", "Rematch", "ChatBtn" });
+                    ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", new String[] { "MainMenu", "Rematch", "ChatBtn" });
                     break;
 
                 case "btn_RollStat":
@@ -99,7 +99,7 @@ namespace ru.galnenex.narde
                 case "btn_Rdy":
                     ParentAdvanced.DoGlobalEvent(this, "on_btn_sound");
                     ParentAdvanced.DoGlobalEvent(this, "on_send_cmd_event","9");
-                    ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", (Object[])new String[] { "Rdy" });
+                    ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", new String[] { "Rdy" });
 
                     break;
 
@@ -123,13 +123,13 @@ namespace ru.galnenex.narde
             switch ((String)args[0]) {
                 case "end_interstitial_not_loaded":
                     InitButtons();
-                    ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "MainMenu" });
+                    ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "MainMenu" });
                     break;
                 case "end_interstitial_showed":
                     isAd = true;
                     afterAd = true;
                     InitButtons();
-                    ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "MainMenu" });
+                    ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "MainMenu" });
                     break;
                 case "end_late_show_ad":
                     if (this.Controller.AdsEnabled) {
@@ -172,8 +172,8 @@ namespace ru.galnenex.narde
                     // Rematch stays off and only MainMenu remains usable.
                     if (!((bool)objs[0])) {
                         oppIsHere = false;
-                        ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "MainMenu" });
-                        ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", (Object[])new String[] { "ChatBtn" });
+                        ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "MainMenu" });
+                        ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", new String[] { "ChatBtn" });
                     }
                     // After an ad has been shown, the buttons are rebuilt so that they reflect the
                     // new oppIsHere.
@@ -183,8 +183,8 @@ namespace ru.galnenex.narde
                     break;
                 case "end_room_connect":
                     if (!((bool)objs[0])) {
-                        ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "MainMenu" });
-                        ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", (Object[])new String[] { "ChatBtn" });
+                        ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "MainMenu" });
+                        ParentAdvanced.DoGlobalEvent(this, "on_btn_disable_only", new String[] { "ChatBtn" });
                         // A connect failure during a rematch ends the session, since the new game
                         // cannot start.
                         if (isRematch) {
@@ -216,7 +216,7 @@ namespace ru.galnenex.narde
                         }
                         ParentAdvanced.DoGlobalEvent(this, "on_set_name", StaticHelpers.OpponentName);
                         
-                        ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "Rdy" });
+                        ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "Rdy" });
                     }
                     break;
                 case "end_status_ready":
@@ -480,13 +480,13 @@ namespace ru.galnenex.narde
                 return;
             }
 
-            ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "MainMenu" });
+            ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "MainMenu" });
             // Rematch is offered only in simple games, or when the balance covers the stake. It
             // also needs no rematch yet, the opponent present, a network connection, and a room id
             // not starting with "trn".
             if (this.Controller.GameType != GameType.SimpleGame && this.Controller.Balance >= this.Controller.CurrentMoneyGame.Cost || this.Controller.GameType == GameType.SimpleGame) { //If in simple game OR money amount is enough
                 if (!isRematch && oppIsHere && StaticHelpers.NetworkIsConnected && !nardi.RoomUUID.StartsWith("trn")) {
-                    ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", (Object[])new String[] { "Rematch" });
+                    ParentAdvanced.DoGlobalEvent(this, "on_btn_enable_only", new String[] { "Rematch" });
                 }
             }
         }
