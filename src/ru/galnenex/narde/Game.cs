@@ -15,7 +15,7 @@ namespace ru.galnenex.narde
 		protected bool EndOfTurn;
 		private bool isWin = false;
 		protected IAI ai = null;
-		private bool[] hsirstRoll;
+		private bool[] hsFirstRoll;
 		protected Dictionary<int, List<MovesTree>> movesTree;
 
 		protected bool isPause = false;
@@ -75,7 +75,7 @@ namespace ru.galnenex.narde
 			nardi.Init ();
 
 			moveCtr = 0;
-			hsirstRoll = new bool[2] { true, true };
+			hsFirstRoll = new bool[2] { true, true };
 
 			doubleState = DoubleState.None;
 			isBeaver = false;
@@ -316,7 +316,7 @@ namespace ru.galnenex.narde
 		public override void End (params System.Object[] args)
 		{
 			Debug.Log ("-------------------" + args [0].ToString ());
-			object[] cam = args [1] as object[];
+			object[] payload = args [1] as object[];
 			switch ((string)args [0]) {
 			case "end_game_created":
 				ParentAdvanced.DoGlobalEvent (this, "on_reset_dices");
@@ -364,7 +364,7 @@ namespace ru.galnenex.narde
 				DiceFirstRoll ();
 				break;
 			case "end_game_background":
-				isPauseGame = (bool)cam [0];
+				isPauseGame = (bool)payload [0];
 				break;
 			case "end_created_game":
 				break;
@@ -375,12 +375,12 @@ namespace ru.galnenex.narde
 				break;
 			case "end_position_clicked":
 				ParentAdvanced.DoGlobalEvent (this, "on_ui_message_hide", string.Empty);
-				PositionClick ((int)cam [0]);
+				PositionClick ((int)payload [0]);
 				break;
 			case "end_disable_position_clicked":
 				if ((!nardi.IsHotseat && nardi.Player == nardi.Human) || nardi.IsHotseat) {
 					if (nardi.MovingChip != null) {
-						int clickPosition = (int)cam [0];
+						int clickPosition = (int)payload [0];
 						if (nardi.MoveRules.MaxMoveDisallowed.Contains (clickPosition)) {
 							ParentAdvanced.DoGlobalEvent (this, "on_ui_message_show", TextManager.GetString ("Higher dice must be played, or you can move two checkers instead of one."), string.Empty);
 							ParentAdvanced.DoGlobalEvent (this, "on_wait_pause", 2.0f, "end_late_hide_message");
@@ -404,8 +404,8 @@ namespace ru.galnenex.narde
 				SaveGame ();
 				break;
 			case "end_end_turn":
-				if ((bool)cam [0]) {
-					string[] answ_str = (string[])cam [1];
+				if ((bool)payload [0]) {
+					string[] answ_str = (string[])payload [1];
 					// moveCtr is reset before the chips move because every successful MoveChip
 					// increments it and each "end_chip_moved" decrements it. The turn is only
 					// treated as finished once it falls back to zero.
@@ -805,13 +805,13 @@ namespace ru.galnenex.narde
 
 		protected virtual void PlayerChipMoved ()
 		{
-			bool playerOfferAvailable = false;
+			bool isEnd = false;
 			if (nardi.Dices.Count > 0) {
 				int[] playerChips = ActivatePlayer (nardi.Player);
 				// If no chip can move with the dice left, the rest of the roll is given up and the
 				// turn ends.
-				playerOfferAvailable = !nardi.MoveRules.CheckPossibleMoves (playerChips);
-				if (playerOfferAvailable) {
+				isEnd = !nardi.MoveRules.CheckPossibleMoves (playerChips);
+				if (isEnd) {
 					SetEndTurn ();
 				} else {
 					if (!nardi.IsHotseat) {
@@ -833,8 +833,8 @@ namespace ru.galnenex.narde
 			if (!nardi.IsHotseat) {
 				nardi.FirstRoll = false;
 			} else if (nardi.FirstRoll) {
-				hsirstRoll [nardi.Player] = false;
-				if (hsirstRoll.All (f => !f)) {
+				hsFirstRoll [nardi.Player] = false;
+				if (hsFirstRoll.All (f => !f)) {
 					nardi.FirstRoll = false;
 				}
 			}
@@ -1020,7 +1020,7 @@ namespace ru.galnenex.narde
 			}
 		}
 
-		public virtual bool MoveChip (ChipModel chip, int pos, bool isUndo = false, int num = 0, bool isUnodHit = false)
+		public virtual bool MoveChip (ChipModel chip, int pos, bool isUndo = false, int num = 0, bool isUndoHit = false)
 		{
 			if (chip == null) {
 				return false;
@@ -1050,7 +1050,7 @@ namespace ru.galnenex.narde
 			ParentAdvanced.DoGlobalEvent (this, "on_hide_roll_btn");
 			Move hitMove_ = null;
 
-			ParentAdvanced.DoGlobalEvent (this, "on_mv_ch", chip, pos, nardi.Board.units [pos].Count, hitMove || isUnodHit);
+			ParentAdvanced.DoGlobalEvent (this, "on_mv_ch", chip, pos, nardi.Board.units [pos].Count, hitMove || isUndoHit);
 			nardi.Board.units [pos].Push (chip);
 			chip.CPos = nardi.Board.units [pos].Count - 1;
 			Debug.LogError (new Move (chip, chip.Pos, pos, hitMove_));
