@@ -80,8 +80,6 @@ namespace CustomServer
 
         void Start()
         {
-            id = id;
-
             PhotonNetwork.OnEvent += OnEvent;
             PhotonNetwork.OnResponse += OnOperationResponse;
             PhotonNetwork.OnEventCall += OnEventHandler;
