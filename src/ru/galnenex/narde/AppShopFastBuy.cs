@@ -32,7 +32,6 @@ namespace ru.galnenex.narde
                     Controller.shop.LoadData();
                 }
             }
-            args = args;
             Show((float)args[0]);
             if (args.Length > 1)
                 nameBlock = (string)args[1];
